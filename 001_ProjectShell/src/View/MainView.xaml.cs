@@ -1,0 +1,274 @@
+using CustomControls.Controls;
+using CustomControls.Controls.Effect;
+using Project.Shell.Controls;
+using Resource.Utilities;
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+
+namespace Project.Shell.View
+{
+    /// <summary>
+    /// MainView.xaml 的交互逻辑
+    /// </summary>
+    public partial class MainView : UserControl
+    {
+        private bool _isLoaded = false;
+
+        public MainView()
+        {
+            InitializeComponent();
+        }
+
+        private HomeMainButton _lastOverButton;
+        private double _time = 0.38;
+
+        private void UserControl_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (!_isLoaded)
+            {
+                _isLoaded = true;
+                Remove_MouseEnter(null, null);
+            }
+        }
+
+        private void Remove_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
+        {
+            MouseLeaveChangeButtonStaus(this.Recover, ButtonStatus.Normal);
+            MouseEnterChangeButtonStaus(this.Remove, ButtonStatus.ExpandHeight);
+            MouseLeaveChangeButtonStaus(this.Bypass, ButtonStatus.NarrowHeight);
+            MouseLeaveChangeButtonStaus(this.Extract, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Repair, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Reinstall, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Clean, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.DeviceData, ButtonStatus.Normal);
+        }
+
+        private void Bypass_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
+        {
+            MouseLeaveChangeButtonStaus(this.Recover, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Remove, ButtonStatus.NarrowHeight);
+            MouseEnterChangeButtonStaus(this.Bypass, ButtonStatus.Expand);
+            MouseLeaveChangeButtonStaus(this.Extract, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Repair, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Reinstall, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Clean, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.DeviceData, ButtonStatus.Normal);
+        }
+
+        private void BtnRecover_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
+        {
+            MouseEnterChangeButtonStaus(this.Recover, ButtonStatus.ExpandHeight);
+            MouseLeaveChangeButtonStaus(this.Remove, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Bypass, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Extract, ButtonStatus.NarrowHeight);
+            MouseLeaveChangeButtonStaus(this.Repair, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Reinstall, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Clean, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.DeviceData, ButtonStatus.NarrowHeight);
+        }
+
+        private void Extract_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
+        {
+            MouseLeaveChangeButtonStaus(this.Recover, ButtonStatus.NarrowHeight);
+            MouseLeaveChangeButtonStaus(this.Remove, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Bypass, ButtonStatus.Normal);
+            MouseEnterChangeButtonStaus(this.Extract, ButtonStatus.ExpandHeight);
+            MouseLeaveChangeButtonStaus(this.Repair, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Reinstall, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Clean, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.DeviceData, ButtonStatus.NarrowHeight);
+        }
+
+        private void DeviceData_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
+        {
+            MouseLeaveChangeButtonStaus(this.Recover, ButtonStatus.NarrowHeight);
+            MouseLeaveChangeButtonStaus(this.Remove, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Bypass, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Extract, ButtonStatus.NarrowHeight);
+            MouseLeaveChangeButtonStaus(this.Repair, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Reinstall, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Clean, ButtonStatus.Normal);
+            MouseEnterChangeButtonStaus(this.DeviceData, ButtonStatus.Expand);
+        }
+
+        private void Repair_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
+        {
+            MouseLeaveChangeButtonStaus(this.Recover, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Remove, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Bypass, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Extract, ButtonStatus.Normal);
+            MouseEnterChangeButtonStaus(this.Repair, ButtonStatus.ExpandHeight);
+            MouseLeaveChangeButtonStaus(this.Reinstall, ButtonStatus.NarrowHeight);
+            MouseLeaveChangeButtonStaus(this.Clean, ButtonStatus.NarrowHeight);
+            MouseLeaveChangeButtonStaus(this.DeviceData, ButtonStatus.Normal);
+        }
+
+        private void Reinstall_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
+        {
+            MouseLeaveChangeButtonStaus(this.Recover, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Remove, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Bypass, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Extract, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Repair, ButtonStatus.NarrowHeight);
+            MouseEnterChangeButtonStaus(this.Reinstall, ButtonStatus.ExpandHeight);
+            MouseLeaveChangeButtonStaus(this.Clean, ButtonStatus.NarrowHeight);
+            MouseLeaveChangeButtonStaus(this.DeviceData, ButtonStatus.Normal);
+        }
+
+        private void Clean_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
+        {
+            MouseLeaveChangeButtonStaus(this.Recover, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Remove, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Bypass, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Extract, ButtonStatus.Normal);
+            MouseLeaveChangeButtonStaus(this.Repair, ButtonStatus.NarrowHeight);
+            MouseLeaveChangeButtonStaus(this.Reinstall, ButtonStatus.NarrowHeight);
+            MouseEnterChangeButtonStaus(this.Clean, ButtonStatus.ExpandHeight);
+            MouseLeaveChangeButtonStaus(this.DeviceData, ButtonStatus.Normal);
+        }
+
+        #region 动画设置
+
+        private void MouseEnterChangeButtonStaus(object sender, ButtonStatus toStatus)
+        {
+            if (_lastOverButton != null)
+                _lastOverButton.IsSelected = false;
+            var current = sender as HomeMainButton;
+            current.IsSelected = true;
+            _lastOverButton = current;
+            current.MouseEnterStoryboard(toStatus);
+            FrameworkElement float_Icon = null;
+            switch (current.Name)
+            {
+                case "Remove":
+                    float_Icon = this.Unlock_New;
+                    break;
+                case "Bypass":
+                    float_Icon = this.Bypass_New;
+                    break;
+                case "Repair":
+                    float_Icon = this.Fix_New;
+                    break;
+                default:
+                    break;
+            }
+            if (float_Icon != null)
+            {
+                SolidColorBrush brush = ResourceManager.GetBrushValue("Brush_Background_ModuleEntry_Hover") as SolidColorBrush;
+                SolidColorBrush _brush = ResourceManager.GetBrushValue("Brush_Background_New_Label") as SolidColorBrush;
+                CreateColorAnimation(float_Icon, brush.Color, _brush.Color);
+                LabelAnimation(float_Icon, 1);
+            }
+        }
+
+        private void MouseLeaveChangeButtonStaus(object sender, ButtonStatus toStatus)
+        {
+            var current = sender as HomeMainButton;
+            current.MouseLeaveStoryboard(toStatus);
+
+            FrameworkElement float_Icon = null;
+            switch (current.Name)
+            {
+                case "Remove":
+                    float_Icon = this.Unlock_New;
+                    break;
+                case "Bypass":
+                    float_Icon = this.Bypass_New;
+                    break;
+                case "Repair":
+                    float_Icon = this.Fix_New;
+                    break;
+                default:
+                    break;
+            }
+            if (float_Icon != null)
+            {
+                SolidColorBrush _brush = ResourceManager.GetBrushValue("Brush_Foreground_White") as SolidColorBrush;
+                SolidColorBrush brush = ResourceManager.GetBrushValue("Brush_Background_ModuleEntry_Hover") as SolidColorBrush;
+                CreateColorAnimation(float_Icon, _brush.Color, brush.Color);
+                if (toStatus == ButtonStatus.NarrowHeight)
+                    LabelAnimation(float_Icon, 0.82);
+                else
+                    LabelAnimation(float_Icon, 1);
+            }
+        }
+
+        private void LabelAnimation(FrameworkElement framework, double zoom)
+        {
+            Storyboard sb = new Storyboard();
+            sb.Children.Add(CreateImageXAnimation(framework, zoom));
+            sb.Children.Add(CreateImageYAnimation(framework, zoom));
+            sb.Begin();
+        }
+
+        private void CreateColorAnimation(FrameworkElement framework, Color foreground, Color background)
+        {
+            Storyboard story_fore = new Storyboard();
+            var rec_color1 = new ColorAnimation(foreground, new Duration(TimeSpan.FromSeconds(_time)))
+            {
+                EasingFunction = GetEasingFunction()
+            };
+            Storyboard.SetTarget(rec_color1, framework);
+            Storyboard.SetTargetProperty(rec_color1, new PropertyPath(@"(TextBlock.Foreground).(SolidColorBrush.Color)"));
+
+            var rec_color2 = new ColorAnimation(background, new Duration(TimeSpan.FromSeconds(_time)))
+            {
+                EasingFunction = GetEasingFunction()
+            };
+            Storyboard.SetTarget(rec_color2, framework);
+            Storyboard.SetTargetProperty(rec_color2, new PropertyPath(@"(TextBlock.Background).(SolidColorBrush.Color)"));
+            story_fore.Children.Add(rec_color1);
+            story_fore.Children.Add(rec_color2);
+            story_fore.Begin();
+        }
+
+        private DoubleAnimationUsingKeyFrames CreateImageXAnimation(FrameworkElement control, double tozoom)
+        {
+            DoubleAnimationUsingKeyFrames _doubleAnimation = CreateDoubleAnimation(control, new PropertyPath(@"(UIElement.RenderTransform).(ScaleTransform.ScaleX)"));
+            _doubleAnimation.KeyFrames.Add(CreateKeyFarms(_time, tozoom));
+            return _doubleAnimation;
+        }
+
+        private DoubleAnimationUsingKeyFrames CreateImageYAnimation(FrameworkElement control, double tozoom)
+        {
+            DoubleAnimationUsingKeyFrames _doubleAnimation = CreateDoubleAnimation(control, new PropertyPath(@"(UIElement.RenderTransform).(ScaleTransform.ScaleY)"));
+            _doubleAnimation.KeyFrames.Add(CreateKeyFarms(_time, tozoom));
+            return _doubleAnimation;
+        }
+
+        private DoubleAnimationUsingKeyFrames CreateDoubleAnimation(FrameworkElement element, PropertyPath propertyPath)
+        {
+            DoubleAnimationUsingKeyFrames _doubleAnimation = new DoubleAnimationUsingKeyFrames();
+            Storyboard.SetTarget(_doubleAnimation, element);
+            Storyboard.SetTargetProperty(_doubleAnimation, propertyPath);
+            return _doubleAnimation;
+        }
+
+        private EasingDoubleKeyFrame CreateKeyFarms(double time, double toValue)
+        {
+            EasingDoubleKeyFrame _easing = new EasingDoubleKeyFrame()
+            {
+                KeyTime = TimeSpan.FromSeconds(time),
+                Value = toValue,
+                EasingFunction = GetEasingFunction()
+            };
+            return _easing;
+        }
+
+        private EasingFunctionBase GetEasingFunction()
+        {
+            SineEase _ease = new SineEase()
+            {
+                EasingMode = EasingMode.EaseInOut
+            };
+            return _ease;
+        }
+
+        #endregion
+    }
+}

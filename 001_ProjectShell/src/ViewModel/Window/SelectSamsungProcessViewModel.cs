@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Input;
+using Module.Base.ViewModel.DialogWindow;
+using Prism.Commands;
+namespace Project.Shell.ViewModel.Window
+{
+    public class SelectSamsungProcessViewModel : DialogWindowBase
+    {
+        public ICommand CommandClick { get; set; }
+        public SelectSamsungProcessViewModel()
+        {
+            CommandClick = new DelegateCommand<object>(OnClick);
+        }
+
+        private void OnClick(object obj)
+        {
+            base.CloseDialog(true, obj.ToString() == "true");
+        }
+    }
+}

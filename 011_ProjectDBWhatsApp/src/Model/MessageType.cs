@@ -1,0 +1,29 @@
+namespace Project.DB.WhatsApp.Model
+{
+	/// <summary>
+	/// Numbering follows declaration order from zero; inserting or moving a member shifts every
+	/// later value.
+	/// </summary>
+	public enum MessageType
+	{
+		Document,
+		Photo,
+		FaceImage,
+		Video,
+		FaceVideo,
+		Contact,
+		Contacts,
+		Voice,
+		Location,
+		RealTimeLocation,
+		Text,
+		System,
+		Gif,
+		File,
+		DeletedForEveryOne,
+		Link,
+		Vote,
+		CircleVideo,
+		HoldMessage
+	}
+}

@@ -1,0 +1,44 @@
+using Core.Samsung.Interface;
+using Core.Samsung.Service;
+using Module.Base;
+using Module.Repair.View;
+using Project.Enums.Control;
+
+namespace Module.Repair
+{
+    /// <summary>
+    /// Registers the repair module's views, dialog and services with the container.
+    /// </summary>
+    public class ModuleContainerRepair : ContainerBase
+    {
+        public override void OnInitialized(Prism.Ioc.IContainerProvider containerProvider)
+        {
+
+        }
+        public override void OnRegisterTypes()
+        {
+            // The brand picker is a dialog window, not a navigation target, so it is registered as
+            // a dialog.
+            RegisterDialog<View.Windows.SelectBrandView, ViewModel.Windows.SelectBrandViewModel>(DialogWindowName.SelectBrandWindow);
+            //Main
+            RegisterForNavigation<MainView, MainViewModel>(NavigationName.Repair_MainView);
+            RegisterForNavigation<View.RepairHomeView, ViewModel.RepairHomeViewModel>(NavigationName.Repair_HomeView);
+            // The connect step reuses the recovery guide view under the repair connect name.
+            RegisterForNavigation<View.Guide.RecoveryGuideView, ViewModel.Guide.RecoveryGuideViewModel>(NavigationName.Repair_ConnectView);
+            RegisterForNavigation<View.RepairSystemBrandView, ViewModel.RepairSystemBrandViewModel>(NavigationName.Repair_SystemBrandView);
+            RegisterForNavigation<View.Guide.AndroidConnectedView, ViewModel.Guide.AndroidConnectedViewModel>(NavigationName.Repair_AndroidConnectView);
+            RegisterForNavigation<View.WebDownloadAndroidRomView, ViewModel.WebDownloadAndroidRomViewModel>(NavigationName.Repair_WebDownloadAndroidRomView);
+            RegisterForNavigation<View.DownloadAndroidRomView, ViewModel.DownloadAndroidRomViewModel>(NavigationName.Repair_DownloadAndroidRomView);
+            RegisterForNavigation<View.DownloadAndroidRomCompleteView, ViewModel.DownloadAndroidRomCompleteViewModel>(NavigationName.Repair_DownloadAndroidRomCompleteView);
+            RegisterForNavigation<View.FlashRomView, ViewModel.FlashRomViewmodel>(NavigationName.Repair_FlashRomView);
+            RegisterForNavigation<View.FlashRomCompleteView, ViewModel.FlashRomCompleteViewModel>(NavigationName.Repair_FlashRomCompleteView);
+
+            // Each service is registered as one instance built here, so every resolver shares that
+            // object for the module's lifetime.
+            RegisterInstance<ISamsungService>(new SamsungService());
+
+            RegisterInstance<IFlashRomService>(new FlashService());
+        }
+
+    }
+}

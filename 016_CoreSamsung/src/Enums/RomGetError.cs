@@ -1,0 +1,11 @@
+namespace Core.Samsung.Enums
+{
+    /// <summary>
+    /// Raised through ErrorEvent; matchError means no firmware was found for the requested version.
+    /// </summary>
+    public enum RomGetError
+    {
+        matchError,
+        downloadError
+    }
+}
