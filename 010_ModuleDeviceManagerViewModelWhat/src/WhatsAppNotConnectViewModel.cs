@@ -101,7 +101,7 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager
                     {
                         if (OpenConfirmationWindow(GetResourceValue("WhatsApp_Restore_InstallTip"), ConfirmWindowButtonType.Center))
                         {
-                            TracingUserAction.Instance.SubmitAction(EventCategory.WhatsAppToDevice, EventAction.WhatsappToDevice_CONFIRM_WINDOW_SOURCE_NO_INSTALL_WHATSAPP, "From: Back Up WhatsApp");
+                            TracingUserAction.Instance.SubmitAction(EventCategory.WhatsApp_to_Device, EventAction.WhatsappToDevice_CONFIRM_WINDOW_SOURCE_NO_INSTALL_WHATSAPP, "From: Back Up WhatsApp");
                         }
                         return;
                     }
@@ -152,7 +152,7 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager
 	                string content = GetResourceValue(SourceSelectedDevice.IsiPhone ? "WhatsApp_Source_iOS_No_Install_Whatsapp" : "WhatsApp_Source_No_Install_Whatsapp");
 	                if (OpenConfirmationWindow(content, ConfirmWindowButtonType.Center))
 	                {
-	                    TracingUserAction.Instance.SubmitAction(EventCategory.WhatsAppToDevice, EventAction.WhatsappToDevice_CONFIRM_WINDOW_SOURCE_NO_INSTALL_WHATSAPP, "From: WhatsApp to Device");
+	                    TracingUserAction.Instance.SubmitAction(EventCategory.WhatsApp_to_Device, EventAction.WhatsappToDevice_CONFIRM_WINDOW_SOURCE_NO_INSTALL_WHATSAPP, "From: WhatsApp to Device");
 	                }
 	                IsLoading = false;
 	                return;
@@ -176,7 +176,7 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager
 	                    string content = GetResourceValue("WhatsApp_Target_No_Install_Whatsapp");
 	                    if (OpenConfirmationWindow(content,ConfirmWindowButtonType.Center))
 	                    {
-	                        TracingUserAction.Instance.SubmitAction(EventCategory.WhatsAppToDevice, EventAction.WhatsappToDevice_CONFIRM_WINDOW_TARGET_NO_INSTALL_WHATSAPP,"From: WhatsApp to Device");
+	                        TracingUserAction.Instance.SubmitAction(EventCategory.WhatsApp_to_Device, EventAction.WhatsappToDevice_CONFIRM_WINDOW_TARGET_NO_INSTALL_WHATSAPP,"From: WhatsApp to Device");
 	                    }
 	                    IsLoading = false;
 	                    return;

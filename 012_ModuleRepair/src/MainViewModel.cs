@@ -34,7 +34,7 @@ namespace Module.Repair
             RepairModuleParameter moduleParameter = new RepairModuleParameter()
             {
                 NavigationBarVM = this,
-                TrackingEventCategory = EventCategory.Repair,
+                TrackingEventCategory = EventCategory.FixOS,
             };
             // A new parameter is built on every navigation to this view, so any state from an
             // earlier run is dropped.

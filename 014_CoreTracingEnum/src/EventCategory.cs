@@ -46,6 +46,12 @@ namespace Core.Tracing.Enum
         WhatsApp_Manager = 31,
         Back_Up_WhatsApp = 32,
         WhatsApp_to_Device = 33,
-        Restore_WhatsApp = 34
+        Restore_WhatsApp = 34,
+        DataRecovery = 35,
+        IOSUI = 36,
+        Limitation = 37,
+        UserAction = 38,
+        WhatsAppSelectQuality = 39,
+        WhatsAppToDeviceWhatsAppBackupSelect = 40
     }
 }

@@ -74,13 +74,13 @@ namespace Module.Repair.ViewModel
         {
             base.OnCommandFacebookShare();
             // The share is tracked after the base share runs, using the fixed label "Fix OS".
-            this.ModuleParameter.SubmitAction(EventCategory.Share, EventAction.Share_FB, TrackingLableType.Share, "Fix OS");
+            this.ModuleParameter.SubmitAction(EventCategory.Share, EventAction.Share_On_Facebook, TrackingLableType.Share, "Fix OS");
         }
 
         protected override void OnCommandTwitterShare()
         {
             base.OnCommandTwitterShare();
-            this.ModuleParameter.SubmitAction(EventCategory.Share, EventAction.Share_Twitter, TrackingLableType.Share, "Fix OS");
+            this.ModuleParameter.SubmitAction(EventCategory.Share, EventAction.Share_On_Twitter, TrackingLableType.Share, "Fix OS");
         }
     }
 }

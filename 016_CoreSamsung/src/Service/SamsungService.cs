@@ -210,7 +210,7 @@ namespace Core.Samsung.Service
                 if (string.IsNullOrEmpty(_tempRomName))
                 {
                     string url = CheckIsTimeOut(samsungRomModel.Model, samsungRomModel.Region, samsungRomModel.PDA);
-                    TracingUserAction.Instance.SubmitAction(ec, EventAction.DownloadRom, "Status:" + samsungRomModel.PDA + "/" + url);
+                    TracingUserAction.Instance.SubmitAction(ec, EventAction.Firmware_download, "Status:" + samsungRomModel.PDA + "/" + url);
                     // The lookup returns "Timeout" or helper output when it fails, so only a value
                     // containing "http" is treated as a link.
                     if (string.IsNullOrEmpty(url) || url.Contains("http") == false)
@@ -268,7 +268,7 @@ namespace Core.Samsung.Service
 
         private void _samRomDownload_downloadErrorEvent(string obj)
         {
-            TracingUserAction.Instance.SubmitAction(_ec, EventAction.DownloadRomResult,"Error:"+ obj);
+            TracingUserAction.Instance.SubmitAction(_ec, EventAction.Download_Result,"Error:"+ obj);
         }
 
         private void _samRomDownload_progressEvent(long arg1, long arg2)

@@ -172,7 +172,7 @@ namespace Project.Shell.ViewModel.Window
 
         private void SubmitAction(string actionName, string actionParams)
         {
-            TracingUserAction.Instance.SubmitAction(EventCategory.Update, actionName, actionParams);
+            TracingUserAction.Instance.SubmitAction(EventCategory.SoftWare_Update, actionName, actionParams);
         }
 
         public override void DialogClosed()

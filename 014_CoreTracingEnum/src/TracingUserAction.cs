@@ -1,0 +1,43 @@
+using Core.Tracing.Enum;
+using System;
+using System.Diagnostics;
+
+namespace Core.Tracing
+{
+    /// <summary>
+    /// Records a usage action. The analytics service itself is not part of this program: nothing is
+    /// sent anywhere. The event text is still built and raised, so the debug viewers can show it.
+    /// </summary>
+    public class TracingUserAction
+    {
+        private static readonly TracingUserAction _instance = new TracingUserAction();
+
+        public static TracingUserAction Instance
+        {
+            get { return _instance; }
+        }
+
+        /// <summary>
+        /// Raised with the text of each submitted action.
+        /// </summary>
+        public event Action<string> SubmitEvent;
+
+        /// <summary>
+        /// Raised with the same text, as a query string, for the test viewer.
+        /// </summary>
+        public event Action<string> TestAction;
+
+        private TracingUserAction()
+        {
+        }
+
+        public void SubmitAction(EventCategory category, EventAction action, string label)
+        {
+            string query = "ec=" + Uri.EscapeDataString(category.ToString()) + "&ea=" + Uri.EscapeDataString(action.ToString()) + "&el=" + Uri.EscapeDataString(label ?? string.Empty);
+            string text = DateTime.Now.ToString("HH:mm:ss") + " Category:" + category + " Action:" + action + " Label:" + label + "\r\n";
+            Trace.TraceInformation("TracingUserAction: " + text.TrimEnd());
+            SubmitEvent?.Invoke(text);
+            TestAction?.Invoke(query);
+        }
+    }
+}
