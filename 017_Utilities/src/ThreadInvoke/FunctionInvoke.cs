@@ -1,0 +1,78 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Utilities.ThreadInvoke
+{
+    /// <summary>
+    /// Runs work on a background thread, on a task, or on the UI thread.
+    /// </summary>
+    public static class FunctionInvoke
+    {
+        /// <summary>
+        /// The UI thread's context; the application sets it when it starts. Without one,
+        /// InvokeByMainThread runs the action on the calling thread.
+        /// </summary>
+        public static SynchronizationContext MainContext { get; set; }
+
+        /// <summary>
+        /// Runs the action on a new background thread. An exception goes to errorCallback with
+        /// its message; completedCallback runs after the action, whether it failed or not.
+        /// </summary>
+        public static Thread InvokeByThread(Action action, string threadName = null, Action<string> errorCallback = null, Action completedCallback = null)
+        {
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception ex)
+                {
+                    Trace.TraceWarning((threadName ?? "InvokeByThread") + ": " + ex);
+                    errorCallback?.Invoke(ex.Message);
+                }
+                finally
+                {
+                    completedCallback?.Invoke();
+                }
+            });
+            thread.IsBackground = true;
+            thread.Name = threadName;
+            thread.Start();
+            return thread;
+        }
+
+        public static Task InvokeByTaskFactory(Action action)
+        {
+            return Task.Factory.StartNew(() =>
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception ex)
+                {
+                    Trace.TraceWarning("InvokeByTaskFactory: " + ex);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Runs the action on the UI thread and waits for it.
+        /// </summary>
+        public static void InvokeByMainThread(Action action)
+        {
+            SynchronizationContext context = MainContext;
+            if (context == null || context == SynchronizationContext.Current)
+            {
+                action();
+            }
+            else
+            {
+                context.Send(_ => action(), null);
+            }
+        }
+    }
+}
