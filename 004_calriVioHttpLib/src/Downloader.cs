@@ -67,11 +67,11 @@ namespace calriVio.HttpLib
             //下载开始预处理
             if (string.IsNullOrEmpty(downloadUrl))
             {
-                new ArgumentNullException();
+                throw new ArgumentNullException();
             }
             if (string.IsNullOrEmpty(savePath))
             {
-                new ArgumentNullException();
+                throw new ArgumentNullException();
             }
 
             // Throws UriFormatException for a null, empty or malformed address.

@@ -1,0 +1,10 @@
+namespace Core.Downloader.Business.Contract.Enums
+{
+    public enum DownloadState
+    {
+        Initialized,
+        Running,
+        Finished,
+        Stopped
+    }
+}
