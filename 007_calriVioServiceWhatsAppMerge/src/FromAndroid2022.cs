@@ -7,17 +7,13 @@ using Project.DB.WhatsApp;
 using calriVio.Service.WhatsApp;
 using Project.DB.WhatsApp.AndroidEntity;
 using Project.DB.WhatsApp.Model;
-using calriVio.DB.WhatsApp.AndroidWA;
+using Model = Project.DB.WhatsApp.Model;
 using System.Diagnostics;
 using System.Text.RegularExpressions;
 using Utilities.AppTool;
 using SqlSugar;
-using System.Reflection;
 using Thought.vCards;
 using Utilities.FileOperation;
-using System.Data.SQLite;
-using System.Data;
-using calriVio.DB.WhatsApp.AndroidEntity;
 
 namespace calriVio.Service.WhatsApp.Merge
 {
@@ -30,7 +26,7 @@ namespace calriVio.Service.WhatsApp.Merge
         bool _isAnalysisDeleteData;
 
         Project.DB.WhatsApp.AndroidWhatsApp2022Db _whatsAppDb;
-        calriVio.DB.WhatsApp.AndroidWADb _WADb;
+        AndroidWADb _WADb;
 
         Dictionary<int, string> _jidDicts;
 
@@ -45,7 +41,7 @@ namespace calriVio.Service.WhatsApp.Merge
         List<message> waMessages;
         List<messages> waOldMessage;
         List<wa_contacts> wa_Contacts;
-        List<calriVio.DB.WhatsApp.AndroidEntity.message_poll_option> message_Poll_Options;
+        List<Project.DB.WhatsApp.AndroidEntity.message_poll_option> message_Poll_Options;
         List<frequent> _AndroidFrequentList;
         List<frequents> _AndroidFrequentsList;
         List<group_participants> _AndroidGroupParticipants;
@@ -70,7 +66,7 @@ namespace calriVio.Service.WhatsApp.Merge
 
             ExportDeleteData();
 
-            _WADb = new DB.WhatsApp.AndroidWADb(WhatsAppBackupNameConfig.GetDataBaseFullPath(_backupPath, WhatsAppDataBaseType.Contact));
+            _WADb = new AndroidWADb(WhatsAppBackupNameConfig.GetDataBaseFullPath(_backupPath, WhatsAppDataBaseType.Contact));
 
             var nametxt = WhatsAppBackupNameConfig.GetDataBaseFullPath(_backupPath, WhatsAppDataBaseType.Account);
             var txt = "";
@@ -130,7 +126,7 @@ namespace calriVio.Service.WhatsApp.Merge
             waMessageMedia = _whatsAppDb.GetMessage_Medias() ?? new List<message_media>();
             waMessageLocation = _whatsAppDb.GetMessage_Locations() ?? new List<message_location>();
             waMessageVCard = _whatsAppDb.GetMessage_Vcards() ?? new List<message_vcard>();
-            message_Poll_Options = _whatsAppDb.GetMessagePollOptions() ?? new List<calriVio.DB.WhatsApp.AndroidEntity.message_poll_option>();
+            message_Poll_Options = _whatsAppDb.GetMessagePollOptions() ?? new List<Project.DB.WhatsApp.AndroidEntity.message_poll_option>();
 
             dbChats = _whatsAppDb.GetChats();
             dbJids = _whatsAppDb.GetJids();
@@ -1481,7 +1477,7 @@ namespace calriVio.Service.WhatsApp.Merge
             List<message_media> deletedDbmessage_media = CreateObject<message_media>();
             List<message_location> deletedDbmessage_location = CreateObject<message_location>();
             List<message_vcard> deletedDbmessage_vcard = CreateObject<message_vcard>();
-            List<calriVio.DB.WhatsApp.AndroidEntity.message_poll_option> deletedDbmessage_vote = CreateObject<calriVio.DB.WhatsApp.AndroidEntity.message_poll_option>();
+            List<Project.DB.WhatsApp.AndroidEntity.message_poll_option> deletedDbmessage_vote = CreateObject<Project.DB.WhatsApp.AndroidEntity.message_poll_option>();
 
             var availabledbChats = dbChats.ToDictionary(p => p._id);
             var currentdeletedchats = new List<Project.DB.WhatsApp.AndroidEntity.chat>();
@@ -1569,7 +1565,7 @@ namespace calriVio.Service.WhatsApp.Merge
             waMessageVCard = waMessageVCard.OrderBy(p => p._id).ToList();
 
             var availablewavotes = message_Poll_Options.ToDictionary(p => p._id);
-            var currentdeletedwavotes = new List<calriVio.DB.WhatsApp.AndroidEntity.message_poll_option>();
+            var currentdeletedwavotes = new List<Project.DB.WhatsApp.AndroidEntity.message_poll_option>();
             foreach (var item in deletedDbmessage_vote)
             {
                 if (!availablewavotes.ContainsKey(item._id) && !currentdeletedwavotes.Any(p => p._id == item._id))

@@ -24,6 +24,21 @@ namespace Project.DB.WhatsApp.Model
 		Link,
 		Vote,
 		CircleVideo,
-		HoldMessage
+		HoldMessage,
+		Image,
+		Audio,
+		Face,
+		VCard,
+		VCardPlural,
+		Live,
+		Media,
+		Missed,
+		Poll,
+		Karaoke,
+		URLText,
+		Group,
+		Unknown,
+		Invalid,
+		Rehand
 	}
 }

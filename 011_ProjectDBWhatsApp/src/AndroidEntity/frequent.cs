@@ -1,0 +1,10 @@
+namespace Project.DB.WhatsApp.AndroidEntity
+{
+    /// <summary>
+    /// One row of the frequent table.
+    /// </summary>
+    public class frequent
+    {
+        public int jid_row_id { get; set; }
+    }
+}
