@@ -337,8 +337,8 @@ namespace calriVio.Service.WhatsApp.Merge
                     // -1 means no server receipt time, so the received time is used instead.
                     message.SendTime = GetDateTime(ms.receipt_server_timestamp.Value == -1 ? ms.received_timestamp.Value : ms.receipt_server_timestamp.Value);
                     message.ReceivedTime = GetDateTime(ms.received_timestamp.GetValueOrDefault());
-                    message.FromAccount = message.FromMe ? GetAccountForKeyId(ms, message) : null;
-                    message.ToAccount = message.FromMe ? null : GetAccountForKeyId(ms, message);
+                    message.FromAccount = message.FromMe ? null : GetAccountForKeyId(ms, message);
+                    message.ToAccount = message.FromMe ? GetAccountForKeyId(ms, message) : null;
 
                     if (message.FromAccount == null && message.ToAccount == null)
                     {
@@ -403,9 +403,6 @@ namespace calriVio.Service.WhatsApp.Merge
                     var media = this.waMessageMedia.FirstOrDefault(media => media.message_row_id == ms._id);
                     if (media != null)
                     {
-                        // Media is read here before GetOldWAMedia replaces it, so message.Media
-                        // must already exist on a new WAMessage.
-                        message.Media.AndroidData = media;
                         if (message.MessageType != Model.MessageType.VCardPlural)
                         {
                             message.Text = ms.media_wa_type == 0 ? ms.data : (string.IsNullOrEmpty(ms.media_caption) ? ms.media_name : ms.media_caption);
@@ -413,6 +410,10 @@ namespace calriVio.Service.WhatsApp.Merge
 
                         message.AndroidData = ms;
                         message.Media = GetOldWAMedia(ms, media,message.Link!=null);
+                        if (message.Media != null)
+                        {
+                            message.Media.AndroidData = media;
+                        }
                     }
                     else if (ms.media_wa_type == 4 || ms.media_wa_type == 14)
                     {
@@ -467,7 +468,7 @@ namespace calriVio.Service.WhatsApp.Merge
                         messages.Add(message);
                     }
 
-                    ConvertUniversalProgress?.Invoke(totalprogress * progress, message.Media != null ? message.Media.MediaName : message.Text);
+                    ConvertUniversalProgress?.Invoke(totalprogress - (1 - progress) * 100 / dbChats.Count, message.Media != null ? message.Media.MediaName : message.Text);
                 });
                 
                 if (messages.Any())
@@ -523,9 +524,7 @@ namespace calriVio.Service.WhatsApp.Merge
                         {
                             message.FromAccountName = wa_Contacts.FirstOrDefault(contact => message.FromAccount.Equals(contact.jid))?.display_name;
                         }
-                        // ChatName is never null at this point because GetWAChats always fills it,
-                        // so this branch does not run from there.
-                        if (chat.ChatName == null)
+                        if (message.FromAccountName == null)
                         {
                             message.FromAccountName = message.FromAccount;
                         }
@@ -709,7 +708,7 @@ namespace calriVio.Service.WhatsApp.Merge
                         messages.Add(message);
                     }
 
-                    ConvertUniversalProgress?.Invoke(totalprogress * progress, message.Media != null ? message.Media.MediaName : message.Text);
+                    ConvertUniversalProgress?.Invoke(totalprogress - (1 - progress) * 100 / dbChats.Count, message.Media != null ? message.Media.MediaName : message.Text);
                 });
             }
 
