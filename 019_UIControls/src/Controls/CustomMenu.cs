@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace CustomControls.Controls
+{
+    /// <summary>
+    /// The main window's drop-down menu.
+    /// </summary>
+    public class CustomMenu : ContextMenu
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Project.Enums.Control
+{
+    /// <summary>
+    /// The names dialog windows are registered and opened under.
+    /// </summary>
+    public enum DialogWindowName
+    {
+        CouponWindow
+    }
+}

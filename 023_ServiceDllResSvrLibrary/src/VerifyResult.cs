@@ -1,0 +1,9 @@
+namespace Service.DllResSvrLibrary
+{
+    /// <summary>
+    /// The answer of a licence verification, as the licence events carry it.
+    /// </summary>
+    public class VerifyResult
+    {
+    }
+}
