@@ -34,6 +34,10 @@ namespace Project.Shell
         public MainWindow()
         {
             InitializeComponent();
+#if DEBUG
+            gaWindow = new GoogleTest();
+            gaWindow.Show();
+#endif
             ServiceLocator.Current.GetInstance<IEventAggregator>()
                 .GetEvent<EventGetSupportPosition>().Subscribe(OnGetSupportPosition);
         }
@@ -112,7 +116,7 @@ namespace Project.Shell
             if (couponDict.ContainsKey(cultureName) && !isActivated)
             {
                 DialogParameters parameters = new DialogParameters();
-                parameters.Add(DialogWindowParameter.CouponUrl.ToString(), couponDict[cultureName]);
+                parameters.Add(DialogWindowParameter.text.ToString(), couponDict[cultureName]);
                 e.Cancel = !DialogWindowTool.Instance.OpenDialogWindow(DialogWindowName.CouponWindow, parameters, DialogWindowName.CouponWindow.ToString(), true).Result;
             }
         }

@@ -8,7 +8,7 @@ namespace Project.Shell.View
     /// <summary>
     /// GoogleTest.xaml 的交互逻辑
     /// </summary>
-    public partial class GoogleTest : Window
+    public partial class GoogleTest : System.Windows.Window
     {
         public GoogleTest()
         {

@@ -1,5 +1,4 @@
 using CustomControls.Controls;
-using CustomControls.Controls.Effect;
 using Project.Shell.Controls;
 using Resource.Utilities;
 using System;

@@ -1,0 +1,65 @@
+using Module.Base.Utilities;
+using Prism.Ioc;
+using Prism.Regions;
+using Prism.Unity;
+using Project.Enums.Control;
+using Project.Shell.View;
+using Project.Shell.View.Window;
+using Resource.Utilities;
+using System;
+using System.Windows;
+using System.Windows.Threading;
+using Utilities.Config;
+using Utilities.ThreadInvoke;
+
+namespace Project.Shell
+{
+    /// <summary>
+    /// The program's start. The base builds the container and sets ServiceLocator, registers the
+    /// event aggregator, region manager and dialog service, then calls RegisterTypes, CreateShell
+    /// and OnInitialized in that order.
+    /// </summary>
+    public partial class App : PrismApplication
+    {
+        /// <summary>
+        /// The main window's content region.
+        /// </summary>
+        public const string MainRegion = "MainRegion";
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            FunctionInvoke.MainContext = new DispatcherSynchronizationContext(Dispatcher);
+            base.OnStartup(e);
+        }
+
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterSingleton<DialogWindowTool, DialogWindowTool>();
+
+            LanguageSwitchTool.Instance.SetLanguage(ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.SystemConfig_CommonSetting, CSecondNodeKey.LanguageSetting_default));
+            Resources.MergedDictionaries.Add(new ResourceDictionary
+            {
+                Source = new Uri("pack://application:,,,/Resource.Utilities;component/src/Style/Brush.xaml")
+            });
+
+            containerRegistry.RegisterForNavigation<MainView>(NavigationName.ModuleEntry_HomePage);
+        }
+
+        protected override Window CreateShell()
+        {
+            return Container.Resolve<MainWindow>();
+        }
+
+        /// <summary>
+        /// Shows the home page in the main window's region, then the window.
+        /// </summary>
+        protected override void OnInitialized()
+        {
+            Container.Resolve<IRegionManager>().RequestNavigate(MainRegion, NavigationName.ModuleEntry_HomePage);
+            base.OnInitialized();
+#if DEBUG
+            new GAWindow().Show();
+#endif
+        }
+    }
+}
