@@ -11,7 +11,7 @@ namespace Resource.Utilities
     /// </summary>
     public class LanguageSwitchTool
     {
-        public const string DefaultLanguage = "en-US";
+        private const string DefaultLanguage = "en-US";
 
         private static readonly LanguageSwitchTool _instance = new LanguageSwitchTool();
 
