@@ -18,28 +18,30 @@ namespace Utilities.ThreadInvoke
 
         /// <summary>
         /// Runs the action on a new background thread. An exception goes to errorCallback with
-        /// its message; completedCallback runs after the action, whether it failed or not.
+        /// its message; callback runs after the action, with true when it did not fail.
         /// </summary>
-        public static Thread InvokeByThread(Action action, string threadName = null, Action<string> errorCallback = null, Action completedCallback = null)
+        public static Thread InvokeByThread(Action action, string taskName = null, Action<string> errorCallback = null, Action<bool> callback = null)
         {
             Thread thread = new Thread(() =>
             {
+                bool result = false;
                 try
                 {
                     action();
+                    result = true;
                 }
                 catch (Exception ex)
                 {
-                    Trace.TraceWarning((threadName ?? "InvokeByThread") + ": " + ex);
+                    Trace.TraceWarning((taskName ?? "InvokeByThread") + ": " + ex);
                     errorCallback?.Invoke(ex.Message);
                 }
                 finally
                 {
-                    completedCallback?.Invoke();
+                    callback?.Invoke(result);
                 }
             });
             thread.IsBackground = true;
-            thread.Name = threadName;
+            thread.Name = taskName;
             thread.Start();
             return thread;
         }
