@@ -6,6 +6,11 @@ namespace Core.Samsung.Enums
     public enum RomGetError
     {
         matchError,
-        downloadError
+        downloadError,
+        /// <summary>
+        /// the callers' names for matchError: both ask the user for the PDA again
+        /// </summary>
+        CheckCrcError = matchError,
+        InternetAccessFailed = matchError
     }
 }

@@ -16,7 +16,12 @@ namespace Core.Samsung.Model
         /// <summary>
         /// verifying the downloaded firmware package
         /// </summary>
-        decrypt
+        decrypt,
+        /// <summary>
+        /// the callers' names for the download step, the one step raised with byte counts
+        /// </summary>
+        Decrypt = download,
+        GetRomInfo = download
     }
 
     /// <summary>
@@ -41,6 +46,17 @@ namespace Core.Samsung.Model
         /// <summary>
         /// flashing firmware 
         /// </summary>
-        FlashRom
+        FlashRom,
+        /// <summary>
+        /// the callers' names for the four steps above, in the same order
+        /// </summary>
+        GetDeviceInfo = Extract,
+        Initialize = ExtractAP,
+        FlashROM = BaleAP,
+        PostProcess = FlashRom,
+        Check = Extract,
+        Verify = ExtractAP,
+        SendFiles = BaleAP,
+        Flash = FlashRom
     }
 }

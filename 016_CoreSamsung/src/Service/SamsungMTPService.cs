@@ -75,7 +75,7 @@ namespace Core.Samsung.Service
                             {
                                 DeviceInfo deviceInfo = new DeviceInfo();
                                 deviceInfo.Model = matches[1].Value;
-                                deviceInfo.UN = matches[1].Value;
+                                deviceInfo.UN = matches[2].Value;
                                 deviceInfo.Region = matches[8].Value;
                                 deviceInfo.PDAVersion = matches[9].Value;
                                 deviceInfos.Add(deviceInfo);

@@ -29,6 +29,10 @@ namespace Core.Samsung.Service
         EventCategory _ec;
         private List<RomInfo> _samsungRomModels;       
         /// <summary>
+        /// The firmware site asked for links and the catalogue; a test or run points it here.
+        /// </summary>
+        public static string FirmwareHost { get; set; } = "https://samfw.com";
+        /// <summary>
         /// Ensures one entry is marked current when any are returned; CheckVersionAvailable relies
         /// on that mark.
         /// </summary>
@@ -72,6 +76,7 @@ namespace Core.Samsung.Service
         public string StartDownload(EventCategory ec, string version, string romPath)
         {
             stop = false;
+            _ec = ec;
             Reset();
             RomInfo webRom = new RomInfo();
             // The list result is ignored; DownloadRom reads the list this call stores in the
@@ -180,10 +185,8 @@ namespace Core.Samsung.Service
             var samsungRomModel = _samsungRomModels.First();
             Trace.TraceInformation("download rom, info: model<" + samsungRomModel.Model + ">, region<" + samsungRomModel.Region + ">, pda<" + samsungRomModel.PDA + ">");
             string path1 = ROMPath;
-            // The folder name is the string hash of Model+Region+PDA; string.GetHashCode is not
-            // guaranteed stable across runtimes or processes, so an earlier folder may not be
-            // found again.
-            string path2 = Path.Combine(path1, (samsungRomModel.Model + samsungRomModel.Region + samsungRomModel.PDA).GetHashCode().ToString());
+            // The folder name is a stable hash of Model+Region+PDA, so a later run finds it again.
+            string path2 = Path.Combine(path1, BitConverter.ToInt32(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(samsungRomModel.Model + samsungRomModel.Region + samsungRomModel.PDA))).ToString());
             Trace.TraceInformation("rom save folder path: " + path2);
             // A package name already set skips both the folder scan and the new download; Reset
             // clears it before each StartDownload.
@@ -302,7 +305,7 @@ namespace Core.Samsung.Service
             if (Task.Run(() => 
             {
                 //get download url(not time out)
-                string sssss = string.Format("https://samfw.com/firmware/{0}/{1}/{2}", Uri.EscapeDataString(model ?? ""), Uri.EscapeDataString(region ?? ""), Uri.EscapeDataString(pda ?? ""));
+                string sssss = string.Format(FirmwareHost + "/firmware/{0}/{1}/{2}", Uri.EscapeDataString(model ?? ""), Uri.EscapeDataString(region ?? ""), Uri.EscapeDataString(pda ?? ""));
                 string result = SyncCmdExcuteSamfw("samfw " + sssss);
                 string[] keywords = result.Split('\n');
                 if (keywords.Count() > 0)
