@@ -188,7 +188,7 @@ namespace Core.Samsung.Service
         {
             if (key == "CP")
             {
-                return files[0].FullName;
+                return files.FirstOrDefault(t => t.Name.StartsWith("CP_"))?.FullName;
             }
             var romFile = files.FirstOrDefault(t => t.Name.StartsWith(key));
             if (romFile == null)
