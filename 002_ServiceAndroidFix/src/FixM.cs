@@ -8,7 +8,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Web;
-using Core.Json;
+using Newtonsoft.Json;
 using Utilities.FileOperation;
 using Utilities.ProcessOperation;
 
@@ -287,6 +287,7 @@ namespace Service.Android.Fix
             {
                 return "";
             }
+            string release = deviceInfo.Release;
             try
             {
                 do
@@ -333,6 +334,8 @@ namespace Service.Android.Fix
             {
 
                 Trace.TraceWarning($"firmware response is null");
+                // The next zone is searched from the phone's own release again.
+                deviceInfo.Release = release;
                 return GetFirmwareDownloadUrl(out isCanRetry, zone: --zone);
 
             }
@@ -391,13 +394,24 @@ namespace Service.Android.Fix
             {
                 return;
             }
-            urls.Enqueue("https://cdn-ota.azureedge.net/");
-            urls.Enqueue("https://bkt-sgp-miui-ota-update-alisgp.oss-ap-southeast-1.aliyuncs.com/");
-            urls.Enqueue("https://bn.d.miui.com/");
-            urls.Enqueue("https://bigota.d.miui.com/");
-            urls.Enqueue("https://cdnorg.d.miui.com/");
-            urls.Enqueue("https://hugeota.d.miui.com/");
+            foreach (string url in MirrorUrls)
+            {
+                urls.Enqueue(url);
+            }
         }
+
+        /// <summary>
+        /// The download mirrors in the order they are tried; a test or run points them here.
+        /// </summary>
+        public static string[] MirrorUrls { get; set; } =
+        {
+            "https://cdn-ota.azureedge.net/",
+            "https://bkt-sgp-miui-ota-update-alisgp.oss-ap-southeast-1.aliyuncs.com/",
+            "https://bn.d.miui.com/",
+            "https://bigota.d.miui.com/",
+            "https://cdnorg.d.miui.com/",
+            "https://hugeota.d.miui.com/"
+        };
 
         public void StopDownload()
         {

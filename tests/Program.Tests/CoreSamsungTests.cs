@@ -10,6 +10,7 @@ using Xunit;
 
 namespace Program.Tests
 {
+    [Collection("Stand-in phones")]
     public class CoreSamsungTests : IDisposable
     {
         private const string Pda = "G960FXXU2CRLI";

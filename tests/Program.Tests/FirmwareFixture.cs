@@ -8,7 +8,8 @@ namespace Program.Tests
 {
     /// <summary>
     /// A temporary folder with a firmware server answering from it, a phones folder for the
-    /// adb/fix_m/flash stand-ins ($PHONES_DIR) and the cmd.exe stand-in on PATH.
+    /// adb/fix_m/flash stand-ins ($PHONES_DIR) and the cmd.exe stand-in on PATH. Test classes using
+    /// it share the collection "Stand-in phones", so they do not run at the same time.
     /// </summary>
     public sealed class FirmwareFixture : IDisposable
     {

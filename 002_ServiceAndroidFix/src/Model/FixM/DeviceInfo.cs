@@ -1,4 +1,4 @@
-using Core.Json;
+using Newtonsoft.Json;
 
 namespace Service.Android.Fix.Model.FixM
 {
