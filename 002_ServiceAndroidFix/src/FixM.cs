@@ -401,9 +401,10 @@ namespace Service.Android.Fix
         }
 
         /// <summary>
-        /// The download mirrors in the order they are tried; a test or run points them here.
+        /// The download mirrors in the order they are tried; a test or run (environment variable
+        /// FIRMWARE_MIRRORS, separated by ';') points them at this machine.
         /// </summary>
-        public static string[] MirrorUrls { get; set; } =
+        public static string[] MirrorUrls { get; set; } = Environment.GetEnvironmentVariable("FIRMWARE_MIRRORS")?.Split(';') ?? new[]
         {
             "https://cdn-ota.azureedge.net/",
             "https://bkt-sgp-miui-ota-update-alisgp.oss-ap-southeast-1.aliyuncs.com/",

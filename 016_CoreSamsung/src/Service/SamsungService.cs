@@ -29,9 +29,10 @@ namespace Core.Samsung.Service
         EventCategory _ec;
         private List<RomInfo> _samsungRomModels;       
         /// <summary>
-        /// The firmware site asked for links and the catalogue; a test or run points it here.
+        /// The firmware site asked for links and the catalogue; a test or run (environment variable
+        /// FIRMWARE_SERVER) points it at this machine.
         /// </summary>
-        public static string FirmwareHost { get; set; } = "https://samfw.com";
+        public static string FirmwareHost { get; set; } = Environment.GetEnvironmentVariable("FIRMWARE_SERVER") ?? "https://samfw.com";
         /// <summary>
         /// Ensures one entry is marked current when any are returned; CheckVersionAvailable relies
         /// on that mark.
