@@ -7,17 +7,13 @@ using Project.DB.WhatsApp;
 using calriVio.Service.WhatsApp;
 using Project.DB.WhatsApp.AndroidEntity;
 using Project.DB.WhatsApp.Model;
-using calriVio.DB.WhatsApp.AndroidWA;
+using Model = Project.DB.WhatsApp.Model;
 using System.Diagnostics;
 using System.Text.RegularExpressions;
 using Utilities.AppTool;
 using SqlSugar;
-using System.Reflection;
 using Thought.vCards;
 using Utilities.FileOperation;
-using System.Data.SQLite;
-using System.Data;
-using calriVio.DB.WhatsApp.AndroidEntity;
 
 namespace calriVio.Service.WhatsApp.Merge
 {
@@ -30,7 +26,7 @@ namespace calriVio.Service.WhatsApp.Merge
         bool _isAnalysisDeleteData;
 
         Project.DB.WhatsApp.AndroidWhatsApp2022Db _whatsAppDb;
-        calriVio.DB.WhatsApp.AndroidWADb _WADb;
+        AndroidWADb _WADb;
 
         Dictionary<int, string> _jidDicts;
 
@@ -45,7 +41,7 @@ namespace calriVio.Service.WhatsApp.Merge
         List<message> waMessages;
         List<messages> waOldMessage;
         List<wa_contacts> wa_Contacts;
-        List<calriVio.DB.WhatsApp.AndroidEntity.message_poll_option> message_Poll_Options;
+        List<Project.DB.WhatsApp.AndroidEntity.message_poll_option> message_Poll_Options;
         List<frequent> _AndroidFrequentList;
         List<frequents> _AndroidFrequentsList;
         List<group_participants> _AndroidGroupParticipants;
@@ -70,7 +66,7 @@ namespace calriVio.Service.WhatsApp.Merge
 
             ExportDeleteData();
 
-            _WADb = new DB.WhatsApp.AndroidWADb(WhatsAppBackupNameConfig.GetDataBaseFullPath(_backupPath, WhatsAppDataBaseType.Contact));
+            _WADb = new AndroidWADb(WhatsAppBackupNameConfig.GetDataBaseFullPath(_backupPath, WhatsAppDataBaseType.Contact));
 
             var nametxt = WhatsAppBackupNameConfig.GetDataBaseFullPath(_backupPath, WhatsAppDataBaseType.Account);
             var txt = "";
@@ -130,7 +126,7 @@ namespace calriVio.Service.WhatsApp.Merge
             waMessageMedia = _whatsAppDb.GetMessage_Medias() ?? new List<message_media>();
             waMessageLocation = _whatsAppDb.GetMessage_Locations() ?? new List<message_location>();
             waMessageVCard = _whatsAppDb.GetMessage_Vcards() ?? new List<message_vcard>();
-            message_Poll_Options = _whatsAppDb.GetMessagePollOptions() ?? new List<calriVio.DB.WhatsApp.AndroidEntity.message_poll_option>();
+            message_Poll_Options = _whatsAppDb.GetMessagePollOptions() ?? new List<Project.DB.WhatsApp.AndroidEntity.message_poll_option>();
 
             dbChats = _whatsAppDb.GetChats();
             dbJids = _whatsAppDb.GetJids();
@@ -341,8 +337,8 @@ namespace calriVio.Service.WhatsApp.Merge
                     // -1 means no server receipt time, so the received time is used instead.
                     message.SendTime = GetDateTime(ms.receipt_server_timestamp.Value == -1 ? ms.received_timestamp.Value : ms.receipt_server_timestamp.Value);
                     message.ReceivedTime = GetDateTime(ms.received_timestamp.GetValueOrDefault());
-                    message.FromAccount = message.FromMe ? GetAccountForKeyId(ms, message) : null;
-                    message.ToAccount = message.FromMe ? null : GetAccountForKeyId(ms, message);
+                    message.FromAccount = message.FromMe ? null : GetAccountForKeyId(ms, message);
+                    message.ToAccount = message.FromMe ? GetAccountForKeyId(ms, message) : null;
 
                     if (message.FromAccount == null && message.ToAccount == null)
                     {
@@ -407,9 +403,6 @@ namespace calriVio.Service.WhatsApp.Merge
                     var media = this.waMessageMedia.FirstOrDefault(media => media.message_row_id == ms._id);
                     if (media != null)
                     {
-                        // Media is read here before GetOldWAMedia replaces it, so message.Media
-                        // must already exist on a new WAMessage.
-                        message.Media.AndroidData = media;
                         if (message.MessageType != Model.MessageType.VCardPlural)
                         {
                             message.Text = ms.media_wa_type == 0 ? ms.data : (string.IsNullOrEmpty(ms.media_caption) ? ms.media_name : ms.media_caption);
@@ -417,6 +410,10 @@ namespace calriVio.Service.WhatsApp.Merge
 
                         message.AndroidData = ms;
                         message.Media = GetOldWAMedia(ms, media,message.Link!=null);
+                        if (message.Media != null)
+                        {
+                            message.Media.AndroidData = media;
+                        }
                     }
                     else if (ms.media_wa_type == 4 || ms.media_wa_type == 14)
                     {
@@ -471,7 +468,7 @@ namespace calriVio.Service.WhatsApp.Merge
                         messages.Add(message);
                     }
 
-                    ConvertUniversalProgress?.Invoke(totalprogress * progress, message.Media != null ? message.Media.MediaName : message.Text);
+                    ConvertUniversalProgress?.Invoke(totalprogress - (1 - progress) * 100 / dbChats.Count, message.Media != null ? message.Media.MediaName : message.Text);
                 });
                 
                 if (messages.Any())
@@ -527,9 +524,7 @@ namespace calriVio.Service.WhatsApp.Merge
                         {
                             message.FromAccountName = wa_Contacts.FirstOrDefault(contact => message.FromAccount.Equals(contact.jid))?.display_name;
                         }
-                        // ChatName is never null at this point because GetWAChats always fills it,
-                        // so this branch does not run from there.
-                        if (chat.ChatName == null)
+                        if (message.FromAccountName == null)
                         {
                             message.FromAccountName = message.FromAccount;
                         }
@@ -713,7 +708,7 @@ namespace calriVio.Service.WhatsApp.Merge
                         messages.Add(message);
                     }
 
-                    ConvertUniversalProgress?.Invoke(totalprogress * progress, message.Media != null ? message.Media.MediaName : message.Text);
+                    ConvertUniversalProgress?.Invoke(totalprogress - (1 - progress) * 100 / dbChats.Count, message.Media != null ? message.Media.MediaName : message.Text);
                 });
             }
 
@@ -1481,7 +1476,7 @@ namespace calriVio.Service.WhatsApp.Merge
             List<message_media> deletedDbmessage_media = CreateObject<message_media>();
             List<message_location> deletedDbmessage_location = CreateObject<message_location>();
             List<message_vcard> deletedDbmessage_vcard = CreateObject<message_vcard>();
-            List<calriVio.DB.WhatsApp.AndroidEntity.message_poll_option> deletedDbmessage_vote = CreateObject<calriVio.DB.WhatsApp.AndroidEntity.message_poll_option>();
+            List<Project.DB.WhatsApp.AndroidEntity.message_poll_option> deletedDbmessage_vote = CreateObject<Project.DB.WhatsApp.AndroidEntity.message_poll_option>();
 
             var availabledbChats = dbChats.ToDictionary(p => p._id);
             var currentdeletedchats = new List<Project.DB.WhatsApp.AndroidEntity.chat>();
@@ -1569,7 +1564,7 @@ namespace calriVio.Service.WhatsApp.Merge
             waMessageVCard = waMessageVCard.OrderBy(p => p._id).ToList();
 
             var availablewavotes = message_Poll_Options.ToDictionary(p => p._id);
-            var currentdeletedwavotes = new List<calriVio.DB.WhatsApp.AndroidEntity.message_poll_option>();
+            var currentdeletedwavotes = new List<Project.DB.WhatsApp.AndroidEntity.message_poll_option>();
             foreach (var item in deletedDbmessage_vote)
             {
                 if (!availablewavotes.ContainsKey(item._id) && !currentdeletedwavotes.Any(p => p._id == item._id))
