@@ -455,6 +455,7 @@ namespace Service.Android.Fix
         public bool Fix()
         {
             string arguments = $"-s {QuoteArgument(serialNumber)} sideload {QuoteArgument(firmwarePath)} {QuoteArgument(firmwareResponse.CurrentRom.Validate)}";
+            fix_progress = 0d;
             try
             {
                 var fixProcess = new Process();

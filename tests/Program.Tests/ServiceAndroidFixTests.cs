@@ -68,7 +68,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void FixSideloadsTheFirmwareWithTheServersTokenAndRebootsThePhone()
+        public void FixSideloadsTheFirmwareWithTheServersTokenAndRebootsThePhoneAndFailsOnceItLeftSideload()
         {
             FixM fixM = Connected();
             Assert.True(fixM.DownloadFirware(RomDir, null));
@@ -82,6 +82,7 @@ namespace Program.Tests
                 System.Threading.Thread.Sleep(100);
             }
             Assert.Equal("device", _fixture.Read("SN1", "state"));
+            Assert.False(fixM.Fix());
         }
 
         [Fact]
