@@ -128,7 +128,13 @@ namespace Program.Tests
             FlashService service = new FlashService();
             List<Tuple<FlashStep, double, double>> progress = new List<Tuple<FlashStep, double, double>>();
             List<bool> completed = new List<bool>();
-            service.ProgressEvent += (step, total, value) => progress.Add(Tuple.Create(step, total, value));
+            service.ProgressEvent += (step, total, value) =>
+            {
+                lock (progress)
+                {
+                    progress.Add(Tuple.Create(step, total, value));
+                }
+            };
             service.CompleteEvent += completed.Add;
             string extracted = ExtractedPackage(service, "boot.img", "system.img", "userdata.img");
             Assert.True(File.Exists(Path.Combine(extracted, "AP_" + Pda + ".tar.md5")));
