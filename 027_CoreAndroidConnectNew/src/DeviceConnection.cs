@@ -56,6 +56,14 @@ namespace Core.AndroidConnect.New
             { "18D1", "GOOGLE" }, { "17EF", "LENOVO" }, { "22B8", "MOTOROLA" },
         };
 
+        /// <summary>
+        /// The adb states of a phone the program can work with; others (recovery, sideload, ...) are left out.
+        /// </summary>
+        private static readonly Dictionary<string, DeviceStatus> AdbStates = new Dictionary<string, DeviceStatus>
+        {
+            { "device", DeviceStatus.Driver }, { "unauthorized", DeviceStatus.Unauthorized }, { "offline", DeviceStatus.Offline },
+        };
+
         #endregion
 
         #region 事件代理
@@ -206,39 +214,41 @@ namespace Core.AndroidConnect.New
                         DeviceMessageEvent?.Invoke(AdWifiConnStatusCode.Disconnected);
                     }
                 }
-                foreach (KeyValuePair<string, string> state in states.Where(s => !_skipped.Contains(s.Key)))
+                foreach (KeyValuePair<string, string> state in states.Where(s => !_skipped.Contains(s.Key) && AdbStates.ContainsKey(s.Value)))
                 {
                     AdbDevice device;
+                    bool isNew;
                     lock (_adbDevices)
                     {
-                        if (!_adbDevices.TryGetValue(state.Key, out device))
+                        isNew = !_adbDevices.TryGetValue(state.Key, out device);
+                        if (isNew)
                         {
                             // A serial "host:port" is a phone connected over Wi-Fi.
                             device = new AdbDevice { SerialNumber = state.Key, IP = state.Key.Contains(':') ? state.Key : null };
                             _adbDevices.Add(state.Key, device);
                         }
                     }
-                    UpdateDevice(device, state.Value);
+                    UpdateDevice(device, AdbStates[state.Value], isNew);
                 }
             }
             return true;
         }
 
-        private void UpdateDevice(AdbDevice device, string state)
+        private void UpdateDevice(AdbDevice device, DeviceStatus status, bool isNew)
         {
-            if (state == "unauthorized" || state == "offline")
+            if (status == DeviceStatus.Driver)
             {
-                DeviceStatus status = state == "offline" ? DeviceStatus.Offline : DeviceStatus.Unauthorized;
-                if (device.Status != status || device.DeviceInfo != null)
+                if (device.DeviceInfo == null)
                 {
                     device.Status = status;
-                    device.DeviceInfo = null;
-                    DeviceConnectingMessageEvent?.Invoke(status == DeviceStatus.Offline ? ConnectMessageType.Offline : ConnectMessageType.Unauthorized, device);
+                    Connect(device);
                 }
             }
-            else if (state == "device" && device.DeviceInfo == null)
+            else if (isNew || device.Status != status)
             {
-                Connect(device);
+                device.Status = status;
+                device.DeviceInfo = null;
+                DeviceConnectingMessageEvent?.Invoke(status == DeviceStatus.Offline ? ConnectMessageType.Offline : ConnectMessageType.Unauthorized, device);
             }
         }
 
@@ -265,7 +275,6 @@ namespace Core.AndroidConnect.New
             }
             device.Brand = infoGet.Brand;
             CloseSecureFolder(device);
-            device.Status = DeviceStatus.Driver;
             device.DeviceInfo = info;
             Trace.TraceInformation("DeviceConnection: connected " + device.SerialNumber + " " + device.Brand + " " + info.model);
             DeviceConnectedEvent?.Invoke(device);

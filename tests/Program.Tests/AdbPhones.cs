@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using System.Linq;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Puts the adb.exe stand-in beside the program and gives it a folder of phones (PHONES_DIR).
+    /// </summary>
+    internal sealed class AdbPhones : IDisposable
+    {
+        private readonly string _folder = Directory.CreateTempSubdirectory("phones").FullName;
+
+        public AdbPhones()
+        {
+            string stub = Path.Combine("stubs", "adb", "adb.exe");
+            string root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, stub)))
+            {
+                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+            }
+            File.Copy(Path.Combine(root, stub), Path.Combine(AppContext.BaseDirectory, "adb.exe"), true);
+            Environment.SetEnvironmentVariable("PHONES_DIR", _folder);
+        }
+
+        /// <summary>
+        /// A phone in the given adb state; props are "name=value" lines.
+        /// </summary>
+        public void Add(string serial, string state, params string[] props)
+        {
+            string phone = Directory.CreateDirectory(Path.Combine(_folder, serial)).FullName;
+            File.WriteAllText(Path.Combine(phone, "state"), state);
+            if (props.Any())
+            {
+                File.WriteAllLines(Path.Combine(phone, "props"), props);
+            }
+        }
+
+        public void Write(string serial, string file, string text)
+        {
+            File.WriteAllText(Path.Combine(_folder, serial, file), text);
+        }
+
+        public void Remove(string serial)
+        {
+            Directory.Delete(Path.Combine(_folder, serial), true);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("PHONES_DIR", null);
+            Directory.Delete(_folder, true);
+        }
+    }
+}
