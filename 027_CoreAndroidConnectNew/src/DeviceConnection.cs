@@ -48,6 +48,11 @@ namespace Core.AndroidConnect.New
         private readonly HashSet<string> _skipped = new HashSet<string>();
 
         /// <summary>
+        /// USB phones ("VID&amp;PID") the Samsung driver was installed for
+        /// </summary>
+        private readonly HashSet<string> _driverInstalled = new HashSet<string>();
+
+        /// <summary>
         /// USB vendor ids of the brands the program knows
         /// </summary>
         private static readonly Dictionary<string, string> VendorBrands = new Dictionary<string, string>
@@ -360,13 +365,12 @@ namespace Core.AndroidConnect.New
                 added.ForEach(u => _usbDevice.Add(u.Key, u.Value));
             }
             gone.ForEach(u => UsbDeviceDisconnectedEvent?.Invoke(u.Value));
-            foreach (KeyValuePair<string, UsbDevice> usb in added)
+            added.ForEach(u => USBDeviceConnectingEvent?.Invoke(u.Value));
+            // The driver is installed once for each Samsung phone that lacks it while the check is on.
+            _driverInstalled.IntersectWith(found.Keys);
+            foreach (string key in missingDriver.Where(k => CheckSamsungDriver && found[k].Brand == "SAMSUNG" && _driverInstalled.Add(k)))
             {
-                if (CheckSamsungDriver && usb.Value.Brand == "SAMSUNG" && missingDriver.Contains(usb.Key))
-                {
-                    InstallSamsungDriver(usb.Value.VID, usb.Value.PID);
-                }
-                USBDeviceConnectingEvent?.Invoke(usb.Value);
+                InstallSamsungDriver(found[key].VID, found[key].PID);
             }
             return true;
         }
