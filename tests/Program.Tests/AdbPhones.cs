@@ -5,11 +5,12 @@ using System.Linq;
 namespace Program.Tests
 {
     /// <summary>
-    /// Puts the adb.exe stand-in beside the program and gives it a folder of phones (PHONES_DIR).
+    /// Puts the adb.exe stand-in beside the program, with its folder of phones beside it (which
+    /// wins over the PHONES_DIR that other tests set).
     /// </summary>
     internal sealed class AdbPhones : IDisposable
     {
-        private readonly string _folder = Directory.CreateTempSubdirectory("phones").FullName;
+        private readonly string _folder = Path.Combine(AppContext.BaseDirectory, "phones");
 
         public AdbPhones()
         {
@@ -20,7 +21,11 @@ namespace Program.Tests
                 root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
             }
             File.Copy(Path.Combine(root, stub), Path.Combine(AppContext.BaseDirectory, "adb.exe"), true);
-            Environment.SetEnvironmentVariable("PHONES_DIR", _folder);
+            if (Directory.Exists(_folder))
+            {
+                Directory.Delete(_folder, true);
+            }
+            Directory.CreateDirectory(_folder);
         }
 
         /// <summary>
@@ -48,7 +53,6 @@ namespace Program.Tests
 
         public void Dispose()
         {
-            Environment.SetEnvironmentVariable("PHONES_DIR", null);
             Directory.Delete(_folder, true);
         }
     }

@@ -18,9 +18,8 @@ using Xunit;
 namespace Program.Tests
 {
     /// <summary>
-    /// The phones are stand-ins behind stubs/adb/adb.exe; every class that runs adb.exe joins the "adb.exe" collection.
+    /// The phones are stand-ins behind stubs/adb/adb.exe, put beside the program.
     /// </summary>
-    [Collection("adb.exe")]
     public class ServiceAndroidConnectionTests
     {
         private static readonly Lazy<bool> Monitor = new Lazy<bool>(() =>
