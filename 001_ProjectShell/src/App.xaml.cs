@@ -6,6 +6,7 @@ using Project.Enums.Control;
 using Project.Shell.View;
 using Project.Shell.View.Window;
 using Resource.Utilities;
+using Service.Android.Connection;
 using System;
 using System.Windows;
 using System.Windows.Threading;
@@ -51,12 +52,14 @@ namespace Project.Shell
         }
 
         /// <summary>
-        /// Shows the home page in the main window's region, then the window.
+        /// Shows the home page in the main window's region, then the window, and starts watching
+        /// for phones.
         /// </summary>
         protected override void OnInitialized()
         {
             Container.Resolve<IRegionManager>().RequestNavigate(MainRegion, NavigationName.ModuleEntry_HomePage);
             base.OnInitialized();
+            AndroidConnect.Instance.MonitorConnection();
 #if DEBUG
             new GAWindow().Show();
 #endif
