@@ -22,7 +22,7 @@ namespace Program.Tests
         [Fact]
         public void DownloadSavesTheFileAndReportsProgress()
         {
-            using (LocalHttpServer server = new LocalHttpServer(new Dictionary<string, byte[]> { ["rom.zip"] = content }))
+            using (LocalHttpServer server = new LocalHttpServer(new Dictionary<string, byte[]> { ["rom.zip"] = content }, 5))
             {
                 Downloader downloader = new Downloader();
                 List<DownloadingInfoEventArgs> reports = new List<DownloadingInfoEventArgs>();
