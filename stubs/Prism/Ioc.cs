@@ -151,23 +151,4 @@ namespace Prism.Modularity
 
         void OnInitialized(IContainerProvider containerProvider);
     }
-
-    public interface IModuleCatalog
-    {
-        IModuleCatalog AddModule<T>() where T : IModule;
-    }
-
-    /// <summary>
-    /// The modules the application loads, in the order they were added.
-    /// </summary>
-    public class ModuleCatalog : IModuleCatalog
-    {
-        public List<Type> Modules { get; } = new List<Type>();
-
-        public IModuleCatalog AddModule<T>() where T : IModule
-        {
-            Modules.Add(typeof(T));
-            return this;
-        }
-    }
 }

@@ -2,10 +2,8 @@
 using CommonServiceLocator;
 using Prism.Events;
 using Prism.Ioc;
-using Prism.Modularity;
 using Prism.Regions;
 using Prism.Services.Dialogs;
-using System;
 using System.Windows;
 using Unity;
 
@@ -14,8 +12,7 @@ namespace Prism.Unity
     /// <summary>
     /// Starts the application: builds the Unity container and sets ServiceLocator over it before
     /// anything else, registers the event aggregator, region manager and dialog service, lets the
-    /// application register its types and modules, creates the shell, initializes the modules and
-    /// shows the shell.
+    /// application register its types, creates the shell and shows it.
     /// </summary>
     public abstract class PrismApplication : Application
     {
@@ -35,27 +32,11 @@ namespace Prism.Unity
             Container.RegisterSingleton<IDialogService, DialogService>();
             RegisterTypes(Container);
 
-            ModuleCatalog moduleCatalog = new ModuleCatalog();
-            ConfigureModuleCatalog(moduleCatalog);
-
             MainWindow = CreateShell();
-            foreach (Type moduleType in moduleCatalog.Modules)
-            {
-                IModule module = (IModule)Container.Resolve(moduleType);
-                module.RegisterTypes(Container);
-                module.OnInitialized(Container);
-            }
             OnInitialized();
         }
 
         protected abstract void RegisterTypes(IContainerRegistry containerRegistry);
-
-        /// <summary>
-        /// Adds the application's modules; an application without modules adds none.
-        /// </summary>
-        protected virtual void ConfigureModuleCatalog(IModuleCatalog moduleCatalog)
-        {
-        }
 
         protected abstract Window CreateShell();
 
