@@ -5,35 +5,6 @@ using System.Windows.Input;
 namespace Prism.Commands
 {
     /// <summary>
-    /// Runs its action when executed; it can always execute.
-    /// </summary>
-    public class DelegateCommand : ICommand
-    {
-        private readonly Action _executeMethod;
-
-        public DelegateCommand(Action executeMethod)
-        {
-            _executeMethod = executeMethod;
-        }
-
-        public event EventHandler CanExecuteChanged
-        {
-            add { }
-            remove { }
-        }
-
-        public bool CanExecute(object parameter)
-        {
-            return true;
-        }
-
-        public void Execute(object parameter)
-        {
-            _executeMethod();
-        }
-    }
-
-    /// <summary>
     /// Runs its action with the command parameter, converted to T.
     /// </summary>
     public class DelegateCommand<T> : ICommand
@@ -59,6 +30,17 @@ namespace Prism.Commands
         public void Execute(object parameter)
         {
             _executeMethod(parameter == null ? default : (T)parameter);
+        }
+    }
+
+    /// <summary>
+    /// Runs its action when executed; it can always execute.
+    /// </summary>
+    public class DelegateCommand : DelegateCommand<object>
+    {
+        public DelegateCommand(Action executeMethod)
+            : base(parameter => executeMethod())
+        {
         }
     }
 }
