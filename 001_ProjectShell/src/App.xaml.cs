@@ -1,4 +1,6 @@
 using Module.Base.Utilities;
+using Module.DeviceManager;
+using Module.Recover;
 using Prism.Ioc;
 using Prism.Regions;
 using Prism.Unity;
@@ -44,6 +46,8 @@ namespace Project.Shell
             });
 
             containerRegistry.RegisterForNavigation<MainView>(NavigationName.ModuleEntry_HomePage);
+            new ModuleContainerRecover().RegisterTypes(containerRegistry);
+            new ModuleContainerDeviceManager().RegisterTypes(containerRegistry);
         }
 
         protected override Window CreateShell()

@@ -1,4 +1,8 @@
+using CommonServiceLocator;
 using CustomControls.Controls;
+using Module.Base.ViewModel;
+using Prism.Regions;
+using Project.Enums.Control;
 using Project.Shell.Controls;
 using Resource.Utilities;
 using System;
@@ -81,6 +85,18 @@ namespace Project.Shell.View
             MouseLeaveChangeButtonStaus(this.Reinstall, ButtonStatus.Normal);
             MouseLeaveChangeButtonStaus(this.Clean, ButtonStatus.Normal);
             MouseLeaveChangeButtonStaus(this.DeviceData, ButtonStatus.NarrowHeight);
+        }
+
+        private void Recover_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModelBase.CurrentModuleName = NavigationName.Module_DataRecovery;
+            ServiceLocator.Current.GetInstance<IRegionManager>().RequestNavigate(App.MainRegion, NavigationName.Recover_MainView);
+        }
+
+        private void DeviceData_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModelBase.CurrentModuleName = NavigationName.Module_DataManager;
+            ServiceLocator.Current.GetInstance<IRegionManager>().RequestNavigate(App.MainRegion, NavigationName.DataManager_MainView);
         }
 
         private void DeviceData_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)

@@ -7,6 +7,8 @@ namespace Project.DB.WhatsApp.AndroidEntity
     {
         public int _id { get; set; }
         public int message_row_id { get; set; }
+        public string option_name { get; set; }
+        public int? vote_total { get; set; }
         /// <summary>
         /// Set on rows recovered by the deleted-data analysis; not a column.
         /// </summary>

@@ -46,19 +46,31 @@ namespace Utilities.ThreadInvoke
             return thread;
         }
 
-        public static Task InvokeByTaskFactory(Action action)
+        /// <summary>
+        /// Runs the action on a task after delay milliseconds. An exception goes to errorCallback
+        /// with its message; callback runs after the action, with true when it did not fail.
+        /// </summary>
+        public static Task InvokeByTaskFactory(Action action, int delay = 0, TaskCreationOptions options = TaskCreationOptions.None, Action<string> errorCallback = null, Action<bool> callback = null)
         {
             return Task.Factory.StartNew(() =>
             {
+                bool result = false;
                 try
                 {
+                    Thread.Sleep(delay);
                     action();
+                    result = true;
                 }
                 catch (Exception ex)
                 {
                     Trace.TraceWarning("InvokeByTaskFactory: " + ex);
+                    errorCallback?.Invoke(ex.Message);
                 }
-            });
+                finally
+                {
+                    callback?.Invoke(result);
+                }
+            }, options);
         }
 
         /// <summary>
