@@ -79,7 +79,13 @@ namespace Prism.Regions
         /// </summary>
         public void RequestNavigate(string regionName, string source)
         {
-            ContentControl region = _regions[regionName];
+            // As in Prism, a region that no shown view names is a failed navigation, not an error.
+            ContentControl region;
+            if (!_regions.TryGetValue(regionName, out region))
+            {
+                System.Diagnostics.Trace.TraceWarning("RequestNavigate: no region " + regionName);
+                return;
+            }
             NavigationContext context = new NavigationContext(new Uri(source, UriKind.RelativeOrAbsolute));
             FrameworkElement view = (FrameworkElement)_container.Resolve(typeof(object), source);
             Type viewModelType = ViewModelLocationProvider.GetViewModelType(view.GetType());
