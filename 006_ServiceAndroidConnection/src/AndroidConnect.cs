@@ -664,8 +664,8 @@ namespace Service.Android.Connection
         }
 
         public void RefreshStorage(string serialNumber) {
-            // Refetches device info for the given serial. Nothing is returned; the result is seen
-            // only through whatever DeviceInfoGet updates.
+            // Refetches device info for the given serial. Nothing is returned; DeviceInfoGet puts
+            // the result on the listed device.
             new Core.AndroidConnect.New.Info.DeviceInfoGet().GetDeviceInfo(serialNumber);
         }
 

@@ -1669,7 +1669,7 @@ namespace calriVio.Service.WhatsApp.Merge
                     Duration = SqlFunc.ToDouble(item.duration.GetValueOrDefault()),
                     CallResult = item.call_result.GetValueOrDefault(),
                     IsVideo = item.video_call.GetValueOrDefault(),
-                    IsIncoming = item.from_me.GetValueOrDefault() == true,
+                    IsIncoming = !item.from_me.GetValueOrDefault(),
                     JidString = dbJid.raw_string,
                     PhoneNumber = dbJid.user,
                     call_id = item.call_id,
@@ -1754,10 +1754,11 @@ namespace calriVio.Service.WhatsApp.Merge
                                 }
                                 else if (pt == typeof(bool))
                                 {
+                                    // SQLite keeps booleans as 0 and 1.
                                     bool b;
-                                    if (bool.TryParse(s, out b))
+                                    if (bool.TryParse(s, out b) || s == "0" || s == "1")
                                     {
-                                        item.SetValue(t, b);
+                                        item.SetValue(t, b || s == "1");
                                     }
                                 }
                                 else if (pt == typeof(int))

@@ -207,7 +207,7 @@ namespace Core.AndroidConnect.New
                 List<AdbDevice> gone;
                 lock (_adbDevices)
                 {
-                    gone = _adbDevices.Values.Where(d => !states.ContainsKey(d.SerialNumber)).ToList();
+                    gone = _adbDevices.Values.Where(d => !states.TryGetValue(d.SerialNumber, out string s) || !AdbStates.ContainsKey(s)).ToList();
                     gone.ForEach(d => _adbDevices.Remove(d.SerialNumber));
                 }
                 foreach (AdbDevice device in gone)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 
 using Core.AndroidConnect.New;
@@ -100,6 +101,60 @@ namespace Program.Tests
                 Assert.Equal("127.0.0.1:5555", connect.GetDeviceIpAndPort);
                 Assert.False(connect.IsHasSamsungDevice);
                 Assert.Null(connect.GetSamsungDevice);
+            }
+        }
+
+        [Fact]
+        public void PhoneRebootedToRecoveryIsDisconnected()
+        {
+            AdbDevice connected = null, disconnected = null;
+            Action<AdbDevice> onConnected = d => { if (d.SerialNumber == "R58M10REC") { connected = d; } };
+            Action<AdbDevice> onDisconnected = d => { if (d.SerialNumber == "R58M10REC") { disconnected = d; } };
+            using (AdbPhones phones = new AdbPhones())
+            {
+                AndroidConnect.Instance.DeviceConnectedEvent += onConnected;
+                AndroidConnect.Instance.DeviceDisconnectedEvent += onDisconnected;
+                try
+                {
+                    Assert.True(Monitor.Value);
+                    phones.Add("R58M10REC", "device", Samsung);
+                    Assert.NotNull(WaitFor(() => connected));
+                    phones.Write("R58M10REC", "state", "recovery");
+                    Assert.Same(connected, WaitFor(() => disconnected));
+                    Assert.False(AndroidConnect.Instance.IsHasDevice);
+                    Assert.Null(AndroidConnect.Instance.GetDeviceBySerialNumber("R58M10REC"));
+                }
+                finally
+                {
+                    AndroidConnect.Instance.DeviceConnectedEvent -= onConnected;
+                    AndroidConnect.Instance.DeviceDisconnectedEvent -= onDisconnected;
+                }
+            }
+        }
+
+        [Fact]
+        public void RefreshStorageUpdatesTheListedPhone()
+        {
+            using (AdbPhones phones = new AdbPhones())
+            {
+                phones.Add("R58M10REF", "device", "ro.product.brand=google", "ro.product.model=Pixel 7", "persist.sys.device_name=Anna's Pixel");
+                AndroidConnect.Instance.GetFirstConnectDevice();
+                phones.Write("R58M10REF", "props", "ro.product.brand=google\nro.product.model=Pixel 7\npersist.sys.device_name=Ben's Pixel");
+                AndroidConnect.Instance.RefreshStorage("R58M10REF");
+                Assert.Equal("Ben's Pixel", AndroidConnect.Instance.GetDeviceName);
+            }
+        }
+
+        [Fact]
+        public void EnterDownloadModelRebootsThePhoneToDownloadMode()
+        {
+            using (AdbPhones phones = new AdbPhones())
+            {
+                // The program starts "cmd", which the stand-in is found as.
+                File.Copy(Path.Combine(AppContext.BaseDirectory, "stubs", "cmd.exe"), Path.Combine(AppContext.BaseDirectory, "cmd"), true);
+                phones.Add("R58M10DL", "device", Samsung);
+                AndroidConnect.Instance.EnterDownloadModel();
+                Assert.Equal("download", File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "phones", "R58M10DL", "state")).Trim());
             }
         }
 

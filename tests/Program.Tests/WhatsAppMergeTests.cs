@@ -110,7 +110,7 @@ namespace Program.Tests
                 backup.Message(1, 1, false, 0, "kept");
                 backup.Message(2, 1, false, 0, "deleted");
                 backup.Row("call_log", new { _id = 1, jid_row_id = 2, call_id = "C1" });
-                backup.Row("call_log", new { _id = 2, jid_row_id = 3, call_id = "C2" });
+                backup.Row("call_log", new { _id = 2, jid_row_id = 3, call_id = "C2", from_me = 0, video_call = 1 });
                 // The rows stay in the database file; only the -wal file deletes them.
                 backup.Exec("PRAGMA wal_checkpoint(TRUNCATE)", "DELETE FROM message WHERE _id = 2", "DELETE FROM call_log WHERE _id = 2");
 
@@ -120,7 +120,8 @@ namespace Program.Tests
                 var messages = merge.GetWAChats()[0].Messages;
 
                 Assert.Equal(new[] { ("kept", false), ("deleted", true) }, messages.Select(m => (m.Text, m.IsDeleted)));
-                Assert.Equal(new[] { ("C1", B.Alice), ("C2", B.Bob) }, merge.GetWACalls().Select(c => (c.call_id, c.JidString)));
+                // The deleted call was an incoming video call.
+                Assert.Equal(new[] { ("C1", B.Alice, true, false), ("C2", B.Bob, true, true) }, merge.GetWACalls().Select(c => (c.call_id, c.JidString, c.IsIncoming, c.IsVideo)));
             }
         }
 

@@ -3,6 +3,7 @@ using System.Linq;
 
 using Core.AndroidSupport.AdbTool;
 
+using Project.AndroidData.Connect;
 using Project.AndroidData.Model;
 
 namespace Core.AndroidConnect.New.Info
@@ -36,6 +37,15 @@ namespace Core.AndroidConnect.New.Info
             info.deviceName = new[] { "persist.sys.device_name", "ro.product.marketname", "ro.product.model" }
                 .Select(p => properties.TryGetValue(p, out value) ? value : null)
                 .FirstOrDefault(v => !string.IsNullOrEmpty(v));
+            // A phone already connected shows the information read now.
+            lock (DeviceConnection._adbDevices)
+            {
+                AdbDevice device;
+                if (DeviceConnection._adbDevices.TryGetValue(serialNumber, out device) && device.DeviceInfo != null)
+                {
+                    device.DeviceInfo = info;
+                }
+            }
             return info;
         }
     }
