@@ -1,6 +1,4 @@
 using Module.Base.Utilities;
-using Module.DeviceManager;
-using Module.Recover;
 using Prism.Ioc;
 using Prism.Regions;
 using Prism.Unity;
@@ -44,10 +42,10 @@ namespace Project.Shell
             {
                 Source = new Uri("pack://application:,,,/Resource.Utilities;component/src/Style/Brush.xaml")
             });
+            new Module.Recover.ModuleContainerRecover().RegisterTypes(containerRegistry);
+            new Module.DeviceManager.ModuleContainerDeviceManager().RegisterTypes(containerRegistry);
 
             containerRegistry.RegisterForNavigation<MainView>(NavigationName.ModuleEntry_HomePage);
-            new ModuleContainerRecover().RegisterTypes(containerRegistry);
-            new ModuleContainerDeviceManager().RegisterTypes(containerRegistry);
         }
 
         protected override Window CreateShell()

@@ -37,7 +37,8 @@ namespace Service.Google
                         CallType = call.IsIncoming ? MsgTypeEnum.CallType_IN : MsgTypeEnum.CallType_OUT,
                         PhoneNumber = call.PhoneNumber,
                         DatetimeStr = DateTimeOffset.FromUnixTimeMilliseconds((long)call.CallDate).LocalDateTime.ToString(DateFormat),
-                        Duration = call.Duration
+                        Duration = call.Duration,
+                        OriginalData = call
                     }));
                     detailModel.CallCollection.Add(callGroup);
                 }

@@ -13,7 +13,7 @@ namespace Module.DeviceManager.View
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            ((NavigationBarViewModel)DataContext).CommandLoaded.Execute();
+            ((NavigationBarViewModel)DataContext).CommandLoaded.Execute(null);
         }
     }
 }
