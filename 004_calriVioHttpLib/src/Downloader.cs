@@ -39,6 +39,14 @@ namespace calriVio.HttpLib
             return Download(downloadUrl, savePath, true);
         }
 
+        /// <summary>
+        /// Downloads over any file at savePath; a positive expectedSize must be the file's size.
+        /// </summary>
+        public bool Download(string downloadUrl, string savePath, long expectedSize)
+        {
+            return Download(downloadUrl, savePath) && (expectedSize <= 0 || new FileInfo(savePath).Length == expectedSize);
+        }
+
         public bool Download(string downloadUrl, string savePath, bool isOverWrite)
         {
             return Download(Guid.NewGuid().ToString("N"), downloadUrl, savePath, isOverWrite);

@@ -1,6 +1,4 @@
-using Core.Downloader.Business;
-using Core.Downloader.Models;
-using DroidKit.Event;
+using calriVio.HttpLib;
 using Service.Export.Enum;
 using Service.Export.ExportService;
 using Service.Export.Model.SocailModel;
@@ -17,16 +15,11 @@ using Utilities;
 using Utilities.AppTool;
 using Utilities.CorrectString;
 using Utilities.FileOperation;
-using Utilities.Validation;
 using Utilities.Extensions;
 using Utilities.UnitConversion;
 using Project.Enums.SocialApp;
 using Project.DB.WhatsApp.Model;
-using Project.DB.Line.Model;
-using Core.AS.Entity.Model;
 using System.Collections.ObjectModel;
-using Service.Apple.TouchDB.Entity;
-using Service.Export.Logic;
 using Project.Enums.Data;
 
 namespace Service.Export.Tool

@@ -130,7 +130,7 @@ namespace Service.Export.Tool
         /// </summary>
         public String GetExportPath(String folderName = "", long needSize = -1)
         {
-            var path = ConfigTool.Instance.GetValueOfSecondNode<String>(CRootKey.Export, CSecondNodeKey.DataDestinationPath);
+            var path = ConfigTool.Instance.GetValueOfSecondNode<String>(CRootKey.SystemConfig_CommonSetting, CSecondNodeKey.CommonSetting_ExportLocationFolder);
             if (!String.IsNullOrEmpty(folderName))
             {
                 path = path.Combine(folderName);

@@ -13,7 +13,13 @@ namespace Utilities.Config
 
     public enum CSecondNodeKey
     {
-        LanguageSetting_default
+        LanguageSetting_default,
+        CommonSetting_ExportLocationFolder,
+        FileSaveFormat_Message,
+        FileSaveFormat_Calendar,
+        FileSaveFormat_Contact,
+        FileSaveFormat_Calllog,
+        FileSaveFormat_Whatsapp
     }
 
     /// <summary>

@@ -25,5 +25,23 @@ namespace Utilities.FileOperation
                 return false;
             }
         }
+
+        /// <summary>
+        /// The path as a folder, or "path(1)", "path(2)", ... when a file of that name is in the
+        /// way; create makes the folder.
+        /// </summary>
+        public static string GetAvailablePath(string path, bool create)
+        {
+            string result = path;
+            for (int i = 1; File.Exists(result); i++)
+            {
+                result = $"{path}({i})";
+            }
+            if (create)
+            {
+                Directory.CreateDirectory(result);
+            }
+            return result;
+        }
     }
 }

@@ -47,5 +47,53 @@ namespace Utilities.FileOperation
                 return string.Empty;
             }
         }
+
+        /// <summary>
+        /// Copies a file over any file at the target, creating the target's folder; true on success.
+        /// </summary>
+        public static bool CopyFile(string source, string target)
+        {
+            try
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(target)));
+                File.Copy(source, target, true);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Trace.TraceWarning("CopyFile " + source + ": " + ex.Message);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Writes the bytes to a file, creating its folder.
+        /// </summary>
+        public static void SaveFile(string path, byte[] data)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
+            File.WriteAllBytes(path, data);
+        }
+
+        /// <summary>
+        /// The path of fileName in dir, or "name(1).ext", "name(2).ext", ... when that file exists.
+        /// </summary>
+        public static string GetAvailableFilePath(string dir, string fileName)
+        {
+            return GetAvailableFilePath(Path.Combine(dir, fileName));
+        }
+
+        public static string GetAvailableFilePath(string fullPath)
+        {
+            string dir = Path.GetDirectoryName(fullPath);
+            string name = Path.GetFileNameWithoutExtension(fullPath);
+            string ext = Path.GetExtension(fullPath);
+            string path = fullPath;
+            for (int i = 1; File.Exists(path); i++)
+            {
+                path = Path.Combine(dir, $"{name}({i}){ext}");
+            }
+            return path;
+        }
     }
 }

@@ -1,6 +1,6 @@
 using Core.AndroidSupport.Communicate;
 using Core.AndroidSupport.Communicate.Restore;
-using Core.Downloader.Business;
+using calriVio.HttpLib;
 using Google.Protobuf;
 using CalrivioLib.Parsers.Photo;
 using GarviVo.Parsers.iTunesDB;
@@ -21,7 +21,6 @@ using System.Text.RegularExpressions;
 using Utilities;
 using Utilities.AppTool;
 using Utilities.CorrectString;
-using Utilities.Exceptions;
 using Utilities.Extensions;
 using Utilities.FileOperation;
 using Utilities.ThreadOperation;

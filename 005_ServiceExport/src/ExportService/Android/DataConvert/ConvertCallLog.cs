@@ -12,6 +12,7 @@ namespace Service.Export.ExportService.Android.DataConvert
     using Utilities.Extensions;
     using SqliteDAO.Model;
     using CallingFlags = DB.AndroidDataBase.Model.InfomationModel.CallingFlags;
+    using SELLEVEXCallContact = Service.Export.ExportService.Android.IMBCallContact;
 
 
     /// <summary>

@@ -1,0 +1,18 @@
+using System;
+
+namespace Utilities.Converts
+{
+    public static class DateTimeConvert
+    {
+        /// <summary>
+        /// A timestamp counted from 1 January of baseYear (UTC) to local time: seconds, or
+        /// milliseconds when the value is too large to be seconds.
+        /// </summary>
+        public static DateTime ConvertDateTimeAuto(this long timestamp, int baseYear)
+        {
+            DateTime start = new DateTime(baseYear, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            DateTime time = Math.Abs(timestamp) > 100000000000L ? start.AddMilliseconds(timestamp) : start.AddSeconds(timestamp);
+            return time.ToLocalTime();
+        }
+    }
+}
