@@ -133,16 +133,16 @@ namespace Service.Export.Tool
                 }
 
                 bool isAddDate = false;
-                int startDay = 0;
+                DateTime startDay = DateTime.MinValue;
                 var msgModels = new List<WhatsAppMessageModel>();
                 var wachat = (WAChat)chat.OriginalData;
                 foreach (var editMod in chat.MsgList)
                 {
                     if (editMod.IsChecked == true)
                     {
-                        if (startDay == 0 || startDay != editMod.MsgDatetime.Day)
+                        if (startDay != editMod.MsgDatetime.Date)
                         {
-                            startDay = editMod.MsgDatetime.Day;
+                            startDay = editMod.MsgDatetime.Date;
                             isAddDate = true;
                         }
 
@@ -302,7 +302,7 @@ namespace Service.Export.Tool
                                     if (string.IsNullOrEmpty(name)) name = Guid.NewGuid().ToString("N");
                                     name += ".vcf";
                                     string path = FileTool.GetAvailableFilePath(dataPath, name);
-                                    File.WriteAllBytes(path, Encoding.UTF8.GetBytes(((WAMessage)editMod.OriginalData).Media.VCardString));
+                                    File.WriteAllBytes(path, Encoding.UTF8.GetBytes(((WAMessage)editMod.OriginalData).Media.VCardString ?? ""));
                                     if (path.IsExistsFile())
                                     {
                                         msgModel.url = System.IO.Directory.GetParent(path).Name + "/" + name;
@@ -412,7 +412,7 @@ namespace Service.Export.Tool
 
         public string DecryptFile(WAMedia media, string file)
         {
-            return ChatHistoryExport.Attachment.Decrypt(media.MimeType, System.Convert.ToBase64String(media.MediaKey), file);
+            return ChatHistoryExport.Attachment.Decrypt(media.MimeType?.Split(';')[0].Trim() ?? "", System.Convert.ToBase64String(media.MediaKey), file);
         }
 
         private List<WhatsAppVoteSub> GetSubVote(System.Collections.ObjectModel.ObservableCollection<VoteData> voteAndroidDatas)

@@ -203,6 +203,7 @@ namespace Service.Export.ExportService.Android
                 }
                 else if (data is SMSChatModel smsChat)
                 {
+                    uploadFileModel.IsAlbum = true;
                     foreach (var msgModel in smsChat.MsgModelList)
                     {
                         if (msgModel.AttachmentList != null && msgModel.AttachmentList.Count > 0)
@@ -435,6 +436,7 @@ namespace Service.Export.ExportService.Android
                         }
                         break;
                     case DataCategory.Contact:
+                    case DataCategory.SimContact:
                         {
                             infoPath = "\\Contacts.list";
                             infoTempPath = cachePath + infoPath;
@@ -480,8 +482,8 @@ namespace Service.Export.ExportService.Android
         private void Restore_UploadProgressEvent(string arg1, double arg2)
         {
             // Example: with 1 of 4 categories done, the current one at 50%, and a 0.2 share, the
-            // result is (1 + 0.5) / 4 * 100 * 0.2 = 7.5.
-            double progress = (this.uploaded + arg2 / 100) / total * 100 * otherDataProgressProportion;
+            // result is 80 + (1 + 0.5) / 4 * 100 * 0.2 = 87.5.
+            double progress = (1 - otherDataProgressProportion) * 100 + (this.uploaded + arg2 / 100) / total * 100 * otherDataProgressProportion;
             OnExportProgressChangedEvent(progress);
         }
 
@@ -592,7 +594,7 @@ namespace Service.Export.ExportService.Android
                             }
                             this.exportedCount++;
                             this.exportedSize += child1.FileSize;
-                            OnExportProgressChangedEvent(this.exportedCount / totalCount * 100);
+                            OnExportProgressChangedEvent((1 - otherDataProgressProportion) * this.exportedCount / totalCount * 100);
                         }
                     }
                     else
@@ -625,7 +627,7 @@ namespace Service.Export.ExportService.Android
                         }
                         this.exportedCount++;
                         this.exportedSize += child.FileSize;
-                        OnExportProgressChangedEvent(this.exportedCount / totalCount * 100);
+                        OnExportProgressChangedEvent((1 - otherDataProgressProportion) * this.exportedCount / totalCount * 100);
                     }
                 }
             }
@@ -671,9 +673,9 @@ namespace Service.Export.ExportService.Android
 
         private void Http_UploadProgressEvent(string arg1, double arg2)
         {
-            // Example: 3 of 10 files done, the current file at 0.5, and a 0.2 share gives 20 + 0.8
-            // * 3.5 / 10 * 100 = 48%.
-            OnExportProgressChangedEvent(otherDataProgressProportion * 100 + (1 - otherDataProgressProportion) * (exportedCount + arg2) / totalCount * 100);
+            // Example: 3 of 10 files done, the current file at 50%, and a 0.2 share gives 0.8
+            // * 3.5 / 10 * 100 = 28%.
+            OnExportProgressChangedEvent((1 - otherDataProgressProportion) * (exportedCount + arg2 / 100) / totalCount * 100);
         }
 
         public string ExecuteCmd(string cmd)

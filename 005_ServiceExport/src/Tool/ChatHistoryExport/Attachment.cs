@@ -31,8 +31,8 @@ namespace Service.Export.Tool.ChatHistoryExport
             {"application/pdf",ASCIIEncoding.UTF8.GetBytes("WhatsApp Document Keys")},
         };
         /// <summary>
-        /// Only these five keys can be decrypted, since Decrypt also requires an entry here; MIME
-        /// types other than application/pdf return the file unchanged.
+        /// Only these keys can be decrypted, since Decrypt also requires an entry here; other types
+        /// return the file unchanged.
         /// </summary>
         private static Dictionary<String, String> extension = new Dictionary<String, String>
         {
@@ -41,6 +41,13 @@ namespace Service.Export.Tool.ChatHistoryExport
             {"audio","ogg"},
             {"document","bin"},
             {"application/pdf","pdf"},
+            {"image/webp","webp"},
+            {"image/jpeg","jpg"},
+            {"image/png","png"},
+            {"video/mp4","mp4"},
+            {"audio/aac","aac"},
+            {"audio/ogg","ogg"},
+            {"audio/wav","wav"},
         };
 
         public static String Decrypt(String decryptKeyType, String decryptKey, String filePath)

@@ -230,7 +230,8 @@ namespace Service.Export.ExportService.Android.DataConvert
             {
                 PhoneNumber = contact.Address,
                 Duration = (uint)contact.Duration,
-                CreateDateTime = contact.Date.ConvertDateTimeAuto(1970)
+                CreateDateTime = contact.Date.ConvertDateTimeAuto(1970),
+                Type = contact.CallingType == CallingFlags.Incoming ? ECallLogType.InComing : contact.CallingType == CallingFlags.Outgoing ? ECallLogType.OutGoing : contact.CallingType == CallingFlags.IncomingMissed ? ECallLogType.InComing_Missed : ECallLogType.InComing_Refused
             });
             return model;
         }

@@ -125,7 +125,7 @@ namespace Service.Export.ExportService.Android.DataConvert
         private IMBSMSChat CreateMessageModel(DB.AndroidDataBase.Model.InfomationModel.SMSChatDALModel model)
         {
             // CLastName receives the chat's SmsText as the snippet.
-            var msg = new IMBSMSChat { CName = model.Address,CLastName=model.SmsText };
+            var msg = new IMBSMSChat { CName = model.Address ?? "",CLastName=model.SmsText ?? "" };
             model?.MessageList.ForEach(p =>
             {
                 var iMBSMS = new IMBSMSChat.Types.Message
@@ -150,12 +150,12 @@ namespace Service.Export.ExportService.Android.DataConvert
             {
                 CDate = model.LastMsgDate,
                 CMessageCount = model.MsgModelList.Count,
-                CLastName = model.MsgModelList.LastOrDefault()?.MsgText,
+                CLastName = model.MsgModelList.LastOrDefault()?.MsgText ?? "",
                 CType = model.ChatStyle,
-                CName = model.ContactName,
+                CName = model.ContactName ?? "",
                 CId = model.RowId
             };
-            msg.ChatPhone.Add(new IMBSMSChat.Types.ChatPhone() { PhoneName = model.ContactName });
+            msg.ChatPhone.Add(new IMBSMSChat.Types.ChatPhone() { PhoneName = model.ContactName ?? "" });
             // Sorting and then bumping equal or earlier dates by 1 makes the dates strictly
             // increasing, e.g. 5,5,5 becomes 5,6,7. The MsgDate values on the source items are
             // changed.
@@ -183,7 +183,7 @@ namespace Service.Export.ExportService.Android.DataConvert
                 var address = new IMBSMSChat.Types.Message.Types.Address
                 {
                     ACharset = 106,
-                    ANumber = model.ChatIdentifier
+                    ANumber = model.ChatIdentifier ?? ""
                 };
                 iMBSMS.Address.Add(address);
                 if (ct.IsFromMe == 1)
@@ -217,8 +217,8 @@ namespace Service.Export.ExportService.Android.DataConvert
                         var patt = new IMBSMSChat.Types.Message.Types.Attachment
                         {
                             ACt = string.IsNullOrEmpty(att.MimeType) ? "" : att.MimeType,
-                            ACid = Path.GetFileName(att.FileName),
-                            ACl = Path.GetFileNameWithoutExtension(att.FileName),
+                            ACid = Path.GetFileName(att.FileName) ?? "",
+                            ACl = Path.GetFileNameWithoutExtension(att.FileName) ?? "",
                             APartId = att.APartId,
                             StateValue = IMBSMSChat.Types.Message.Types.Attachment.Types.Control.UnDownloaded,
                         };
@@ -365,7 +365,7 @@ namespace Service.Export.ExportService.Android.DataConvert
                                 {
                                     DownloadedAttachment = da,
                                     AttachThumbUri = sp,
-                                    AttachFileName = msg.AttachFileName,
+                                    AttachFileName = att.APartName,
                                     MsgDateStr = msg.MsgDateStr,
                                     MsgType = MsgTypeEnum.Audio,
                                     AttachUri = att.AUrl
