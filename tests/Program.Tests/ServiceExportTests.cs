@@ -143,6 +143,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ProgressOfFilesAndDataOnlyGoesForward()
+        {
+            Phone("EXPORT6");
+            var contact = new IMBContact { CName = "Ada" };
+            var data = new Dictionary<DataCategory, List<object>>
+            {
+                { DataCategory.Photo, new List<object> { File("a.jpg", new byte[] { 1 }), File("b.jpg", new byte[] { 2 }) } },
+                { DataCategory.Contact, new List<object> { contact } }
+            };
+            var export = new ExportToDeviceService("EXPORT6", data, EExportType.PCToAndroid);
+            var progress = new List<double>();
+            export.ExportProgressChangedEvent += p => progress.Add(p);
+
+            Run(export);
+
+            Assert.Equal(progress.OrderBy(p => p), progress);
+            Assert.Equal(100, progress.Last(), 3);
+        }
+
+        [Fact]
         public void SendsPhotosFromAnIPhoneThroughAnArchivePushedWithAdb()
         {
             string phone = Phone("EXPORT3");
