@@ -31,7 +31,7 @@ namespace Service.Apple
             {
                 if (!_devices.TryGetValue(folder, out AppleDevice device))
                 {
-                    device = new AppleDevice(serial, folder);
+                    device = new AppleDevice(folder);
                     _devices[folder] = device;
                 }
                 return device;
@@ -43,13 +43,10 @@ namespace Service.Apple
     {
         private readonly string _folder;
 
-        public AppleDevice(string serial, string folder)
+        public AppleDevice(string folder)
         {
-            SerialNumber = serial;
             _folder = folder;
         }
-
-        public string SerialNumber { get; }
 
         /// <summary>
         /// Percent (0-100) of the file being copied.

@@ -37,18 +37,6 @@ namespace Service.Export.Tool
 
         protected bool IsSkip { get; private set; }
 
-        public HistoryExport()
-        {
-        }
-
-        /// <summary>
-        /// Exports into savePath instead of the category's export folder.
-        /// </summary>
-        public HistoryExport(string savePath)
-        {
-            _savePath = savePath;
-        }
-
         public virtual void HistoryToExport()
         {
             _index = 0;
