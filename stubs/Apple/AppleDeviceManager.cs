@@ -1,8 +1,10 @@
 // Stand-in for the iPhone library: the iPhones on the computer, each a folder named by its serial
-// under IPHONES_DIR (or "iphones" beside the program), whose files are the phone's files.
+// under IPHONES_DIR (or "iphones" beside the program), whose files are the phone's files; beside them
+// the file "name" holds its name and "apps" its installed apps, one bundle id a line.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace Service.Apple
 {
@@ -16,13 +18,25 @@ namespace Service.Apple
             get { return _instance; }
         }
 
+        private static string Root
+        {
+            get { return Environment.GetEnvironmentVariable("IPHONES_DIR") ?? Path.Combine(AppContext.BaseDirectory, "iphones"); }
+        }
+
+        /// <summary>
+        /// The iPhones connected.
+        /// </summary>
+        public List<AppleDevice> GetAllDevices()
+        {
+            return Directory.Exists(Root) ? Directory.GetDirectories(Root).Select(d => GetAppleDevice(Path.GetFileName(d))).ToList() : new List<AppleDevice>();
+        }
+
         /// <summary>
         /// The iPhone of that serial, or null when none is connected.
         /// </summary>
         public AppleDevice GetAppleDevice(string serial)
         {
-            string root = Environment.GetEnvironmentVariable("IPHONES_DIR") ?? Path.Combine(AppContext.BaseDirectory, "iphones");
-            string folder = Path.Combine(root, serial ?? "");
+            string folder = Path.Combine(Root, serial ?? "");
             if (string.IsNullOrEmpty(serial) || !Directory.Exists(folder))
             {
                 return null;
@@ -46,6 +60,32 @@ namespace Service.Apple
         public AppleDevice(string folder)
         {
             _folder = folder;
+        }
+
+        public string SerialNumber
+        {
+            get { return Path.GetFileName(_folder); }
+        }
+
+        /// <summary>
+        /// The phone's name: the file "name" in its folder, else its serial.
+        /// </summary>
+        public string DeviceName
+        {
+            get
+            {
+                string path = Path.Combine(_folder, "name");
+                return File.Exists(path) ? File.ReadAllText(path).Trim() : SerialNumber;
+            }
+        }
+
+        /// <summary>
+        /// Whether the app with that bundle id is installed: it is a line of the file "apps" in its folder.
+        /// </summary>
+        public bool IsAppInstalled(string bundleId)
+        {
+            string path = Path.Combine(_folder, "apps");
+            return File.Exists(path) && File.ReadAllLines(path).Any(l => l.Trim() == bundleId);
         }
 
         /// <summary>
