@@ -5,6 +5,10 @@ namespace Project.Enums.Control
     /// </summary>
     public enum DialogWindowName
     {
-        CouponWindow
+        CouponWindow,
+        Failed_Reason_Window,
+        MainLimit,
+        Optionsmanagement_panel,
+        Preferences
     }
 }

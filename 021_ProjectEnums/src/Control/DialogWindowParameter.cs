@@ -5,6 +5,8 @@ namespace Project.Enums.Control
     /// </summary>
     public enum DialogWindowParameter
     {
-        text
+        text,
+        ExpiredProduct,
+        LimitPageMode
     }
 }

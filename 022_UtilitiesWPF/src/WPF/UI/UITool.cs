@@ -1,4 +1,6 @@
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
 using System.Windows.Media;
 
 namespace Utilities.WPF.UI
@@ -13,6 +15,30 @@ namespace Utilities.WPF.UI
         {
             Rect rect = new Rect(margin, margin, element.ActualWidth - 2 * margin, element.ActualHeight - 2 * margin);
             element.Clip = new RectangleGeometry(rect, cornerRadius.TopLeft, cornerRadius.TopLeft);
+        }
+    
+        /// <summary>
+        /// A wrapping text block of text in brush.
+        /// </summary>
+        public static TextBlock CreateTextBlock(string text, Brush brush)
+        {
+            return new TextBlock { Text = text, Foreground = brush, TextWrapping = TextWrapping.Wrap };
+        }
+
+        /// <summary>
+        /// A wrapping text block of text in normal, where placeholder stands for value in highlight.
+        /// </summary>
+        public static TextBlock CreateColorTextBlock(string text, Brush normal, Brush highlight, string placeholder, string value)
+        {
+            TextBlock block = new TextBlock { Foreground = normal, TextWrapping = TextWrapping.Wrap };
+            string[] parts = text.Split(new[] { placeholder }, System.StringSplitOptions.None);
+            for (int i = 0; i < parts.Length; i++)
+            {
+                if (i > 0)
+                    block.Inlines.Add(new Run(value) { Foreground = highlight });
+                block.Inlines.Add(new Run(parts[i]));
+            }
+            return block;
         }
     }
 }

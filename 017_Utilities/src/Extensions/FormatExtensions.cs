@@ -1,0 +1,36 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+
+namespace Utilities.Extensions
+{
+    public static class FormatExtensions
+    {
+        /// <summary>
+        /// string.Format with the text as the format.
+        /// </summary>
+        public static string Format(this string format, params object[] args)
+        {
+            return string.Format(format, args);
+        }
+
+        public static bool EqualsIgnoreCase(this string text, string other)
+        {
+            return string.Equals(text, other, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// Reorders the collection in place, by key descending (a stable sort).
+        /// </summary>
+        public static void Desc<T, K>(this ObservableCollection<T> collection, Func<T, K> key)
+        {
+            T[] sorted = collection.OrderByDescending(key).ToArray();
+            for (int i = 0; i < sorted.Length; i++)
+            {
+                int from = collection.IndexOf(sorted[i]);
+                if (from != i)
+                    collection.Move(from, i);
+            }
+        }
+    }
+}

@@ -1,0 +1,62 @@
+namespace Project.Enums.Data
+{
+    /// <summary>
+    /// The kinds of data the program reads, shows and transfers. A member's name is also the
+    /// folder it goes into on the phone unless the exporter names another.
+    /// </summary>
+    public enum DataCategory
+    {
+        None,
+        All,
+        Photo,
+        Photos,
+        Picture,
+        Video,
+        Videos,
+        Music,
+        MusicVoice,
+        Audios,
+        Audiobook,
+        Voice,
+        Ringtone,
+        Document,
+        Download,
+        App,
+        Apps,
+        Apk,
+        Vcard,
+        Contact,
+        Contacts,
+        ContactData,
+        SimContact,
+        SIMContact,
+        SIMContacts,
+        Calendar,
+        CalendarData,
+        CallHistory,
+        Call,
+        Messaging_Calllog,
+        Chat,
+        SMS,
+        Message,
+        Messages,
+        MessageData,
+        Line,
+        Messaging_Line,
+        WhatsApp,
+        WhatsApp_WhatsApp,
+        WhatsApp_Media,
+        WhatsApp_Calls,
+        Messaging_Whatsapp,
+        WhatsAppAttachment,
+        ShareChatAttDoc,
+        ShareChatAttPic,
+        Media,
+        Notes,
+        Performance,
+        BackupOther,
+        BlackList_Data,
+        GoogleSearch_Data,
+        Wifi_Data
+    }
+}
