@@ -5,5 +5,10 @@ namespace Service.DllResSvrLibrary
     /// </summary>
     public class VerifyResult
     {
+        /// <summary>
+        /// The reason the licence server or the client refused; empty when the server could not be
+        /// reached.
+        /// </summary>
+        public string Result { get; set; }
     }
 }
