@@ -23,6 +23,11 @@ namespace Core.Tracing
         public event Action<string> SubmitEvent;
 
         /// <summary>
+        /// Where the user came from (a module name), for the "from:" part of the licence events.
+        /// </summary>
+        public static string CD8 { get; set; }
+
+        /// <summary>
         /// Raised with the same text, as a query string, for the test viewer.
         /// </summary>
         public event Action<string> TestAction;

@@ -58,5 +58,31 @@ namespace Resource.Utilities
         {
             return new CultureInfo(Culture).TwoLetterISOLanguageName;
         }
+
+        /// <summary>
+        /// The language in use, as far as the program tells languages apart.
+        /// </summary>
+        public LanguageType GetLanguageType()
+        {
+            switch (Culture)
+            {
+                case "zh-CN":
+                    return LanguageType.Chinese;
+                case "zh-TW":
+                    return LanguageType.Taiwanese;
+                default:
+                    return LanguageType.Other;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The languages the program treats apart (Chinese texts join names with another comma).
+    /// </summary>
+    public enum LanguageType
+    {
+        Other,
+        Chinese,
+        Taiwanese
     }
 }

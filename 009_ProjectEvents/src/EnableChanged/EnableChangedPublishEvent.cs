@@ -26,6 +26,9 @@ namespace Project.Events.EnableChanged
         SwitchLanguage,
 
         //激活偏好
-        ActivationPreference
+        ActivationPreference,
+
+        // Buttons a running task disabled
+        ButtonEnabled
     }
 }

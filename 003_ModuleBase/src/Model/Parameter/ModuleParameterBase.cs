@@ -1,6 +1,7 @@
 using Core.Tracing;
 using Core.Tracing.Enum;
 using Module.Base.ViewModel.CommonControl;
+using Module.Base.Model.Parameter.Navigate;
 using Module.Base.ViewModel.Module;
 using System;
 using System.Linq;

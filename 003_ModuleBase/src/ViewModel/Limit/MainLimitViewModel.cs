@@ -1,14 +1,10 @@
 using CommonServiceLocator;
 using Core.Tracing;
 using Core.Tracing.Enum;
-using DB.ADB;
-using Project.DB.Config.Model;
-using Microsoft.WindowsAPICodePack.Dialogs;
 using Module.Base.Activity.Enum;
 using Module.Base.Activity.Model;
 using Module.Base.Activity.Utilities;
 using Module.Base.Activity.View.FeatureDisplay;
-using Module.Base.Enum;
 using Module.Base.Utilities;
 using Module.Base.ViewModel.DialogWindow;
 using Prism.Commands;
@@ -34,7 +30,6 @@ using Utilities.TWeb;
 using Utilities.WPF;
 using Utilities.ThreadInvoke;
 using Utilities.WPF.UI;
-using Service.WhatsApp.T.Model;
 using Utilities.EncryptAndDecrypt;
 
 namespace Module.Base.ViewModel.Limit

@@ -1,8 +1,5 @@
-using Module.Base.Behavior;
 using Module.Base.Enums;
-using Module.Base.Enums.Resource;
 using Module.Base.Model.Parameter;
-using Module.Base.Model.Resource;
 using Module.Base.ViewModel.Module;
 using Project.AndroidData.Connect;
 using Project.Enums.Control;
@@ -10,8 +7,6 @@ using Prism.Commands;
 using Prism.Regions;
 using Service.Android.Connection;
 using Service.Android.Fix;
-using Service.Apple.Fix.Garden.Handler;
-using Service.RSL.Data;
 using System;
 using System.Windows.Media;
 using Utilities.ThreadInvoke;

@@ -4,9 +4,7 @@ using Module.Base.ViewModel.Module;
 using Prism.Commands;
 using Project.Enums.Control;
 using Prism.Regions;
-using Project.Enums.Status;
 using Service.Android.Connection;
-using Service.RSL.Data;
 
 namespace Module.Base.ViewModel.CommonControl.Guide
 {

@@ -1,12 +1,9 @@
 using Prism.Commands;
 using Prism.Events;
 using Prism.Services.Dialogs;
-using Prism.Wpf;
-using Project.Enums.Android;
 using Project.Events;
 using Service.DllResSvrLibrary;
 using Service.DllResSvrLibrary.Model;
-using Service.Robin.ResourcesLibrary;
 using System;
 using System.Collections.Generic;
 using System.Linq;
