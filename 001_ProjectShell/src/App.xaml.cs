@@ -1,4 +1,10 @@
 using Module.Base.Utilities;
+using Module.Base.View.Guide;
+using Module.Base.View.Limit;
+using Module.Base.View.Preferences;
+using Module.Base.ViewModel.CommonControl.Guide;
+using Module.Base.ViewModel.DialogWindow.Activation.Preferences;
+using Module.Base.ViewModel.Limit;
 using Prism.Ioc;
 using Prism.Regions;
 using Prism.Unity;
@@ -7,6 +13,7 @@ using Project.Shell.View;
 using Project.Shell.View.Window;
 using Resource.Utilities;
 using Service.Android.Connection;
+using Service.DllResSvrLibrary;
 using System;
 using System.Windows;
 using System.Windows.Threading;
@@ -36,6 +43,7 @@ namespace Project.Shell
         protected override void RegisterTypes(IContainerRegistry containerRegistry)
         {
             containerRegistry.RegisterSingleton<DialogWindowTool, DialogWindowTool>();
+            containerRegistry.RegisterSingleton<IRegisterService, RegisterService>();
 
             LanguageSwitchTool.Instance.SetLanguage(ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.SystemConfig_CommonSetting, CSecondNodeKey.LanguageSetting_default));
             Resources.MergedDictionaries.Add(new ResourceDictionary
@@ -44,6 +52,11 @@ namespace Project.Shell
             });
 
             containerRegistry.RegisterForNavigation<MainView>(NavigationName.ModuleEntry_HomePage);
+            containerRegistry.RegisterForNavigation<StepGuideView, StepGuideViewModel>(NavigationName.StepGuideView);
+
+            // The free-use limit and activation dialog, and the licence preferences.
+            containerRegistry.RegisterDialog<MainLimitView, MainLimitViewModel>(DialogWindowName.MainLimit.ToString());
+            containerRegistry.RegisterDialog<PrefernecesView, PrefernecesViewModel>(DialogWindowName.Preferences.ToString());
         }
 
         protected override Window CreateShell()
