@@ -6,9 +6,23 @@ namespace Project.Enums.Control
     public enum DialogWindowName
     {
         CouponWindow,
+        ConnectDeviceWindow,
+        CheckUpdateWindow,
+        ExportFomatWindow,
         Failed_Reason_Window,
         MainLimit,
         Optionsmanagement_panel,
-        Preferences
+        OtherDeviceBrandSelect,
+        OtherDeviceRedirectRefurbishWindow,
+        PdfTip,
+        Preferences,
+        RecoverDeviceHint,
+        RecoverDeviceSelect,
+        RecoverSwitch,
+        SelectBrandWindow,
+        SelectSamsungProcessWindow,
+        SwitchLanguageWindow,
+        TrustAndroidWindow,
+        UpdateWindow
     }
 }

@@ -6,7 +6,15 @@ namespace Project.Enums.Control
     public enum DialogWindowParameter
     {
         text,
+        AdbDevice,
+        CouponUrl,
+        CurrentDevice,
+        DeviceBrandModel,
         ExpiredProduct,
-        LimitPageMode
+        FeedBackWindow,
+        FeedBackWindowType,
+        HideMessageBar,
+        LimitPageMode,
+        TransferData
     }
 }

@@ -22,5 +22,15 @@ namespace Project.Enums.Control
         public const string Module_SpaceCleaner = "Module_SpaceCleaner";
         public const string Module_DataMover = "Module_DataMover";
         public const string Module_WhatsAppTransfer = "Module_WhatsAppTransfer";
+
+        // The shell's names for the same modules (the current module is compared with both).
+        public const string RecoverIndex = Module_DataRecovery;
+        public const string ExtractIndex = Module_ExtractData;
+        public const string RepairIndex = Module_SystemRepair;
+        public const string Reinstall = Module_OSUpgrade;
+        public const string Unlock = Module_FRPUnlock;
+        public const string Bypass = Module_FRPBypass;
+        public const string Clean = Module_RemoveAd;
+        public const string DataManage = Module_DataManager;
     }
 }

@@ -1026,13 +1026,13 @@ namespace Module.Base.ViewModel.Limit
 
                 // Expired and bound-elsewhere orders get the "_Disabled" icon variant and a status
                 // that Buy later turns into isExpire true or false.
-                if (i.error.Contains("expire"))
+                if (FModel.isError && i.error.Contains("expire"))
                 {
                     iconName += "_Disabled";
                     FModel.Status = FeatureStatus.Expired;
                     FModel.StateStr = GetResourceValue("Activate_Expired");
                 }
-                else if (i.error.Contains("bind"))
+                else if (FModel.isError && i.error.Contains("bind"))
                 {
                     iconName += "_Disabled";
                     FModel.Status = FeatureStatus.OutOfPCLimit;
@@ -1070,8 +1070,8 @@ namespace Module.Base.ViewModel.Limit
             // Despite its name, expireList holds rows that are neither active nor in error, i.e.
             // still waiting to be bound.
             var expireList = ActivatedFeatureList.Where(j => !j.isActivity && !j.isError).ToList();
-            var expArelyList = ActivatedFeatureList.Where(j => j.StateStr == "Expired").ToList();
-            var exceordedList = ActivatedFeatureList.Where(j => j.StateStr == "Computer limit exceeded.").ToList();
+            var expArelyList = ActivatedFeatureList.Where(j => j.Status == FeatureStatus.Expired).ToList();
+            var exceordedList = ActivatedFeatureList.Where(j => j.Status == FeatureStatus.OutOfPCLimit).ToList();
 
             var newActivateList = ActivatedFeatureList.Where(j => !j.isError && j.isActivity).ToList();
             // The second activate button is enabled when at least one row without an error exists,
