@@ -22,9 +22,10 @@ namespace Module.Base.ViewModel.Module
     public class ModuleBase : ViewModelBase, INavigationAware
     {
         /// <summary>
-        /// The parameters handed from page to page; a value stays until it is replaced.
+        /// The parameters handed from page to page, newest first under each key; a value stays until
+        /// one of the same type replaces it (the guide and its step page share a key).
         /// </summary>
-        private static readonly Dictionary<NavigationParameter, object> _navigateParameters = new Dictionary<NavigationParameter, object>();
+        private static readonly Dictionary<NavigationParameter, List<object>> _navigateParameters = new Dictionary<NavigationParameter, List<object>>();
 
         /// <summary>
         /// The views shown so far, in order, with their regions; OnBack steps back through them.
@@ -116,7 +117,10 @@ namespace Module.Base.ViewModel.Module
         {
             lock (_navigateParameters)
             {
-                _navigateParameters[key] = value;
+                if (!_navigateParameters.TryGetValue(key, out List<object> values))
+                    _navigateParameters[key] = values = new List<object>();
+                values.RemoveAll(v => v == null || value == null || v.GetType() == value.GetType());
+                values.Insert(0, value);
             }
         }
 
@@ -124,7 +128,7 @@ namespace Module.Base.ViewModel.Module
         {
             lock (_navigateParameters)
             {
-                return _navigateParameters.TryGetValue(key, out object value) && value is T typed ? typed : default;
+                return _navigateParameters.TryGetValue(key, out List<object> values) ? values.OfType<T>().FirstOrDefault() : default;
             }
         }
 
