@@ -11,8 +11,8 @@ namespace Project.Enums.Control
         CurrentDevice,
         DeviceBrandModel,
         ExpiredProduct,
-        FeedBackWindow,
         FeedBackWindowType,
+        FeedBackWindow = FeedBackWindowType,
         HideMessageBar,
         LimitPageMode,
         TransferData

@@ -3,6 +3,7 @@ using Module.Base.Model.DataDisplayed.Data;
 using Module.Base.ViewModel.Module;
 using Prism.Commands;
 using Prism.Regions;
+using Project.Enums.Data;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -62,7 +63,7 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
             set { SetProperty(ref _isToDeviceEnabled, value); }
         }
 
-        private DataCategoryBase _categoryRoot;
+        private DataCategoryBase _categoryRoot = new DataCategoryBase(DataCategory.All, false);
         public DataCategoryBase CategoryRoot
         {
             get { return _categoryRoot; }
