@@ -414,7 +414,7 @@ namespace Module.Base.ViewModel.DialogWindow.Activation.Preferences
                             itemmodel.Time = GetResourceValue("Activate_Expired");
                         }
                         // "-1" or an empty value means no expiry.
-                        if (product.ExpiredTime == "-1" || string.IsNullOrEmpty(product.ExpiredTime)) //永久
+                        else if (product.ExpiredTime == "-1" || string.IsNullOrEmpty(product.ExpiredTime)) //永久
                         {
                             itemmodel.Time = GetResourceValue("DroidKit_User_Forever");
                         }
