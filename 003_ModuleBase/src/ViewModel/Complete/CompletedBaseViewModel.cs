@@ -256,15 +256,6 @@ namespace Module.Base.ViewModel.Complete
             this.ModuleParameter.NavigationBarVM.IsHomeButtonEnabled = true;
             this.ModuleParameter.NavigationBarVM.IsBackButtonEnabled = true;
 
-            if (this.ModuleParameter.IsTransferSuccess == true)
-            {
-                CompleteAnimation = new View.Animation.AnimationFinishedSuccessView();
-            }
-            else
-            {
-                CompleteAnimation = new View.Animation.AnimationFinishedFailedView();
-            }
-
             this.TotalCount = ResultDataManager.Instance.TotalCount;
             this.SuccessCount = ResultDataManager.Instance.SuccessCount;
             this.FailedCount = ResultDataManager.Instance.FailedCount;
@@ -283,6 +274,14 @@ namespace Module.Base.ViewModel.Complete
             if (ViewModelBase.CurrentModuleName == NavigationName.Backups_WhatsApp_Restore && this.ModuleParameter.IsTransferSuccess == true && this.SuccessCount == 0)
             {
                 this.ModuleParameter.IsTransferSuccess = false;
+            }
+            if (this.ModuleParameter.IsTransferSuccess == true)
+            {
+                CompleteAnimation = new View.Animation.AnimationFinishedSuccessView();
+            }
+            else
+            {
+                CompleteAnimation = new View.Animation.AnimationFinishedFailedView();
             }
             switch (ViewModelBase.CurrentModuleName)
             {
