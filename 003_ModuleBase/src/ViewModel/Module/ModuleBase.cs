@@ -34,6 +34,11 @@ namespace Module.Base.ViewModel.Module
 
         private static bool _isCallRunning;
 
+        /// <summary>
+        /// The region this page was shown in.
+        /// </summary>
+        private string _regionName;
+
         public ModuleParameterBase ModuleParameter { get; set; }
 
         /// <summary>
@@ -54,6 +59,12 @@ namespace Module.Base.ViewModel.Module
 
         public virtual void OnNavigatedTo(NavigationContext navigationContext)
         {
+            lock (_history)
+            {
+                int shown = _history.FindLastIndex(h => h.Value == navigationContext?.Uri.OriginalString);
+                if (shown >= 0)
+                    _regionName = _history[shown].Key;
+            }
             ModuleParameterBase parameter = GetNavigateParameterValue<ModuleParameterBase>(NavigationParameter.RegionHost);
             if (parameter != null)
                 ModuleParameter = parameter;
@@ -79,12 +90,14 @@ namespace Module.Base.ViewModel.Module
         }
 
         /// <summary>
-        /// Shows again the view shown before the last one of regionName (of the last region used when
+        /// Shows again the view shown before the last one of regionName (of this page's region when
         /// regionName is empty).
         /// </summary>
         public void OnBack(string regionName = "")
         {
             KeyValuePair<string, string> previous;
+            if (string.IsNullOrEmpty(regionName))
+                regionName = _regionName;
             lock (_history)
             {
                 int last = _history.FindLastIndex(h => string.IsNullOrEmpty(regionName) || h.Key == regionName);

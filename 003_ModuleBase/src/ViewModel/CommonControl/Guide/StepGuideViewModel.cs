@@ -21,9 +21,12 @@ namespace Module.Base.ViewModel.CommonControl.Guide
             set { SetProperty(ref _steps, value); }
         }
 
+        /// <summary>
+        /// The step page is part of its guide page, which stays the module's page for going back, so
+        /// the base is not called.
+        /// </summary>
         public override void OnNavigatedTo(NavigationContext navigationContext)
         {
-            base.OnNavigatedTo(navigationContext);
             StepGuideParameter parameter = GetNavigateParameterValue<StepGuideParameter>(NavigationParameter.CommonParam);
             if (parameter == null)
                 return;
