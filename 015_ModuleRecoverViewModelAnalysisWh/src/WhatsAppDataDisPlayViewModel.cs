@@ -101,7 +101,7 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
 
             CategoryItems.Clear();
 
-            CategoryRoot.CategoryName = Service.Android.Connection.AndroidConnect.Instance.GetDevice.DeviceInfo.deviceName;
+            CategoryRoot.CategoryName = Service.Android.Connection.AndroidConnect.Instance.GetDevice?.DeviceInfo?.deviceName;
             //设置短信分区类型
             DataCategoryBase messageCategory = new DataCategoryBase(DataCategory.Message);
             messageCategory.Parent = CategoryRoot;

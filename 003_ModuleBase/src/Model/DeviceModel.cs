@@ -1,5 +1,6 @@
 using Core.AndroidSupport.AdbTool;
 using Project.AndroidData.Connect;
+using Service.Apple;
 using System.Linq;
 
 namespace Module.Base.Model
@@ -20,6 +21,14 @@ namespace Module.Base.Model
             DeviceName = device.DeviceInfo?.deviceName;
         }
 
+        public DeviceModel(AppleDevice device)
+        {
+            SerialNumber = device.SerialNumber;
+            Model = "iPhone";
+            DeviceName = device.DeviceName;
+            IsiPhone = true;
+        }
+
         public string SerialNumber { get; set; }
 
         public string Model { get; set; }
@@ -29,10 +38,14 @@ namespace Module.Base.Model
         public bool IsiPhone { get; set; }
 
         /// <summary>
-        /// True when WhatsApp is installed on the Android phone.
+        /// True when WhatsApp is installed on the phone.
         /// </summary>
         public virtual bool CheckHasInstallWhatsApp()
         {
+            if (IsiPhone)
+            {
+                return AppleDeviceManager.Instance.GetAppleDevice(SerialNumber)?.IsAppInstalled("net.whatsapp.WhatsApp") == true;
+            }
             string packages = AdbHelper.Execute("-s \"" + SerialNumber + "\" shell pm list packages com.whatsapp");
             return packages.Split('\n').Any(line => line.Trim() == "package:com.whatsapp");
         }

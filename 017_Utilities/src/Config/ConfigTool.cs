@@ -8,7 +8,8 @@ namespace Utilities.Config
 {
     public enum CRootKey
     {
-        SystemConfig_CommonSetting
+        SystemConfig_CommonSetting,
+        Recover
     }
 
     public enum CSecondNodeKey
@@ -19,7 +20,9 @@ namespace Utilities.Config
         FileSaveFormat_Calendar,
         FileSaveFormat_Contact,
         FileSaveFormat_Calllog,
-        FileSaveFormat_Whatsapp
+        FileSaveFormat_Whatsapp,
+        SwitchFunctionAlertShow,
+        WhatsAppPDFTipsShow
     }
 
     /// <summary>

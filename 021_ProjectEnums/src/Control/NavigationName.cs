@@ -32,5 +32,15 @@ namespace Project.Enums.Control
         public const string Bypass = Module_FRPBypass;
         public const string Clean = Module_RemoveAd;
         public const string DataManage = Module_DataManager;
+        public const string Recover_MainView = "Recover_MainView";
+        public const string Recover_Home = "Recover_Home";
+        public const string Recover_WhatsAppDataDisPlay = "Recover_WhatsAppDataDisPlay";
+        public const string Recover_SwitchFunction = "Recover_SwitchFunction";
+        public const string Recover_Complete = "Recover_Complete";
+        public const string Extract_SwitchFunction = "Extract_SwitchFunction";
+        public const string DataManager_MainView = "DataManager_MainView";
+        public const string WhatsappManagerNotConnect = "WhatsappManagerNotConnect";
+        public const string WhatsappManagerHasData = "WhatsappManagerHasData";
+        public const string SelectQuality = "SelectQuality";
     }
 }

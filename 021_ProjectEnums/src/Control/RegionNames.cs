@@ -8,5 +8,7 @@ namespace Project.Enums.Control
         public const string Extract_SwitchFunction = "Extract_SwitchFunction";
         public const string Reinstall_MainView = "Reinstall_MainView";
         public const string Repair_MainView = "Repair_MainView";
+        public const string Recover_SwitchFunction = "Recover_SwitchFunction";
+        public const string DataManager_SwitchFunction = "DataManager_SwitchFunction";
     }
 }

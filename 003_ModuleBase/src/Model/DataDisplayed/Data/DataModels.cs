@@ -1,4 +1,6 @@
 using Project.Enums.Data;
+using Service.Export.Model.SocailModel;
+using System.Collections.ObjectModel;
 using System.Windows.Media;
 
 namespace Module.Base.Model.DataDisplayed.Data
@@ -42,6 +44,17 @@ namespace Module.Base.Model.DataDisplayed.Data
         public string AttacmentUrl { get; set; }
 
         public string MsgText { get; set; }
+
+        public MsgTypeEnum MsgType { get; set; }
+
+        public int MsgStatus { get; set; }
+
+        /// <summary>
+        /// Seconds of a voice or video message.
+        /// </summary>
+        public int Duration { get; set; }
+
+        public ObservableCollection<VoteData> VoteDatas { get; set; }
 
         /// <summary>
         /// The colour of the sender's name in a group chat.
@@ -122,6 +135,16 @@ namespace Module.Base.Model.DataDisplayed.Data
         {
             ItemType = DataCategory.Call;
         }
+
+        public DataCallLog(MsgTypeEnum callType) : this()
+        {
+            CallType = callType;
+        }
+
+        /// <summary>
+        /// CallType_IN or CallType_OUT.
+        /// </summary>
+        public MsgTypeEnum CallType { get; set; }
 
         public string PhoneNumber { get; set; }
 

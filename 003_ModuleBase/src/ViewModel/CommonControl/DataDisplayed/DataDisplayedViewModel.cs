@@ -3,6 +3,7 @@ using Module.Base.Model.DataDisplayed.Data;
 using Module.Base.ViewModel.Module;
 using Prism.Commands;
 using Prism.Regions;
+using Service.Export.Model.SocailModel;
 using Project.Enums.Data;
 using System;
 using System.Collections.Generic;
@@ -201,6 +202,18 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
                 colors[account] = brush;
             }
             msg.AccountColor = brush;
+        }
+
+        /// <summary>
+        /// The line under a chat's title: its last message, after the sender's name in a group;
+        /// the kind of the message when it has no text.
+        /// </summary>
+        public string CreateChatDes(bool isGroup, SocialMsgModel last)
+        {
+            if (last == null)
+                return string.Empty;
+            string text = string.IsNullOrEmpty(last.MsgText) ? "[" + last.MsgType + "]" : last.MsgText;
+            return isGroup && !last.IsSend && !string.IsNullOrEmpty(last.FromAccountName) ? last.FromAccountName + ": " + text : text;
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using Prism.Regions;
 using Project.AndroidData.Connect;
 using Project.Enums;
 using Service.Android.Connection;
+using Service.Apple;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Media;
@@ -193,6 +194,8 @@ namespace Module.Base.ViewModel.CommonControl.Guide
             {
                 SourceAllDevice.Clear();
                 foreach (AdbDevice device in AndroidConnect.Instance.GetAllDevices())
+                    SourceAllDevice.Add(new DeviceModel(device));
+                foreach (AppleDevice device in AppleDeviceManager.Instance.GetAllDevices())
                     SourceAllDevice.Add(new DeviceModel(device));
                 SourceSelectedDevice = SourceAllDevice.FirstOrDefault();
                 TargetSelectedDevice = SourceAllDevice.Skip(1).FirstOrDefault();
