@@ -43,7 +43,7 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
 
         public string DataDisplayedRegionName { get; set; }
 
-        private bool _isShowToPC;
+        private bool _isShowToPC = true;
         public bool IsShowToPC
         {
             get { return _isShowToPC; }
