@@ -1,5 +1,4 @@
 using Module.Base.Model.Parameter;
-using Module.Base.ViewModel.RecoveryHistory;
 using Project.AndroidData.Connect;
 using Project.Enums.Data;
 using static Module.Base.Model.Parameter.ModuleParameterBase;

@@ -1,4 +1,3 @@
-using Module.Base.Controls.Form;
 using Module.Base.Enums;
 using Module.Base.Model.Parameter;
 using Module.Base.Utilities;
@@ -6,7 +5,6 @@ using Module.Base.View.Animation;
 using Module.Base.View.ConfirmWindow;
 using Module.Base.ViewModel.Complete;
 using Module.Repair.Model;
-using OnLineData.Config;
 using Project.Enums.Control;
 using Project.Enums.Data;
 using System;

@@ -288,10 +288,11 @@ namespace Module.Repair.ViewModel
             this.IsShowStopButton = true;
             this.IsWaittingAnimation = false;
 
-            // Percentage is rounded to two decimals, e.g. 3 of 8 units gives 37.5.
-            this.TransmissionProgress = Math.Round((obj/obj2)* 100, 2);
+            // obj is the percent done and obj2 the total size in bytes; the percentage is rounded
+            // to two decimals and the received size follows from it.
+            this.TransmissionProgress = Math.Round(obj, 2);
             string totalSize = UnitTool.GetFileSizeString((long)Math.Ceiling(obj2), 2);
-            string recived = UnitTool.GetFileSizeString((long)Math.Floor(obj), 2);
+            string recived = UnitTool.GetFileSizeString((long)Math.Floor(obj2 * obj / 100), 2);
 
             this.TransmissionProgressTip = this.GetResourceValue("Download_Rom_Progress").Format(recived, totalSize, this.TransmissionProgress.ToString("0.00"));
         }

@@ -1,19 +1,13 @@
-using Core.Connection.Android;
-using Core.Connection.Model;
-using DroidKit.Event;
 using Module.Base.Model;
 using Module.Base.Model.Parameter;
-using Module.Base.Utility.DeviceImageUtilities;
 using Module.Base.ViewModel.DialogWindow;
 using Module.Repair.Model;
 using Prism.Commands;
 using Prism.Regions;
-using Project.ADBTool;
 using Project.AndroidData.Connect;
 using Project.Enums.Control;
 using Service.Android.Connection;
 using System;
-using System.LogMessage;
 using System.Windows;
 using Utilities.ThreadInvoke;
 
@@ -84,7 +78,7 @@ namespace Module.Repair.ViewModel
                 }
 
                 repairModuleParameter.adbDevice = androidConnect.GetSamsungDevice;
-                RequestNavigate(RegionName.Repair_MainView, NavigationName.Repair_Detect);
+                RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_Detect);
             }
             else if (androidConnect.IsHasUsbSamsungDevice)
             {
@@ -115,7 +109,7 @@ namespace Module.Repair.ViewModel
 
                        GuideParameter guideParameter = new GuideParameter()
                        {
-                           PreRegionName = RegionName.Repair_MainView,
+                           PreRegionName = RegionNames.Repair_MainView,
                            PreViewName = NavigationName.Repair_MainView,
                            BrandEnum = Module.Base.Enums.BrandEnum.Samsung,
                        };
@@ -130,11 +124,11 @@ namespace Module.Repair.ViewModel
                            repairModuleParameter.usbDevice = androidConnect.GetSamsungUsbDevice;
                            repairModuleParameter.SamRomModel = this.samRomModel;
 
-                           RequestNavigate(RegionName.Repair_MainView, NavigationName.Repair_Detect);
+                           RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_Detect);
                        }
                        else
                        {
-                           RequestNavigate(RegionName.Repair_MainView, NavigationName.Repair_MainView_1);
+                           RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_MainView_1);
                        }
                    });
                 },
@@ -208,13 +202,13 @@ namespace Module.Repair.ViewModel
             repairModuleParameter.DeviceBrand = Module.Base.Enums.BrandEnum.Samsung;
             GuideParameter guideParameter = new GuideParameter()
             {
-                PreRegionName = Project.Enums.Control.RegionName.Repair_MainView,
+                PreRegionName = Project.Enums.Control.RegionNames.Repair_MainView,
                 PreViewName = Project.Enums.Control.NavigationName.Repair_MainView,
                 BrandEnum = Module.Base.Enums.BrandEnum.Samsung,
             };
             this.AddNavigateParameter(NavigationParameter.GuideParameter, guideParameter);
 
-            RequestNavigate(RegionName.Repair_MainView, NavigationName.Repair_MainView_1);
+            RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_MainView_1);
         }
 
         /// <summary>
@@ -231,13 +225,13 @@ namespace Module.Repair.ViewModel
             repairModuleParameter.DeviceBrand = brandType;
             GuideParameter guideParameter = new GuideParameter()
             {
-                PreRegionName = RegionName.Repair_MainView,
+                PreRegionName = RegionNames.Repair_MainView,
                 PreViewName = NavigationName.Repair_MainView,
                 BrandEnum = brandType,
                 IsFixXiaomi = true
             };
             this.AddNavigateParameter(NavigationParameter.GuideParameter, guideParameter);
-            RequestNavigate(RegionName.Repair_MainView, NavigationName.Repair_MainView_1);
+            RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_MainView_1);
         }
         #endregion
         #endregion

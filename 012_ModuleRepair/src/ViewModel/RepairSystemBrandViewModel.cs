@@ -14,7 +14,6 @@ using Core.Samsung.Model;
 using System.Windows;
 using System.Windows.Controls;
 using Module.Repair.Model;
-using Module.Base.Utility.WpfUtility;
 using Utilities.Win32;
 using Utilities.ThreadInvoke;
 
@@ -94,7 +93,7 @@ namespace Module.Repair.ViewModel
         {
             (ModuleParameter as RepairModuleParameter).SamRomModel = null;
             (ModuleParameter as RepairModuleParameter).WebSamRomModel = null;
-            RequestNavigate(RegionName.Repair_MainView, NavigationName.Repair_MainView);
+            RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_HomeView);
         }
 
         #region 事件處理
@@ -138,7 +137,7 @@ namespace Module.Repair.ViewModel
                                    RepairModuleParameter repairModuleParameter = ModuleParameter as RepairModuleParameter;
                                    repairModuleParameter.IsTransferSuccess = false;
 
-                                   RequestNavigate(RegionName.Repair_MainView, NavigationName.InstallDriver);
+                                   RequestNavigate(RegionNames.Repair_MainView, NavigationName.InstallDriver);
                                });
                                 return;
                             }
@@ -165,7 +164,7 @@ namespace Module.Repair.ViewModel
                                 FunctionInvoke.InvokeByMainThread(
                                action: () =>
                                {
-                                   RequestNavigate(RegionName.Repair_MainView, NavigationName.Repair_MainView_2);
+                                   RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_MainView_2);
                                });
                             }
                             else
@@ -189,7 +188,7 @@ namespace Module.Repair.ViewModel
                                         // InvokeByMainThread.
                                         IsLoading = false;
                                         (ModuleParameter as RepairModuleParameter).WebPhoneModel = "SM-" + AndroidSystemVersion.Substring(0, AndroidSystemVersion.Length - 8);
-                                        RequestNavigate(RegionName.Repair_MainView, NavigationName.Repair_Phone_Model_Select);
+                                        RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_Phone_Model_Select);
                                     }
                                     else
                                     {
@@ -203,7 +202,7 @@ namespace Module.Repair.ViewModel
                                             (ModuleParameter as RepairModuleParameter).WebSamRomModel.Region = webExistRomInfo.Region;
                                             (ModuleParameter as RepairModuleParameter).WebSamRomModel.Model = webExistRomInfo.Model;
 
-                                            RequestNavigate(RegionName.Repair_MainView, NavigationName.Repair_Phone_Model_Select);
+                                            RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_Phone_Model_Select);
                                         });
                                     }
                                 }

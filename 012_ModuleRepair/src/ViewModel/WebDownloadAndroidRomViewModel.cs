@@ -1,4 +1,3 @@
-using DroidKit.Enum;
 using Module.Base.Enums;
 using Module.Base.Model.Parameter;
 using Module.Base.Utilities;
@@ -155,9 +154,9 @@ namespace Module.Repair.ViewModel
                         (ModuleParameter as RepairModuleParameter).romPath = fileInfo.FullName;
                         GuideParameter guideParameter = new GuideParameter()
                         {
-                            PreRegionName = RegionName.Repair_MainView,
+                            PreRegionName = RegionNames.Repair_MainView,
                             PreViewName = NavigationName.Repair_Web_Download_Rom,
-                            NextRegionName = RegionName.Repair_MainView,
+                            NextRegionName = RegionNames.Repair_MainView,
                             NextViewName = NavigationName.Repair_Erase_Android_Device,
                         };
                         AddNavigateParameter(NavigationParameter.Parameter, guideParameter);
@@ -167,7 +166,7 @@ namespace Module.Repair.ViewModel
                         {
                             return;
                         }
-                        RequestNavigate(RegionName.Repair_MainView, NavigationName.Repair_Repair_Android);
+                        RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_Repair_Android);
                     });
                 });
                 return;
@@ -219,22 +218,22 @@ namespace Module.Repair.ViewModel
                                 // there.
                                 GuideParameter guideParameter = new GuideParameter()
                                 {
-                                    PreRegionName = RegionName.Repair_MainView,
+                                    PreRegionName = RegionNames.Repair_MainView,
                                     PreViewName = NavigationName.Repair_Web_Download_Rom,
-                                    NextRegionName = RegionName.Repair_MainView,
+                                    NextRegionName = RegionNames.Repair_MainView,
                                     NextViewName = NavigationName.Repair_Erase_Android_Device,
                                     IsFixXiaomi = true,
                                     BrandEnum = repairModuleParameter.DeviceBrand
                                 };
                                 AddNavigateParameter(NavigationParameter.Parameter, guideParameter);
-                                RequestNavigate(RegionName.Repair_MainView, NavigationName.Repair_Repair_Android);
+                                RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_Repair_Android);
                             }
                         }
                         else
                         {
                             // The device is ready in flash mode, so the flow goes straight to the
                             // erase page.
-                            RequestNavigate(RegionName.Repair_MainView, NavigationName.Repair_Erase_Android_Device);
+                            RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_Erase_Android_Device);
                         }
                     }
                     Loading = false;
@@ -274,7 +273,7 @@ namespace Module.Repair.ViewModel
         {
             (ModuleParameter as RepairModuleParameter).SamRomModel = null;
             (ModuleParameter as RepairModuleParameter).WebSamRomModel = null;
-            RequestNavigate(RegionName.Repair_MainView, NavigationName.Repair_Guide_Device);
+            RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_Guide_Device);
         }
 
         /// <summary>

@@ -66,7 +66,7 @@ namespace Module.Repair.ViewModel.Guide
                                 (ModuleParameter as RepairModuleParameter).WebSamRomModel.MODEMVersion = _samsungRomModel.MODEMVersion;
                                 (ModuleParameter as RepairModuleParameter).WebSamRomModel.Region = _samsungRomModel.Region;
                                 (ModuleParameter as RepairModuleParameter).WebSamRomModel.Model = _samsungRomModel.Model;
-                                RequestNavigate(RegionName.Repair_MainView, NavigationName.Repair_Web_Download_Rom);
+                                RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_Web_Download_Rom);
                             }
                             else
                             {
@@ -78,7 +78,7 @@ namespace Module.Repair.ViewModel.Guide
                                     (ModuleParameter as RepairModuleParameter).WebSamRomModel.MODEMVersion = webExistRomInfo.ModemCP;
                                     (ModuleParameter as RepairModuleParameter).WebSamRomModel.Region = webExistRomInfo.Region;
                                     (ModuleParameter as RepairModuleParameter).WebSamRomModel.Model = webExistRomInfo.Model;
-                                    RequestNavigate(RegionName.Repair_MainView, NavigationName.Repair_Web_Download_Rom);
+                                    RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_Web_Download_Rom);
                                 });
                             }
                         });
@@ -93,7 +93,7 @@ namespace Module.Repair.ViewModel.Guide
                     _samsungRomModel.Region = romInfo.Region;
                     (ModuleParameter as RepairModuleParameter).SamRomModel = _samsungRomModel;
                     (ModuleParameter as RepairModuleParameter).IsRetry = false;
-                    RequestNavigate(RegionName.Repair_MainView, NavigationName.Repair_Android_Connect);
+                    RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_Android_Connect);
                 }
                 
             });
@@ -176,7 +176,7 @@ namespace Module.Repair.ViewModel.Guide
         {
             (ModuleParameter as RepairModuleParameter).SamRomModel = null;
             (ModuleParameter as RepairModuleParameter).WebSamRomModel = null;
-            RequestNavigate(RegionName.Repair_MainView, NavigationName.Repair_Guide_Device);
+            RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_Guide_Device);
         }
 
         bool isLoading;

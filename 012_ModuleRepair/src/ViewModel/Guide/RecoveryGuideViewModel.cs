@@ -61,13 +61,13 @@ namespace Module.Repair.ViewModel.Guide
                         // The brand is stored only after a successful check, so a failed check
                         // leaves DeviceBrand unchanged.
                         par.DeviceBrand = GuideParameter.BrandEnum;
-                        RequestNavigate(RegionName.Repair_MainView, NavigationName.Repair_Android_Connect);
+                        RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_Android_Connect);
                         IsLoading = false;
                     });
                     break;
                 default:
                     par.DeviceBrand = BrandEnum.Samsung;
-                    RequestNavigate(RegionName.Repair_MainView, NavigationName.Repair_Guide_Rom);
+                    RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_Guide_Rom);
                     break;
             }
         }
