@@ -18,8 +18,9 @@ namespace Module.Repair
         public override void OnRegisterTypes()
         {
             // The brand picker is a dialog window, not a navigation target, so it is registered as
-            // a dialog.
-            RegisterDialog<View.Windows.SelectBrandView, ViewModel.Windows.SelectBrandViewModel>(DialogWindowName.SelectBrandWindow);
+            // a dialog, under the name the repair home page opens it by.
+            RegisterDialog<View.Windows.SelectBrandView, ViewModel.Windows.SelectBrandViewModel>(DialogWindowName.OtherDeviceBrandSelect);
+            RegisterDialog<View.Windows.OtherDeviceRedirectRefurbishView, Base.ViewModel.DialogWindow.DialogWindowBase>(DialogWindowName.OtherDeviceRedirectRefurbishWindow);
             //Main
             RegisterForNavigation<MainView, MainViewModel>(NavigationName.Repair_MainView);
             RegisterForNavigation<View.RepairHomeView, ViewModel.RepairHomeViewModel>(NavigationName.Repair_HomeView);
