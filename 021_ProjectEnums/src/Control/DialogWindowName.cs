@@ -5,6 +5,8 @@ namespace Project.Enums.Control
     /// </summary>
     public enum DialogWindowName
     {
-        CouponWindow
+        CouponWindow,
+        OtherDeviceBrandSelect,
+        OtherDeviceRedirectRefurbishWindow
     }
 }

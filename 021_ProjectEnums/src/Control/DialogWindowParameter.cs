@@ -5,6 +5,9 @@ namespace Project.Enums.Control
     /// </summary>
     public enum DialogWindowParameter
     {
-        text
+        text,
+        DeviceBrandModel,
+        FeedBackWindowType,
+        FeedBackWindow = FeedBackWindowType
     }
 }
