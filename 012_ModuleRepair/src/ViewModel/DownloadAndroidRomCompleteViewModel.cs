@@ -56,6 +56,7 @@ namespace Module.Repair.ViewModel
             switch (_brand)
             {
                 case BrandEnum.Xiaomi:
+                case BrandEnum.Redmi:
                 case BrandEnum.Indian:
                 case BrandEnum.Motorola:
                     // Ignores repeat clicks while the device check is still running.

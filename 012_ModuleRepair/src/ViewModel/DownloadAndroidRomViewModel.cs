@@ -111,9 +111,10 @@ namespace Module.Repair.ViewModel
 
             switch (this.RepairModuleParameter.DeviceBrand)
             {
-                // These three brands share the FixM download path; every other brand, including
+                // These brands share the FixM download path; every other brand, including
                 // unknown ones, takes the Samsung path.
                 case Base.Enums.BrandEnum.Xiaomi:
+                case Base.Enums.BrandEnum.Redmi:
                 case Base.Enums.BrandEnum.Nokia:
                 case Base.Enums.BrandEnum.Motorola:
                     this.DownloadXiaomi();

@@ -78,6 +78,7 @@ namespace Module.Repair.ViewModel
             switch (repairModuleParameter.DeviceBrand)
             {
                 case Base.Enums.BrandEnum.Xiaomi:
+                case Base.Enums.BrandEnum.Redmi:
                 case Base.Enums.BrandEnum.Nokia:
                 case Base.Enums.BrandEnum.Motorola:
                     isSamsungFalsh = false;
