@@ -33,6 +33,8 @@ namespace Module.Repair
             RegisterForNavigation<View.DownloadAndroidRomCompleteView, ViewModel.DownloadAndroidRomCompleteViewModel>(NavigationName.Repair_DownloadAndroidRomCompleteView);
             RegisterForNavigation<View.FlashRomView, ViewModel.FlashRomViewmodel>(NavigationName.Repair_FlashRomView);
             RegisterForNavigation<View.FlashRomCompleteView, ViewModel.FlashRomCompleteViewModel>(NavigationName.Repair_FlashRomCompleteView);
+            // The download-mode guide is Module.Base's, before the flash.
+            RegisterForNavigation<View.Guide.FlashGuideView, Base.ViewModel.CommonControl.Guide.FlashGuideViewModel>(NavigationName.Repair_RepairFeatureView);
 
             // Each service is registered as one instance built here, so every resolver shares that
             // object for the module's lifetime.
