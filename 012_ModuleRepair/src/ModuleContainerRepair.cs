@@ -34,7 +34,7 @@ namespace Module.Repair
             RegisterForNavigation<View.FlashRomView, ViewModel.FlashRomViewmodel>(NavigationName.Repair_FlashRomView);
             RegisterForNavigation<View.FlashRomCompleteView, ViewModel.FlashRomCompleteViewModel>(NavigationName.Repair_FlashRomCompleteView);
             // The download-mode guide is Module.Base's, before the flash.
-            RegisterForNavigation<View.Guide.FlashGuideView, Base.ViewModel.CommonControl.Guide.FlashGuideViewModel>(NavigationName.Repair_RepairFeatureView);
+            RegisterForNavigation<Base.View.Guide.FlashGuideView, Base.ViewModel.CommonControl.Guide.FlashGuideViewModel>(NavigationName.Repair_RepairFeatureView);
 
             // Each service is registered as one instance built here, so every resolver shares that
             // object for the module's lifetime.
