@@ -18,7 +18,7 @@ namespace Module.Repair.View
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            (DataContext as MainViewModel)?.CommandLoaded.Execute();
+            (DataContext as MainViewModel)?.CommandLoaded.Execute(null);
         }
     }
 }

@@ -2,7 +2,6 @@ using Module.Base.Enums;
 using Module.Base.Model.Parameter;
 using Module.Base.Utilities;
 using Module.Base.View.Animation;
-using Module.Base.View.ConfirmWindow;
 using Module.Base.ViewModel.Complete;
 using Module.Repair.Model;
 using Project.Enums.Control;

@@ -16,7 +16,7 @@ namespace Module.Repair.View.Guide
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            (DataContext as RecoveryGuideViewModel)?.CommandLoaded.Execute();
+            (DataContext as RecoveryGuideViewModel)?.CommandLoaded.Execute(null);
         }
     }
 }

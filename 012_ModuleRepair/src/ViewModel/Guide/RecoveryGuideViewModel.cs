@@ -42,11 +42,11 @@ namespace Module.Repair.ViewModel.Guide
                         var fix = Service.Android.Fix.FixM.NewInstance;
                         ret = fix.CheckFlashModeDevice(out onlyOneDevice); 
                     },
-                    (string error) =>
+                    errorCallback: (string error) =>
                     {
                         WriteWarning($"check device mode ex: {error}");
                     },
-                    (bool final) =>
+                    callback: (bool final) =>
                     {
                         ModuleParameter.NavigationBarVM.IsHomeButtonEnabled = true;
                         ModuleParameter.NavigationBarVM.IsBackButtonEnabled = true;

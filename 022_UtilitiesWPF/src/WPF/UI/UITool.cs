@@ -1,4 +1,7 @@
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Input;
 using System.Windows.Media;
 
 namespace Utilities.WPF.UI
@@ -13,6 +16,27 @@ namespace Utilities.WPF.UI
         {
             Rect rect = new Rect(margin, margin, element.ActualWidth - 2 * margin, element.ActualHeight - 2 * margin);
             element.Clip = new RectangleGeometry(rect, cornerRadius.TopLeft, cornerRadius.TopLeft);
+        }
+
+        /// <summary>
+        /// A wrapping text block of text in foreground, where placeholder stands for a button
+        /// showing linkText (in the style under styleKey) that runs command.
+        /// </summary>
+        public static TextBlock CreateClickTextBlock(string text, Brush foreground, string placeholder, string linkText, ICommand command, string styleKey, Thickness margin = default)
+        {
+            TextBlock block = new TextBlock { Foreground = foreground, TextWrapping = TextWrapping.Wrap };
+            string[] parts = text.Split(new[] { placeholder }, System.StringSplitOptions.None);
+            for (int i = 0; i < parts.Length; i++)
+            {
+                if (i > 0)
+                {
+                    Button link = new Button { Content = linkText, Command = command, Margin = margin };
+                    link.SetResourceReference(FrameworkElement.StyleProperty, styleKey);
+                    block.Inlines.Add(new InlineUIContainer(link));
+                }
+                block.Inlines.Add(new Run(parts[i]));
+            }
+            return block;
         }
     }
 }
