@@ -1,3 +1,6 @@
+using System;
+using System.Globalization;
+
 namespace Utilities.UnitConversion
 {
     public static class UnitTool
@@ -5,19 +8,18 @@ namespace Utilities.UnitConversion
         private static readonly string[] Units = { "B", "KB", "MB", "GB", "TB" };
 
         /// <summary>
-        /// A byte count in the largest unit that keeps it at 1 or more, with the given number of
-        /// decimals, e.g. 1572864 with 2 gives "1.50 MB".
+        /// A size in bytes as text in the largest fitting unit, e.g. "1.5 MB".
         /// </summary>
-        public static string GetFileSizeString(long bytes, int decimals)
+        public static string GetFileSizeString(long bytes, int decimals = 1)
         {
             double size = bytes;
             int unit = 0;
-            while (size >= 1024 && unit < Units.Length - 1)
+            while (Math.Abs(size) >= 1024 && unit < Units.Length - 1)
             {
                 size /= 1024;
                 unit++;
             }
-            return size.ToString("F" + decimals) + " " + Units[unit];
+            return Math.Round(size, decimals).ToString(CultureInfo.InvariantCulture) + " " + Units[unit];
         }
     }
 }
