@@ -6,7 +6,23 @@ namespace Project.Enums.Control
     public enum DialogWindowName
     {
         CouponWindow,
+        ConnectDeviceWindow,
+        CheckUpdateWindow,
+        ExportFomatWindow,
+        Failed_Reason_Window,
+        MainLimit,
+        Optionsmanagement_panel,
         OtherDeviceBrandSelect,
-        OtherDeviceRedirectRefurbishWindow
+        OtherDeviceRedirectRefurbishWindow,
+        PdfTip,
+        Preferences,
+        RecoverDeviceHint,
+        RecoverDeviceSelect,
+        RecoverSwitch,
+        SelectBrandWindow,
+        SelectSamsungProcessWindow,
+        SwitchLanguageWindow,
+        TrustAndroidWindow,
+        UpdateWindow
     }
 }

@@ -6,8 +6,15 @@ namespace Project.Enums.Control
     public enum DialogWindowParameter
     {
         text,
+        AdbDevice,
+        CouponUrl,
+        CurrentDevice,
         DeviceBrandModel,
+        ExpiredProduct,
         FeedBackWindowType,
-        FeedBackWindow = FeedBackWindowType
+        FeedBackWindow = FeedBackWindowType,
+        HideMessageBar,
+        LimitPageMode,
+        TransferData
     }
 }

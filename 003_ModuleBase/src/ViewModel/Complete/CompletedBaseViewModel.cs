@@ -1,28 +1,17 @@
-using Module.Base.Delegate.Control;
-using Module.Base.Delegate.Control.Event;
-using Module.Base.Extensions;
 using Module.Base.Utilities;
 using Prism.Commands;
 using Prism.Events;
-using Prism.Interactivity.InteractionRequest;
 using Prism.Regions;
 using Prism.Services.Dialogs;
 using Project.Enums.Application;
 using Project.Enums.Control;
 using Project.Enums.Control.ConfirmWindow;
 using Project.Events.EnableChanged;
-using Service.Core.AppInstall;
-using Service.Core.Channel.Supports;
-using Service.Core.Tool;
-using Ultiliy.IO;
 using System;
 using System.Linq;
 using System.Reflection;
 using System.Web;
-using Ultiliy.Caches;
-using Service.Core.Complete.Tool;
 using Project.Enums;
-using Project.Enums.WhatsApp;
 using Utilities.TWeb;
 using Utilities.AppTool;
 
@@ -267,15 +256,6 @@ namespace Module.Base.ViewModel.Complete
             this.ModuleParameter.NavigationBarVM.IsHomeButtonEnabled = true;
             this.ModuleParameter.NavigationBarVM.IsBackButtonEnabled = true;
 
-            if (this.ModuleParameter.IsTransferSuccess == true)
-            {
-                CompleteAnimation = new View.Animation.AnimationFinishedSuccessView();
-            }
-            else
-            {
-                CompleteAnimation = new View.Animation.AnimationFinishedFailedView();
-            }
-
             this.TotalCount = ResultDataManager.Instance.TotalCount;
             this.SuccessCount = ResultDataManager.Instance.SuccessCount;
             this.FailedCount = ResultDataManager.Instance.FailedCount;
@@ -294,6 +274,14 @@ namespace Module.Base.ViewModel.Complete
             if (ViewModelBase.CurrentModuleName == NavigationName.Backups_WhatsApp_Restore && this.ModuleParameter.IsTransferSuccess == true && this.SuccessCount == 0)
             {
                 this.ModuleParameter.IsTransferSuccess = false;
+            }
+            if (this.ModuleParameter.IsTransferSuccess == true)
+            {
+                CompleteAnimation = new View.Animation.AnimationFinishedSuccessView();
+            }
+            else
+            {
+                CompleteAnimation = new View.Animation.AnimationFinishedFailedView();
             }
             switch (ViewModelBase.CurrentModuleName)
             {
