@@ -5,7 +5,9 @@ using Module.Base.View.Preferences;
 using Module.Base.ViewModel.CommonControl.Guide;
 using Module.Base.ViewModel.DialogWindow.Activation.Preferences;
 using Module.Base.ViewModel.Limit;
+using Module.Repair;
 using Prism.Ioc;
+using Prism.Modularity;
 using Prism.Regions;
 using Prism.Unity;
 using Project.Enums.Control;
@@ -34,6 +36,11 @@ namespace Project.Shell
         /// </summary>
         public const string MainRegion = "MainRegion";
 
+        /// <summary>
+        /// The module containers the start loads: each registers its pages, dialogs and services.
+        /// </summary>
+        private readonly IModule[] _modules = { new ModuleContainerRepair() };
+
         protected override void OnStartup(StartupEventArgs e)
         {
             FunctionInvoke.MainContext = new DispatcherSynchronizationContext(Dispatcher);
@@ -57,6 +64,12 @@ namespace Project.Shell
             // The free-use limit and activation dialog, and the licence preferences.
             containerRegistry.RegisterDialog<MainLimitView, MainLimitViewModel>(DialogWindowName.MainLimit.ToString());
             containerRegistry.RegisterDialog<PrefernecesView, PrefernecesViewModel>(DialogWindowName.Preferences.ToString());
+
+            // The modules' pages, dialogs and services.
+            foreach (IModule module in _modules)
+            {
+                module.RegisterTypes(containerRegistry);
+            }
         }
 
         protected override Window CreateShell()
@@ -70,6 +83,10 @@ namespace Project.Shell
         /// </summary>
         protected override void OnInitialized()
         {
+            foreach (IModule module in _modules)
+            {
+                module.OnInitialized(Container);
+            }
             Container.Resolve<IRegionManager>().RequestNavigate(MainRegion, NavigationName.ModuleEntry_HomePage);
             base.OnInitialized();
             AndroidConnect.Instance.MonitorConnection();
