@@ -147,6 +147,15 @@ namespace Project.Shell.View
             MouseLeaveChangeButtonStaus(this.DeviceData, ButtonStatus.Normal);
         }
 
+        /// <summary>
+        /// The Repair tile opens the repair module in the main window's region.
+        /// </summary>
+        private void Repair_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModelBase.CurrentModuleName = NavigationName.Module_SystemRepair;
+            ServiceLocator.Current.GetInstance<IRegionManager>().RequestNavigate(App.MainRegion, NavigationName.Repair_MainView);
+        }
+
         #region 动画设置
 
         private void MouseEnterChangeButtonStaus(object sender, ButtonStatus toStatus)
