@@ -90,5 +90,30 @@ namespace Core.AndroidSupport.AdbTool
             string[] empty = { "", "ABSENT", "NOT_READY", "UNKNOWN" };
             return state.Split(',').Any(s => !empty.Contains(s.Trim().ToUpper()));
         }
+
+        private static readonly Regex SimContactRegex = new Regex(@"^Row: \d+ name=(.*), number=([^,]*)");
+
+        /// <summary>
+        /// The contacts stored on the phone's SIM card (the ADN records of the icc provider), in
+        /// the order the card holds them; empty when there is no SIM or the phone does not answer.
+        /// </summary>
+        public static List<(string Name, string Number)> QuerySimContacts(string serialNumber)
+        {
+            List<(string Name, string Number)> contacts = new List<(string Name, string Number)>();
+            foreach (string line in Execute("-s \"" + serialNumber + "\" shell content query --uri content://icc/adn").Split('\n'))
+            {
+                Match match = SimContactRegex.Match(line.Trim());
+                if (match.Success)
+                {
+                    contacts.Add((NullToEmpty(match.Groups[1].Value), NullToEmpty(match.Groups[2].Value)));
+                }
+            }
+            return contacts;
+        }
+
+        private static string NullToEmpty(string value)
+        {
+            return value == "NULL" || value == "null" ? "" : value;
+        }
     }
 }
