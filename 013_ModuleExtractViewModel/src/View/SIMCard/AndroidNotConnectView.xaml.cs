@@ -1,0 +1,13 @@
+namespace Module.Extract.View.SIMCard
+{
+    public partial class AndroidNotConnectView
+    {
+        /// <summary>
+        /// Code-behind only loads the XAML; the behaviour lives in the view model.
+        /// </summary>
+        public AndroidNotConnectView()
+        {
+            InitializeComponent();
+        }
+    }
+}

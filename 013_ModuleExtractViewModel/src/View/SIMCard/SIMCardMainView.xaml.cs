@@ -1,0 +1,13 @@
+namespace Module.Extract.View.SIMCard
+{
+    public partial class SIMCardMainView
+    {
+        /// <summary>
+        /// Code-behind only loads the XAML; the behaviour lives in the view model.
+        /// </summary>
+        public SIMCardMainView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Module.Extract.View.SystemBrokenPhone
+{
+    public partial class WebDownloadAndroidRomView
+    {
+        /// <summary>
+        /// Code-behind only loads the XAML; the behaviour lives in the view model.
+        /// </summary>
+        public WebDownloadAndroidRomView()
+        {
+            InitializeComponent();
+        }
+    }
+}
