@@ -1,6 +1,8 @@
 using Core.Samsung.Interface;
 using Core.Samsung.Service;
 using Module.Base;
+using Module.Base.View.Guide;
+using Module.Base.ViewModel.CommonControl.Guide;
 using Module.Extract.Service;
 using Module.Extract.View;
 using Module.Extract.View.SIMCard;
@@ -43,6 +45,7 @@ namespace Module.Extract
             RegisterForNavigation<DownloadAndroidRomView, DownloadAndroidRomViewModel>(NavigationName.DownloadAndroidRom);
             RegisterForNavigation<ReinstallRomPathConfirmView, ReinstallRomPathConfirmViewModel>(NavigationName.ReinstallRomPathConfirm);
             // The download-mode guide leads to the flash.
+            RegisterForNavigation<FlashGuideView, FlashGuideViewModel>(NavigationName.Extract_GuidePage);
             RegisterForNavigation<FlashRomView, FlashRomViewmodel>(NavigationName.Extract_IntoDownloadMode_tips);
             RegisterForNavigation<FlashRomCompleteView, FlashRomCompleteViewModel>(NavigationName.FlashRomComplete);
 

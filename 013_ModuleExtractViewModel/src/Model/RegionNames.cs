@@ -1,3 +1,7 @@
+// The pages import Module.Extract.Model beside Project.Enums.Control, which holds the program's
+// region names: an unqualified RegionNames in them is the module's.
+global using RegionNames = Module.Extract.Model.RegionNames;
+
 namespace Module.Extract.Model
 {
     /// <summary>
@@ -8,6 +12,6 @@ namespace Module.Extract.Model
         /// <summary>
         /// Where the pages of the chosen function are shown.
         /// </summary>
-        public const string ExtractSwitchFunction = "Extract_SwitchFunction";
+        public const string ExtractSwitchFunction = Project.Enums.Control.RegionNames.Extract_SwitchFunction;
     }
 }

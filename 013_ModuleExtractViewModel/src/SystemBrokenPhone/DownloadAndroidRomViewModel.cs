@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using System.IO;
-using Core.Connection.Model.ConnectionModel;
 using Core.Samsung.Enums;
 using Core.Samsung.Interface;
 using Core.Samsung.Model;
@@ -13,7 +12,6 @@ using Module.Extract.View.SystemBrokenPhone;
 using Prism.Regions;
 using Project.Enums.Control;
 using Project.Enums.Control.ConfirmWindow;
-using Utilities.Exceptions;
 using Utilities.ThreadInvoke;
 using Core.Tracing.Enum;
 using Utilities;
@@ -157,7 +155,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             if (TransmissionProgress < 99 && !_samsungService.CheckRomCompleteness(fileRomPath))
             {
                 ModuleParameter.SubmitAction(EventAction.BreakingToPhonePturn, TrackingLableType.Android_Downloadrom, "Partial Success", (ModuleParameter as ExtractModuleParameter).SelectedTypeString);
-                DirectoryTool.DeleteFolder(new FileInfo(fileRomPath).DirectoryName, null);
+                DirectoryTool.DeleteFolder(new FileInfo(fileRomPath).DirectoryName);
 
                 fileRomPath = DownloadRom(romPath);
                 if (_isCancel)

@@ -1,6 +1,5 @@
 using Module.Base.Model.DataDisplayed;
 using Module.Base.Model.Parameter;
-using Module.Base.Model.Parameter.Base;
 using Module.Base.Model.Parameter.Navigate;
 using Module.Base.Utilities;
 using Module.Base.View.Animation;

@@ -1,5 +1,4 @@
 using System;
-using Core.Connection.Model.ConnectionModel;
 using Core.Samsung.Interface;
 using Core.Samsung.Model;
 using Module.Base.Model.DataDisplayed;

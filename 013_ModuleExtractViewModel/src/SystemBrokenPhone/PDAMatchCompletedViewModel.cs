@@ -8,12 +8,10 @@ using Prism.Regions;
 using Project.AndroidData.Connect;
 using Project.Enums.Control;
 using System;
-using Core.Connection.Model.ConnectionModel;
 using Module.Base.Utilities;
 using Service.Android;
 using Service.Android.Connection;
 using Service.Android.Rom.Model;
-using Utilities.Exceptions;
 using Utilities.ThreadInvoke;
 using Core.Tracing.Enum;
 
@@ -73,9 +71,9 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             }
 
             var device = _parameter?.adbDevice;
-            // A phone in MTP mode is read over ADB on a worker thread. An empty PDA result sends
+            // A phone on adb is read over it on a worker thread. An empty PDA result sends
             // the user back.
-            if (device != null && device.Status == DeviceStatus.MTP)
+            if (device != null && device.Status == DeviceStatus.Driver)
             {
                 IsLoading = true;
                 FunctionInvoke.InvokeByThread(

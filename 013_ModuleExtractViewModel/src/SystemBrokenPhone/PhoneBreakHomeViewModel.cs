@@ -1,7 +1,5 @@
 using Module.Base.Enums;
-using Module.Base.ModuleManager;
 using Module.Base.Model;
-using Module.Base.Model.ConfirmWindow;
 using Module.Base.Model.DataDisplayed;
 using Module.Base.Model.Parameter;
 using Module.Base.Utilities;
@@ -13,10 +11,8 @@ using Prism.Commands;
 using Prism.Events;
 using Prism.Regions;
 using Project.AndroidData.Connect;
-using Project.Constant;
 using Project.Enums.Control;
 using Project.Enums.Control.ConfirmWindow;
-using Project.Enums.NavigationBar;
 using Project.Enums.Data;
 using Project.Events.FunctionButton;
 using Service.Android.Connection;
@@ -29,7 +25,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Core.Tracing.Enum;
 using Utilities;
-using Utilities.UI;
+using Utilities.ThreadInvoke;
 using Utilities.WPF.UI;
 
 namespace Module.Extract.ViewModel.SystemBrokenPhone
@@ -154,7 +150,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                 IsLoading = true;
                 // 开始后台运行流水完成整机修复配置线程
 
-                ThreadInvoke.FunctionInvoke.InvokeByThread(delegate
+                FunctionInvoke.InvokeByThread(delegate
                     {
 
                         UsbDevice u = AndroidConnect.Instance.GetSamsungUsbDevice;
@@ -176,7 +172,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                         #region 执行等待线程
 
                         // Navigation and bound properties are changed on the main thread only.
-                        ThreadInvoke.FunctionInvoke.InvokeByMainThread(delegate
+                        FunctionInvoke.InvokeByMainThread(delegate
                             {
                                 IsLoading = false;
 

@@ -1,5 +1,4 @@
 using Module.Base.Enums;
-using Module.Base.ModuleManager;
 using Module.Base.Model;
 using Module.Base.Model.Parameter;
 using Module.Base.Utilities;
@@ -20,9 +19,7 @@ using Service.Android.Connection;
 using Core.Samsung.Model;
 using Core.Samsung.Interface;
 using Utilities.Win32;
-using Utilities.URLUtility;
 using Utilities.WPF;
-using Project.Enums.Event;
 using Utilities.ThreadInvoke;
 using Core.Tracing.Enum;
 using Utilities;
@@ -141,7 +138,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             IsLoading = true;
             // Runs on a worker thread. CheckNetComplete clears IsLoading after FindCurrentRom ends
             // on any path.
-            ThreadInvoke.FunctionInvoke.InvokeByThread(FindCurrentRom, "Check_Version_Vailable_Thread", delegate(string error)
+            FunctionInvoke.InvokeByThread(FindCurrentRom, "Check_Version_Vailable_Thread", delegate(string error)
             {
                 
             }, CheckNetComplete);
@@ -157,7 +154,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             if (!Win32API.VerifyInternetConnected()) 
             {
                 // Runs on the worker thread, so navigating is moved to the main thread.
-                ThreadInvoke.FunctionInvoke.InvokeByMainThread(delegate
+                FunctionInvoke.InvokeByMainThread(delegate
                 {
                     //未连接网络
                     Trace.TraceInformation("download rom failed,not internet");
@@ -194,7 +191,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                     }
                     else
                     {
-                        ThreadInvoke.FunctionInvoke.InvokeByMainThread(delegate
+                        FunctionInvoke.InvokeByMainThread(delegate
                         {
                             (ModuleParameter as ExtractModuleParameter).phoneParameter.WebSamRomModel = new SamRomModel();
                             (ModuleParameter as ExtractModuleParameter).phoneParameter.WebSamRomModel.PDAVersion = webExistRomInfo.PDA;
@@ -221,7 +218,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
 
                 // Only navigation is moved to the main thread; the model fields above are set on
                 // the worker thread.
-                ThreadInvoke.FunctionInvoke.InvokeByMainThread(delegate
+                FunctionInvoke.InvokeByMainThread(delegate
                 {
                     RequestNavigate("Extract_SwitchFunction", NavigationName.Extract_ModeSelect);
                 });

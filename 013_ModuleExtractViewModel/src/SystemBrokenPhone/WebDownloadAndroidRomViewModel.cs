@@ -9,7 +9,6 @@ using Prism.Regions;
 using Project.Enums.Control;
 using Service.Android.Device;
 using Service.Android.Rom.Model;
-using Service.Android.Rom.SearchRom;
 using System;
 using System.IO;
 using Utilities;

@@ -19,7 +19,7 @@ namespace Module.Extract.View
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            (DataContext as MainViewModel)?.CommandLoaded.Execute();
+            (DataContext as MainViewModel)?.CommandLoaded.Execute(null);
         }
     }
 }

@@ -5,6 +5,7 @@ namespace Project.Enums.Control
     /// </summary>
     public enum DialogWindowName
     {
-        CouponWindow
+        CouponWindow,
+        ConnectDeviceWindow
     }
 }

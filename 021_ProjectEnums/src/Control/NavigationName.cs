@@ -6,5 +6,32 @@ namespace Project.Enums.Control
     public static class NavigationName
     {
         public const string ModuleEntry_HomePage = "ModuleEntry_HomePage";
+        public const string Extract_MainView = "Extract_MainView";
+        public const string DisLaunchDevice_Connect_WithOutData = "DisLaunchDevice_Connect_WithOutData";
+        public const string DataTransfer_IntoRescue_NotConnected = "DataTransfer_IntoRescue_NotConnected";
+        public const string DS_Auto_Connect = "DS_Auto_Connect";
+        public const string DS_Auto_Start = "DS_Auto_Start";
+        public const string DS_LaunchDevice_AutoTransferring = "DS_LaunchDevice_AutoTransferring";
+        public const string Complete_Page = "Complete_Page";
+        public const string Extract_FrontPage = "Extract_FrontPage";
+        public const string SystemBrokenPhoneView = "SystemBrokenPhoneView";
+        public const string ExtractBrokenSelection = "ExtractBrokenSelection";
+        public const string Extract_InputSamCode = "Extract_InputSamCode";
+        public const string Extract_IntoRecoveryGuide = "Extract_IntoRecoveryGuide";
+        public const string Extract_BrokenContent = "Extract_BrokenContent";
+        public const string Extract_ModeSelect = "Extract_ModeSelect";
+        public const string DownloadAndroidRom = "DownloadAndroidRom";
+        public const string ReinstallRomPathConfirm = "ReinstallRomPathConfirm";
+        public const string Extract_GuidePage = "Extract_GuidePage";
+        public const string Extract_IntoDownloadMode_tips = "Extract_IntoDownloadMode_tips";
+        public const string FlashRomComplete = "FlashRomComplete";
+        public const string Extract_RomNotFound = "Extract_RomNotFound";
+        public const string Extract_TryAgainAtLater = "Extract_TryAgainAtLater";
+        public const string PDAListView = "PDAListView";
+        public const string Extract_PromptPDAMatch = "Extract_PromptPDAMatch";
+        public const string Extract_PromptPDANotMatch = "Extract_PromptPDANotMatch";
+        public const string ReConnectDevice = "ReConnectDevice";
+        public const string UnconnectView = "UnconnectView";
+        public const string ResultView = "ResultView";
     }
 }

@@ -18,7 +18,7 @@ namespace Module.Extract.View.SystemBrokenPhone
         /// </summary>
         private void Content_Loaded(object sender, RoutedEventArgs e)
         {
-            (DataContext as EnterRecoveryViewModel)?.CommandLoaded.Execute();
+            (DataContext as EnterRecoveryViewModel)?.CommandLoaded.Execute(null);
         }
     }
 }
