@@ -1,5 +1,7 @@
 using Module.Base.Utilities;
+using Module.Extract;
 using Prism.Ioc;
+using Prism.Modularity;
 using Prism.Regions;
 using Prism.Unity;
 using Project.Enums.Control;
@@ -27,6 +29,11 @@ namespace Project.Shell
         /// </summary>
         public const string MainRegion = "MainRegion";
 
+        /// <summary>
+        /// The module containers the start loads: each registers its pages, dialogs and services.
+        /// </summary>
+        private readonly IModule[] _modules = { new ModuleContainerExtract() };
+
         protected override void OnStartup(StartupEventArgs e)
         {
             FunctionInvoke.MainContext = new DispatcherSynchronizationContext(Dispatcher);
@@ -44,6 +51,10 @@ namespace Project.Shell
             });
 
             containerRegistry.RegisterForNavigation<MainView>(NavigationName.ModuleEntry_HomePage);
+            foreach (IModule module in _modules)
+            {
+                module.RegisterTypes(containerRegistry);
+            }
         }
 
         protected override Window CreateShell()
@@ -57,6 +68,10 @@ namespace Project.Shell
         /// </summary>
         protected override void OnInitialized()
         {
+            foreach (IModule module in _modules)
+            {
+                module.OnInitialized(Container);
+            }
             Container.Resolve<IRegionManager>().RequestNavigate(MainRegion, NavigationName.ModuleEntry_HomePage);
             base.OnInitialized();
             AndroidConnect.Instance.MonitorConnection();

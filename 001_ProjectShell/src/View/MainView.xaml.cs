@@ -1,4 +1,8 @@
+using CommonServiceLocator;
 using CustomControls.Controls;
+using Module.Base.ViewModel;
+using Prism.Regions;
+using Project.Enums.Control;
 using Project.Shell.Controls;
 using Resource.Utilities;
 using System;
@@ -129,6 +133,15 @@ namespace Project.Shell.View
             MouseLeaveChangeButtonStaus(this.Reinstall, ButtonStatus.NarrowHeight);
             MouseEnterChangeButtonStaus(this.Clean, ButtonStatus.ExpandHeight);
             MouseLeaveChangeButtonStaus(this.DeviceData, ButtonStatus.Normal);
+        }
+
+        /// <summary>
+        /// The Extract tile opens the extract module in the main window's region.
+        /// </summary>
+        private void Extract_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModelBase.CurrentModuleName = NavigationName.Module_ExtractData;
+            ServiceLocator.Current.GetInstance<IRegionManager>().RequestNavigate(App.MainRegion, NavigationName.Extract_MainView);
         }
 
         #region 动画设置
