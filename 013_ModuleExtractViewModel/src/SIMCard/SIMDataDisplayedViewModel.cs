@@ -130,9 +130,8 @@ namespace Module.Extract.ViewModel.SIMCard
             // away.
             CategoryRoot.Child.Add(itemContact);
             CategoryItems.Add(itemContact);
-            // Contacts are queried by AndroidConnect's current device id, not by
-            // sIMParameter.DeviceNumber.
-            var deviceNumber = AndroidConnect.Instance.GetDeviceId;
+            // The tracked phone, the one the export is made for.
+            var deviceNumber = _extractParameter.sIMParameter.DeviceNumber;
             FunctionInvoke.InvokeByThread(() =>
             {
                 // Runs on a worker thread; the tree is filled here, and only LoadDataFinished is
