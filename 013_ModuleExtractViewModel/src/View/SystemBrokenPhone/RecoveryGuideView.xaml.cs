@@ -5,18 +5,15 @@ namespace Module.Extract.View.SystemBrokenPhone
 {
     public partial class RecoveryGuideView
     {
-        /// <summary>
-        /// Code-behind only loads the XAML; the behaviour lives in the view model.
-        /// </summary>
         public RecoveryGuideView()
         {
             InitializeComponent();
         }
 
         /// <summary>
-        /// The guide steps are shown once their region exists.
+        /// Loading the page shows the guide's steps in its content region.
         /// </summary>
-        private void Content_Loaded(object sender, RoutedEventArgs e)
+        private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             (DataContext as EnterRecoveryViewModel)?.CommandLoaded.Execute(null);
         }
