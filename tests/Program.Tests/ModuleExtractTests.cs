@@ -9,7 +9,7 @@ namespace Program.Tests
     /// <summary>
     /// The Extract module's SIM contacts page lists what this query reads from the phone.
     /// </summary>
-    [Collection("Adb phones")]
+    [Collection("Stand-in phones")]
     public class ModuleExtractTests
     {
         [Fact]

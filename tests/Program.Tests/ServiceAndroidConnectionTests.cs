@@ -21,7 +21,6 @@ namespace Program.Tests
     /// <summary>
     /// The phones are stand-ins behind stubs/adb/adb.exe, put beside the program.
     /// </summary>
-    [Collection("Adb phones")]
     public class ServiceAndroidConnectionTests
     {
         private static readonly Lazy<bool> Monitor = new Lazy<bool>(() =>
