@@ -1,12 +1,9 @@
 using Prism.Commands;
 using Prism.Events;
 using Prism.Services.Dialogs;
-using Prism.Wpf;
-using Project.Enums.Android;
 using Project.Events;
 using Service.DllResSvrLibrary;
 using Service.DllResSvrLibrary.Model;
-using Service.Robin.ResourcesLibrary;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -417,7 +414,7 @@ namespace Module.Base.ViewModel.DialogWindow.Activation.Preferences
                             itemmodel.Time = GetResourceValue("Activate_Expired");
                         }
                         // "-1" or an empty value means no expiry.
-                        if (product.ExpiredTime == "-1" || string.IsNullOrEmpty(product.ExpiredTime)) //永久
+                        else if (product.ExpiredTime == "-1" || string.IsNullOrEmpty(product.ExpiredTime)) //永久
                         {
                             itemmodel.Time = GetResourceValue("DroidKit_User_Forever");
                         }
