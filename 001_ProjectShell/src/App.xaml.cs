@@ -6,6 +6,7 @@ using Module.Base.ViewModel.CommonControl.Guide;
 using Module.Base.ViewModel.DialogWindow.Activation.Preferences;
 using Module.Base.ViewModel.Limit;
 using Module.Extract;
+using Module.Repair;
 using Prism.Ioc;
 using Prism.Modularity;
 using Prism.Regions;
@@ -39,7 +40,7 @@ namespace Project.Shell
         /// <summary>
         /// The module containers the start loads: each registers its pages, dialogs and services.
         /// </summary>
-        private readonly IModule[] _modules = { new ModuleContainerExtract() };
+        private readonly IModule[] _modules = { new ModuleContainerRepair(), new ModuleContainerExtract() };
 
         protected override void OnStartup(StartupEventArgs e)
         {
@@ -64,6 +65,8 @@ namespace Project.Shell
             // The free-use limit and activation dialog, and the licence preferences.
             containerRegistry.RegisterDialog<MainLimitView, MainLimitViewModel>(DialogWindowName.MainLimit.ToString());
             containerRegistry.RegisterDialog<PrefernecesView, PrefernecesViewModel>(DialogWindowName.Preferences.ToString());
+
+            // The modules' pages, dialogs and services.
             foreach (IModule module in _modules)
             {
                 module.RegisterTypes(containerRegistry);

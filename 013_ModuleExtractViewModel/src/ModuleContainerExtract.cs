@@ -1,5 +1,3 @@
-using Core.Samsung.Interface;
-using Core.Samsung.Service;
 using Module.Base;
 using Module.Base.View.Guide;
 using Module.Base.ViewModel.CommonControl.Guide;
@@ -14,8 +12,8 @@ using Project.Enums.Control;
 namespace Module.Extract
 {
     /// <summary>
-    /// Registers the extract module's pages, each under the names its flows request, and the
-    /// services they take.
+    /// Registers the extract module's pages, each under the names its flows request, and the SIM
+    /// contacts service.
     /// </summary>
     public class ModuleContainerExtract : ContainerBase
     {
@@ -49,9 +47,8 @@ namespace Module.Extract
             RegisterForNavigation<FlashRomView, FlashRomViewmodel>(NavigationName.Extract_IntoDownloadMode_tips);
             RegisterForNavigation<FlashRomCompleteView, FlashRomCompleteViewModel>(NavigationName.FlashRomComplete);
 
+            // The Samsung services the broken-phone pages take are the ones the repair module registers.
             RegisterInstance<ISIMDataService>(new SIMDataService());
-            RegisterInstance<ISamsungService>(new SamsungService());
-            RegisterInstance<IFlashRomService>(new FlashService());
         }
     }
 }

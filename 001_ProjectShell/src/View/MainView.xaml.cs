@@ -136,6 +136,15 @@ namespace Project.Shell.View
         }
 
         /// <summary>
+        /// The Repair tile opens the repair module in the main window's region.
+        /// </summary>
+        private void Repair_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModelBase.CurrentModuleName = NavigationName.Module_SystemRepair;
+            ServiceLocator.Current.GetInstance<IRegionManager>().RequestNavigate(App.MainRegion, NavigationName.Repair_MainView);
+        }
+
+        /// <summary>
         /// The Extract tile opens the extract module in the main window's region.
         /// </summary>
         private void Extract_Click(object sender, RoutedEventArgs e)

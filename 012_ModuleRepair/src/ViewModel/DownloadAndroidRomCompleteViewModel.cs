@@ -1,12 +1,9 @@
-using Module.Base.Controls.Form;
 using Module.Base.Enums;
 using Module.Base.Model.Parameter;
 using Module.Base.Utilities;
 using Module.Base.View.Animation;
-using Module.Base.View.ConfirmWindow;
 using Module.Base.ViewModel.Complete;
 using Module.Repair.Model;
-using OnLineData.Config;
 using Project.Enums.Control;
 using Project.Enums.Data;
 using System;
@@ -58,6 +55,7 @@ namespace Module.Repair.ViewModel
             switch (_brand)
             {
                 case BrandEnum.Xiaomi:
+                case BrandEnum.Redmi:
                 case BrandEnum.Indian:
                 case BrandEnum.Motorola:
                     // Ignores repeat clicks while the device check is still running.

@@ -43,22 +43,21 @@ namespace Utilities.WPF.UI
         }
 
         /// <summary>
-        /// A wrapping text block of text in brush, where placeholder stands for a link showing
-        /// linkText that runs command; the link takes the style named when it is a link style.
+        /// A wrapping text block of text in foreground, where placeholder stands for a button
+        /// showing linkText (in the style under styleKey, when one is named) that runs command.
         /// </summary>
-        public static TextBlock CreateClickTextBlock(string text, Brush brush, string placeholder, string linkText, ICommand command, string style = null, Thickness margin = default(Thickness))
+        public static TextBlock CreateClickTextBlock(string text, Brush foreground, string placeholder, string linkText, ICommand command, string styleKey = null, Thickness margin = default)
         {
-            TextBlock block = new TextBlock { Foreground = brush, TextWrapping = TextWrapping.Wrap, Margin = margin };
-            Style linkStyle = style == null ? null : Application.Current?.TryFindResource(style) as Style;
+            TextBlock block = new TextBlock { Foreground = foreground, TextWrapping = TextWrapping.Wrap };
             string[] parts = text.Split(new[] { placeholder }, System.StringSplitOptions.None);
             for (int i = 0; i < parts.Length; i++)
             {
                 if (i > 0)
                 {
-                    Hyperlink link = new Hyperlink(new Run(linkText)) { Command = command };
-                    if (linkStyle != null && linkStyle.TargetType.IsAssignableFrom(typeof(Hyperlink)))
-                        link.Style = linkStyle;
-                    block.Inlines.Add(link);
+                    Button link = new Button { Content = linkText, Command = command, Margin = margin };
+                    if (styleKey != null)
+                        link.SetResourceReference(FrameworkElement.StyleProperty, styleKey);
+                    block.Inlines.Add(new InlineUIContainer(link));
                 }
                 block.Inlines.Add(new Run(parts[i]));
             }
