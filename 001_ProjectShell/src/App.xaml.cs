@@ -5,6 +5,7 @@ using Module.Base.View.Preferences;
 using Module.Base.ViewModel.CommonControl.Guide;
 using Module.Base.ViewModel.DialogWindow.Activation.Preferences;
 using Module.Base.ViewModel.Limit;
+using Module.Extract;
 using Module.Repair;
 using Prism.Ioc;
 using Prism.Modularity;
@@ -39,7 +40,7 @@ namespace Project.Shell
         /// <summary>
         /// The module containers the start loads: each registers its pages, dialogs and services.
         /// </summary>
-        private readonly IModule[] _modules = { new ModuleContainerRepair() };
+        private readonly IModule[] _modules = { new ModuleContainerRepair(), new ModuleContainerExtract() };
 
         protected override void OnStartup(StartupEventArgs e)
         {

@@ -44,9 +44,9 @@ namespace Utilities.WPF.UI
 
         /// <summary>
         /// A wrapping text block of text in foreground, where placeholder stands for a button
-        /// showing linkText (in the style under styleKey) that runs command.
+        /// showing linkText (in the style under styleKey, when one is named) that runs command.
         /// </summary>
-        public static TextBlock CreateClickTextBlock(string text, Brush foreground, string placeholder, string linkText, ICommand command, string styleKey, Thickness margin = default)
+        public static TextBlock CreateClickTextBlock(string text, Brush foreground, string placeholder, string linkText, ICommand command, string styleKey = null, Thickness margin = default)
         {
             TextBlock block = new TextBlock { Foreground = foreground, TextWrapping = TextWrapping.Wrap };
             string[] parts = text.Split(new[] { placeholder }, System.StringSplitOptions.None);
@@ -55,7 +55,8 @@ namespace Utilities.WPF.UI
                 if (i > 0)
                 {
                     Button link = new Button { Content = linkText, Command = command, Margin = margin };
-                    link.SetResourceReference(FrameworkElement.StyleProperty, styleKey);
+                    if (styleKey != null)
+                        link.SetResourceReference(FrameworkElement.StyleProperty, styleKey);
                     block.Inlines.Add(new InlineUIContainer(link));
                 }
                 block.Inlines.Add(new Run(parts[i]));
