@@ -6,6 +6,7 @@ using Module.Base.ViewModel.CommonControl.Guide;
 using Module.Base.ViewModel.DialogWindow.Activation.Preferences;
 using Module.Base.ViewModel.Limit;
 using Module.DeviceManager;
+using Module.Extract;
 using Module.Recover;
 using Module.Repair;
 using Prism.Ioc;
@@ -41,7 +42,7 @@ namespace Project.Shell
         /// <summary>
         /// The module containers the start loads: each registers its pages, dialogs and services.
         /// </summary>
-        private readonly IModule[] _modules = { new ModuleContainerRepair(), new ModuleContainerRecover(), new ModuleContainerDeviceManager() };
+        private readonly IModule[] _modules = { new ModuleContainerRepair(), new ModuleContainerExtract(), new ModuleContainerRecover(), new ModuleContainerDeviceManager() };
 
         protected override void OnStartup(StartupEventArgs e)
         {

@@ -79,15 +79,21 @@ namespace Prism.Regions
         /// </summary>
         public void RequestNavigate(string regionName, string source)
         {
-            // As in Prism, a region that no shown view names is a failed navigation, not an error.
+            // As in Prism, navigating to a region no shown view names, or to a name no view is
+            // registered under, fails without an error.
             ContentControl region;
-            if (!_regions.TryGetValue(regionName, out region))
+            FrameworkElement view;
+            try
             {
-                System.Diagnostics.Trace.TraceWarning("RequestNavigate: no region " + regionName);
+                region = _regions[regionName];
+                view = (FrameworkElement)_container.Resolve(typeof(object), source);
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Trace.TraceWarning("RequestNavigate " + regionName + ", " + source + ": " + ex.Message);
                 return;
             }
             NavigationContext context = new NavigationContext(new Uri(source, UriKind.RelativeOrAbsolute));
-            FrameworkElement view = (FrameworkElement)_container.Resolve(typeof(object), source);
             Type viewModelType = ViewModelLocationProvider.GetViewModelType(view.GetType());
             if (viewModelType != null)
                 view.DataContext = _container.Resolve(viewModelType);

@@ -156,6 +156,15 @@ namespace Project.Shell.View
             ServiceLocator.Current.GetInstance<IRegionManager>().RequestNavigate(App.MainRegion, NavigationName.Repair_MainView);
         }
 
+        /// <summary>
+        /// The Extract tile opens the extract module in the main window's region.
+        /// </summary>
+        private void Extract_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModelBase.CurrentModuleName = NavigationName.Module_ExtractData;
+            ServiceLocator.Current.GetInstance<IRegionManager>().RequestNavigate(App.MainRegion, NavigationName.Extract_MainView);
+        }
+
         #region 动画设置
 
         private void MouseEnterChangeButtonStaus(object sender, ButtonStatus toStatus)
