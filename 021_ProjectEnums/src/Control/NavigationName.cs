@@ -97,10 +97,12 @@ namespace Project.Enums.Control
         public const string Recover_WhatsAppDataDisPlay = "Recover_WhatsAppDataDisPlay";
         public const string Recover_SwitchFunction = "Recover_SwitchFunction";
         public const string Recover_Complete = "Recover_Complete";
-        public const string Extract_SwitchFunction = "Extract_SwitchFunction";
         public const string DataManager_MainView = "DataManager_MainView";
         public const string WhatsappManagerNotConnect = "WhatsappManagerNotConnect";
         public const string WhatsappManagerHasData = "WhatsappManagerHasData";
         public const string SelectQuality = "SelectQuality";
+        // The WhatsApp data page asks for this name in the extract module's region on an item's
+        // click; no page is registered under it.
+        public const string Extract_SwitchFunction = "Extract_SwitchFunction";
     }
 }
