@@ -3,11 +3,17 @@ using Prism.Ioc;
 using Prism.Regions;
 using Prism.Unity;
 using Project.Enums.Control;
+using Project.Shell.Utilities;
+using Project.Shell.Utilities.UpdateConfig;
 using Project.Shell.View;
+using Project.Shell.View.AndroidGuide;
 using Project.Shell.View.Window;
+using Project.Shell.ViewModel.AndroidGuide;
+using Project.Shell.ViewModel.Window;
 using Resource.Utilities;
 using Service.Android.Connection;
 using System;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Threading;
 using Utilities.Config;
@@ -44,6 +50,15 @@ namespace Project.Shell
             });
 
             containerRegistry.RegisterForNavigation<MainView>(NavigationName.ModuleEntry_HomePage);
+
+            containerRegistry.RegisterDialog<CouponView, CouponViewModel>(DialogWindowName.CouponWindow.ToString());
+            containerRegistry.RegisterDialog<SwitchLanguageView, SwitchLanguageViewModel>(DialogWindowName.SwitchLanguageWindow.ToString());
+            containerRegistry.RegisterDialog<ExportFomatView, ExportFomatViewModel>(DialogWindowName.ExportFomatWindow.ToString());
+            containerRegistry.RegisterDialog<CheckUpdateView, CheckUpdateViewModel>(DialogWindowName.CheckUpdateWindow.ToString());
+            containerRegistry.RegisterDialog<UpdateView, UpdateViewModel>(DialogWindowName.UpdateWindow.ToString());
+            containerRegistry.RegisterDialog<SelectSamsungProcessView, SelectSamsungProcessViewModel>(DialogWindowName.SelectSamsungProcessWindow.ToString());
+            containerRegistry.RegisterDialog<TrustAndroidView, TrustAndroidViewModel>(DialogWindowName.TrustAndroidWindow.ToString());
+            containerRegistry.RegisterDialog<SelectBrandView, SelectBrandViewModel>(DialogWindowName.ConnectDeviceWindow.ToString());
         }
 
         protected override Window CreateShell()
@@ -63,6 +78,35 @@ namespace Project.Shell
 #if DEBUG
             new GAWindow().Show();
 #endif
+            CheckUpdate(false);
+        }
+
+        /// <summary>
+        /// Reads the update data from the update server in the background. When it offers a version
+        /// newer than this one (and not skipped, unless asked from the menu) the prompt opens, and
+        /// its "update" opens the update dialog; asked from the menu, no newer version is said so.
+        /// </summary>
+        internal static void CheckUpdate(bool isFromMenu)
+        {
+            FunctionInvoke.InvokeByThread(() =>
+            {
+                if (!new ConfigManager().LoadConfig())
+                    return;
+                string skipped = isFromMenu ? null : ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.SystemConfig_CommonSetting, CSecondNodeKey.Update_SkipVersion);
+                bool hasNewVersion = AutoUpdate.Instance.HasNewVersion(Assembly.GetEntryAssembly().GetName().Version, skipped);
+                FunctionInvoke.InvokeByMainThread(() =>
+                {
+                    if (!hasNewVersion)
+                    {
+                        if (isFromMenu)
+                            MessageBox.Show(ResourceManager.GetResourceValue("MSG_App_LatestVersion"));
+                    }
+                    else if (DialogWindowTool.Instance.OpenDialogWindow(DialogWindowName.CheckUpdateWindow, null, DialogWindowName.CheckUpdateWindow.ToString(), true).Result)
+                    {
+                        DialogWindowTool.Instance.OpenDialogWindow(DialogWindowName.UpdateWindow, null, DialogWindowName.UpdateWindow.ToString(), true);
+                    }
+                });
+            }, "CheckUpdate");
         }
     }
 }

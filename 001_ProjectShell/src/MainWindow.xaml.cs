@@ -66,6 +66,40 @@ namespace Project.Shell
             menu.IsOpen = true;
         }
 
+        private void LanguageMenu_Click(object sender, RoutedEventArgs e)
+        {
+            OpenMenuDialog(DialogWindowName.SwitchLanguageWindow, new DialogParameters());
+        }
+
+        private void ExportSettingMenu_Click(object sender, RoutedEventArgs e)
+        {
+            DialogParameters parameters = new DialogParameters();
+            parameters.Add("IsMenuConfig", "true");
+            OpenMenuDialog(DialogWindowName.ExportFomatWindow, parameters);
+        }
+
+        private void ActivationMenu_Click(object sender, RoutedEventArgs e)
+        {
+            DialogParameters parameters = new DialogParameters();
+            parameters.Add(DialogWindowParameter.LimitPageMode.ToString(), new LimitPageMode { FunctionModel = FunctionModel.None });
+            OpenMenuDialog(DialogWindowName.MainLimitWindow, parameters);
+        }
+
+        private void PreferencesMenu_Click(object sender, RoutedEventArgs e)
+        {
+            OpenMenuDialog(DialogWindowName.PreferencesWindow, new DialogParameters());
+        }
+
+        private void CheckUpdateMenu_Click(object sender, RoutedEventArgs e)
+        {
+            App.CheckUpdate(true);
+        }
+
+        private void OpenMenuDialog(DialogWindowName name, DialogParameters parameters)
+        {
+            DialogWindowTool.Instance.OpenDialogWindow(name, parameters, name.ToString(), true);
+        }
+
         private void CustomWindow_Activated(object sender, EventArgs e)
         {
             Task.Factory.StartNew(() =>

@@ -20,8 +20,8 @@ namespace Project.Shell.ViewModel.AndroidGuide
     using System.Windows.Controls;
     using System.Windows.Input;
     using System.Windows.Media;
-    using Utilities.TWeb;
-    using Utilities.WPF.UI;
+    using global::Utilities.TWeb;
+    using global::Utilities.WPF.UI;
 
     public class SelectBrandViewModel : DialogWindowBase
     {

@@ -196,7 +196,7 @@ namespace Project.Shell.ViewModel.Window
             foreach (var item in formatDatas)
             {
                 ConfigTool.Instance.SetValueOfSecondNode(CRootKey.SystemConfig_CommonSetting,
-                    item.SettingKey, item.FormatType.First(p => p.IsSelected).FormatString, false);
+                    item.SettingKey, item.FormatType.First(p => p.IsSelected).FormatString, true);
             }
             if (!string.IsNullOrWhiteSpace(ExportPath))
             {

@@ -49,7 +49,7 @@ namespace Project.Shell.ViewModel.Window
 
         private void CommandSaveExcute()
         {
-            var choseItem = DataList.FirstOrDefault(p => p.IsSelected);
+            var choseItem = SelectLanguage;
             if (choseItem != null&&choseItem.languageModel.LKey!=LanguageSwitchTool.Instance.Culture)
             {
                 LanguageSwitchTool.Instance.SetLanguage(choseItem.languageModel.LKey);

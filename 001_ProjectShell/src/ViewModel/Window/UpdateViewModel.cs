@@ -70,10 +70,13 @@ namespace Project.Shell.ViewModel.Window
                  {
                      exception = error.Message;
                  });
-                Application.Current.Shutdown();
                 if (!string.IsNullOrEmpty(exception))
                 {
                     SubmitAction("Install Errort", exception);
+                }
+                else
+                {
+                    Application.Current.Shutdown();
                 }
             }
             catch (Exception ex)

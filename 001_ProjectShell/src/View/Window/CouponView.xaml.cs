@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace Project.Shell.View.Window
+{
+    public partial class CouponView : UserControl
+    {
+        public CouponView()
+        {
+            InitializeComponent();
+        }
+    }
+}
