@@ -143,7 +143,7 @@ namespace Project.Shell.ViewModel.Window
                 {
                     DownloadFailed();
                 }
-            }, "Install", true, e => { DownloadFailed(); });
+            }, "Install", e => { DownloadFailed(); });
         }
 
         private void DownloadProgress(double arg1, long arg2, double arg3, string arg4)
