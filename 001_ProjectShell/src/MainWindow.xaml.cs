@@ -1,5 +1,7 @@
 using CommonServiceLocator;
 using CustomControls.Controls;
+using Module.Base.Activity.Enum;
+using Module.Base.Activity.Model;
 using Module.Base.Utilities;
 using Prism.Events;
 using Prism.Services.Dialogs;
@@ -81,13 +83,13 @@ namespace Project.Shell
         private void ActivationMenu_Click(object sender, RoutedEventArgs e)
         {
             DialogParameters parameters = new DialogParameters();
-            parameters.Add(DialogWindowParameter.LimitPageMode.ToString(), new LimitPageMode { FunctionModel = FunctionModel.None });
-            OpenMenuDialog(DialogWindowName.MainLimitWindow, parameters);
+            parameters.Add(DialogWindowParameter.LimitPageMode.ToString(), new LimitPageMode { FromPage = PageType.Activate, OpenFrom = OpenFrom.Menu, FunctionModel = FunctionModel.None });
+            OpenMenuDialog(DialogWindowName.MainLimit, parameters);
         }
 
         private void PreferencesMenu_Click(object sender, RoutedEventArgs e)
         {
-            OpenMenuDialog(DialogWindowName.PreferencesWindow, new DialogParameters());
+            OpenMenuDialog(DialogWindowName.Preferences, new DialogParameters());
         }
 
         private void CheckUpdateMenu_Click(object sender, RoutedEventArgs e)

@@ -27,6 +27,14 @@ namespace Resource.Utilities
         }
 
         /// <summary>
+        /// The languages the program ships, one per dictionary under src/Language.
+        /// </summary>
+        public readonly LanguageModel[] languageList =
+        {
+            new LanguageModel { LIndex = 0, LKey = DefaultLanguage, LName = "English" }
+        };
+
+        /// <summary>
         /// The culture name of the language in use, e.g. "en-US".
         /// </summary>
         public string Culture { get; private set; }
