@@ -3,6 +3,7 @@ using Project.Shell.Utilities.UpdateConfig;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Utilities.Config;
 using Xunit;
 
 namespace Program.Tests
@@ -40,8 +41,13 @@ namespace Program.Tests
                 Assert.Equal(server.Url + "/update/package.7z", url);
                 Assert.Equal("JP20", AutoUpdate.Instance.CouponDict["jp"]);
                 Assert.True(AutoUpdate.Instance.HasNewVersion(new Version(2, 0, 9, 0), null));
-                Assert.False(AutoUpdate.Instance.HasNewVersion(new Version(2, 0, 9, 0), "2.1.0"));
                 Assert.False(AutoUpdate.Instance.HasNewVersion(new Version(2, 1, 0, 0), null));
+
+                // "Skip this version" saves it in the settings; the next start reads it back.
+                string settings = Path.Combine(_folder, "Config.xml");
+                new ConfigTool(settings).SetValueOfSecondNode(CRootKey.SystemConfig_CommonSetting, CSecondNodeKey.Update_SkipVersion, AutoUpdate.Instance.Version, true);
+                string skipped = new ConfigTool(settings).GetValueOfSecondNode<string>(CRootKey.SystemConfig_CommonSetting, CSecondNodeKey.Update_SkipVersion);
+                Assert.False(AutoUpdate.Instance.HasNewVersion(new Version(2, 0, 9, 0), skipped));
 
                 List<double> progress = new List<double>();
                 string target = Path.Combine(_folder, "downloaded.7z");

@@ -13,7 +13,17 @@ namespace Utilities.Config
 
     public enum CSecondNodeKey
     {
-        LanguageSetting_default
+        LanguageSetting_default,
+        CommonSetting_Disclaimer,
+        CommonSetting_ExportLocationFolder,
+        FileSaveFormat_Message,
+        FileSaveFormat_Calendar,
+        FileSaveFormat_Contact,
+        FileSaveFormat_Calllog,
+        FileSaveFormat_Whatsapp,
+        FileSaveFormat_Line,
+        FileSaveFormat_Wifi,
+        Update_SkipVersion
     }
 
     /// <summary>

@@ -12,7 +12,6 @@ using Prism.Services.Dialogs;
 using Project.Shell.Utilities;
 using Resource.Utilities;
 using Utilities.AppTool;
-using Utilities.Exceptions;
 using Utilities.ProcessOperation;
 using Utilities.ThreadInvoke;
 using Utilities.TWeb;
