@@ -1,4 +1,10 @@
 using Module.Base.Utilities;
+using Module.Base.View.Guide;
+using Module.Base.View.Limit;
+using Module.Base.View.Preferences;
+using Module.Base.ViewModel.CommonControl.Guide;
+using Module.Base.ViewModel.DialogWindow.Activation.Preferences;
+using Module.Base.ViewModel.Limit;
 using Prism.Ioc;
 using Prism.Regions;
 using Prism.Unity;
@@ -12,6 +18,7 @@ using Project.Shell.ViewModel.AndroidGuide;
 using Project.Shell.ViewModel.Window;
 using Resource.Utilities;
 using Service.Android.Connection;
+using Service.DllResSvrLibrary;
 using System;
 using System.Reflection;
 using System.Windows;
@@ -42,6 +49,7 @@ namespace Project.Shell
         protected override void RegisterTypes(IContainerRegistry containerRegistry)
         {
             containerRegistry.RegisterSingleton<DialogWindowTool, DialogWindowTool>();
+            containerRegistry.RegisterSingleton<IRegisterService, RegisterService>();
 
             LanguageSwitchTool.Instance.SetLanguage(ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.SystemConfig_CommonSetting, CSecondNodeKey.LanguageSetting_default));
             Resources.MergedDictionaries.Add(new ResourceDictionary
@@ -50,6 +58,11 @@ namespace Project.Shell
             });
 
             containerRegistry.RegisterForNavigation<MainView>(NavigationName.ModuleEntry_HomePage);
+            containerRegistry.RegisterForNavigation<StepGuideView, StepGuideViewModel>(NavigationName.StepGuideView);
+
+            // The free-use limit and activation dialog, and the licence preferences.
+            containerRegistry.RegisterDialog<MainLimitView, MainLimitViewModel>(DialogWindowName.MainLimit.ToString());
+            containerRegistry.RegisterDialog<PrefernecesView, PrefernecesViewModel>(DialogWindowName.Preferences.ToString());
 
             containerRegistry.RegisterDialog<CouponView, CouponViewModel>(DialogWindowName.CouponWindow.ToString());
             containerRegistry.RegisterDialog<SwitchLanguageView, SwitchLanguageViewModel>(DialogWindowName.SwitchLanguageWindow.ToString());

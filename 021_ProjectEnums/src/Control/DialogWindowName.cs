@@ -5,6 +5,24 @@ namespace Project.Enums.Control
     /// </summary>
     public enum DialogWindowName
     {
-        CouponWindow
+        CouponWindow,
+        ConnectDeviceWindow,
+        CheckUpdateWindow,
+        ExportFomatWindow,
+        Failed_Reason_Window,
+        MainLimit,
+        Optionsmanagement_panel,
+        OtherDeviceBrandSelect,
+        OtherDeviceRedirectRefurbishWindow,
+        PdfTip,
+        Preferences,
+        RecoverDeviceHint,
+        RecoverDeviceSelect,
+        RecoverSwitch,
+        SelectBrandWindow,
+        SelectSamsungProcessWindow,
+        SwitchLanguageWindow,
+        TrustAndroidWindow,
+        UpdateWindow
     }
 }

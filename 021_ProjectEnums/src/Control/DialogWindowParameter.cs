@@ -5,6 +5,16 @@ namespace Project.Enums.Control
     /// </summary>
     public enum DialogWindowParameter
     {
-        text
+        text,
+        AdbDevice,
+        CouponUrl,
+        CurrentDevice,
+        DeviceBrandModel,
+        ExpiredProduct,
+        FeedBackWindowType,
+        FeedBackWindow = FeedBackWindowType,
+        HideMessageBar,
+        LimitPageMode,
+        TransferData
     }
 }

@@ -22,6 +22,7 @@ namespace Project.Shell.ViewModel.AndroidGuide
     using System.Windows.Media;
     using global::Utilities.TWeb;
     using global::Utilities.WPF.UI;
+    using global::Utilities.Extensions;
 
     public class SelectBrandViewModel : DialogWindowBase
     {

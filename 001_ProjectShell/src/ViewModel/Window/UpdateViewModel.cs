@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Windows;
-using Core.Downloader.Business;
+using calriVio.HttpLib;
 using Core.Tracing;
 using Core.Tracing.Enum;
 using Module.Base.ViewModel.DialogWindow;
