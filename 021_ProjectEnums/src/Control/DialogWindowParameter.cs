@@ -7,7 +7,6 @@ namespace Project.Enums.Control
     {
         text,
         AdbDevice,
-        CouponUrl,
         CurrentDevice,
         DeviceBrandModel,
         ExpiredProduct,
