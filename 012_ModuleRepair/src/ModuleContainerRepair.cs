@@ -18,8 +18,9 @@ namespace Module.Repair
         public override void OnRegisterTypes()
         {
             // The brand picker is a dialog window, not a navigation target, so it is registered as
-            // a dialog.
-            RegisterDialog<View.Windows.SelectBrandView, ViewModel.Windows.SelectBrandViewModel>(DialogWindowName.SelectBrandWindow);
+            // a dialog, under the name the repair home page opens it by.
+            RegisterDialog<View.Windows.SelectBrandView, ViewModel.Windows.SelectBrandViewModel>(DialogWindowName.OtherDeviceBrandSelect);
+            RegisterDialog<View.Windows.OtherDeviceRedirectRefurbishView, Base.ViewModel.DialogWindow.DialogWindowBase>(DialogWindowName.OtherDeviceRedirectRefurbishWindow);
             //Main
             RegisterForNavigation<MainView, MainViewModel>(NavigationName.Repair_MainView);
             RegisterForNavigation<View.RepairHomeView, ViewModel.RepairHomeViewModel>(NavigationName.Repair_HomeView);
@@ -32,6 +33,8 @@ namespace Module.Repair
             RegisterForNavigation<View.DownloadAndroidRomCompleteView, ViewModel.DownloadAndroidRomCompleteViewModel>(NavigationName.Repair_DownloadAndroidRomCompleteView);
             RegisterForNavigation<View.FlashRomView, ViewModel.FlashRomViewmodel>(NavigationName.Repair_FlashRomView);
             RegisterForNavigation<View.FlashRomCompleteView, ViewModel.FlashRomCompleteViewModel>(NavigationName.Repair_FlashRomCompleteView);
+            // The download-mode guide is Module.Base's, before the flash.
+            RegisterForNavigation<Base.View.Guide.FlashGuideView, Base.ViewModel.CommonControl.Guide.FlashGuideViewModel>(NavigationName.Repair_RepairFeatureView);
 
             // Each service is registered as one instance built here, so every resolver shares that
             // object for the module's lifetime.

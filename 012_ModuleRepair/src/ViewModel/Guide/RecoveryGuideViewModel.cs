@@ -42,11 +42,11 @@ namespace Module.Repair.ViewModel.Guide
                         var fix = Service.Android.Fix.FixM.NewInstance;
                         ret = fix.CheckFlashModeDevice(out onlyOneDevice); 
                     },
-                    (string error) =>
+                    errorCallback: (string error) =>
                     {
                         WriteWarning($"check device mode ex: {error}");
                     },
-                    (bool final) =>
+                    callback: (bool final) =>
                     {
                         ModuleParameter.NavigationBarVM.IsHomeButtonEnabled = true;
                         ModuleParameter.NavigationBarVM.IsBackButtonEnabled = true;
@@ -61,13 +61,13 @@ namespace Module.Repair.ViewModel.Guide
                         // The brand is stored only after a successful check, so a failed check
                         // leaves DeviceBrand unchanged.
                         par.DeviceBrand = GuideParameter.BrandEnum;
-                        RequestNavigate(RegionName.Repair_MainView, NavigationName.Repair_Android_Connect);
+                        RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_Android_Connect);
                         IsLoading = false;
                     });
                     break;
                 default:
                     par.DeviceBrand = BrandEnum.Samsung;
-                    RequestNavigate(RegionName.Repair_MainView, NavigationName.Repair_Guide_Rom);
+                    RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_Guide_Rom);
                     break;
             }
         }

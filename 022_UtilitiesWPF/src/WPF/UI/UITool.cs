@@ -43,18 +43,19 @@ namespace Utilities.WPF.UI
         }
 
         /// <summary>
-        /// A wrapping text block of text in brush, where placeholder stands for a link button that
-        /// shows linkText, runs command and takes the style named styleKey.
+        /// A wrapping text block of text in foreground, where placeholder stands for a button
+        /// showing linkText (in the style under styleKey) that runs command.
         /// </summary>
-        public static TextBlock CreateClickTextBlock(string text, Brush brush, string placeholder, string linkText, ICommand command, string styleKey, Thickness margin = default)
+        public static TextBlock CreateClickTextBlock(string text, Brush foreground, string placeholder, string linkText, ICommand command, string styleKey, Thickness margin = default)
         {
-            TextBlock block = new TextBlock { Foreground = brush, TextWrapping = TextWrapping.Wrap };
+            TextBlock block = new TextBlock { Foreground = foreground, TextWrapping = TextWrapping.Wrap };
             string[] parts = text.Split(new[] { placeholder }, System.StringSplitOptions.None);
             for (int i = 0; i < parts.Length; i++)
             {
                 if (i > 0)
                 {
-                    Button link = new Button { Content = linkText, Command = command, Margin = margin, Style = Application.Current?.TryFindResource(styleKey) as Style };
+                    Button link = new Button { Content = linkText, Command = command, Margin = margin };
+                    link.SetResourceReference(FrameworkElement.StyleProperty, styleKey);
                     block.Inlines.Add(new InlineUIContainer(link));
                 }
                 block.Inlines.Add(new Run(parts[i]));
