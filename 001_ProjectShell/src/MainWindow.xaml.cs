@@ -1,5 +1,7 @@
 using CommonServiceLocator;
 using CustomControls.Controls;
+using Module.Base.Activity.Enum;
+using Module.Base.Activity.Model;
 using Module.Base.Utilities;
 using Prism.Events;
 using Prism.Services.Dialogs;
@@ -64,6 +66,40 @@ namespace Project.Shell
             menu.DataContext = btn.DataContext;
             menu.PlacementTarget = btn;
             menu.IsOpen = true;
+        }
+
+        private void LanguageMenu_Click(object sender, RoutedEventArgs e)
+        {
+            OpenMenuDialog(DialogWindowName.SwitchLanguageWindow, new DialogParameters());
+        }
+
+        private void ExportSettingMenu_Click(object sender, RoutedEventArgs e)
+        {
+            DialogParameters parameters = new DialogParameters();
+            parameters.Add("IsMenuConfig", "true");
+            OpenMenuDialog(DialogWindowName.ExportFomatWindow, parameters);
+        }
+
+        private void ActivationMenu_Click(object sender, RoutedEventArgs e)
+        {
+            DialogParameters parameters = new DialogParameters();
+            parameters.Add(DialogWindowParameter.LimitPageMode.ToString(), new LimitPageMode { FromPage = PageType.Activate, OpenFrom = OpenFrom.Menu, FunctionModel = FunctionModel.None });
+            OpenMenuDialog(DialogWindowName.MainLimit, parameters);
+        }
+
+        private void PreferencesMenu_Click(object sender, RoutedEventArgs e)
+        {
+            OpenMenuDialog(DialogWindowName.Preferences, new DialogParameters());
+        }
+
+        private void CheckUpdateMenu_Click(object sender, RoutedEventArgs e)
+        {
+            App.CheckUpdate(true);
+        }
+
+        private void OpenMenuDialog(DialogWindowName name, DialogParameters parameters)
+        {
+            DialogWindowTool.Instance.OpenDialogWindow(name, parameters, name.ToString(), true);
         }
 
         private void CustomWindow_Activated(object sender, EventArgs e)

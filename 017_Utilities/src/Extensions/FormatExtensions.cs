@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 
@@ -17,6 +18,12 @@ namespace Utilities.Extensions
         public static bool EqualsIgnoreCase(this string text, string other)
         {
             return string.Equals(text, other, StringComparison.OrdinalIgnoreCase);
+        }
+
+        public static void AddRange<T>(this ObservableCollection<T> collection, IEnumerable<T> items)
+        {
+            foreach (T item in items)
+                collection.Add(item);
         }
 
         /// <summary>

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Windows;
-using Core.Downloader.Business;
+using calriVio.HttpLib;
 using Core.Tracing;
 using Core.Tracing.Enum;
 using Module.Base.ViewModel.DialogWindow;
@@ -12,7 +12,6 @@ using Prism.Services.Dialogs;
 using Project.Shell.Utilities;
 using Resource.Utilities;
 using Utilities.AppTool;
-using Utilities.Exceptions;
 using Utilities.ProcessOperation;
 using Utilities.ThreadInvoke;
 using Utilities.TWeb;
@@ -70,10 +69,13 @@ namespace Project.Shell.ViewModel.Window
                  {
                      exception = error.Message;
                  });
-                Application.Current.Shutdown();
                 if (!string.IsNullOrEmpty(exception))
                 {
                     SubmitAction("Install Errort", exception);
+                }
+                else
+                {
+                    Application.Current.Shutdown();
                 }
             }
             catch (Exception ex)
@@ -140,7 +142,7 @@ namespace Project.Shell.ViewModel.Window
                 {
                     DownloadFailed();
                 }
-            }, "Install", true, e => { DownloadFailed(); });
+            }, "Install", e => { DownloadFailed(); });
         }
 
         private void DownloadProgress(double arg1, long arg2, double arg3, string arg4)
