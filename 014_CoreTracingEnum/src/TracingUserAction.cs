@@ -38,6 +38,20 @@ namespace Core.Tracing
 
         public void SubmitAction(EventCategory category, EventAction action, string label)
         {
+            SubmitAction(category, action.ToString(), label);
+        }
+
+        /// <summary>
+        /// Records the action; value and nonInteraction are the event value and non-interaction
+        /// flag of the analytics service, which nothing here reports.
+        /// </summary>
+        public void SubmitAction(EventCategory category, EventAction action, string label, string value, bool nonInteraction)
+        {
+            SubmitAction(category, action, label);
+        }
+
+        public void SubmitAction(EventCategory category, string action, string label)
+        {
             string query = "ec=" + Uri.EscapeDataString(category.ToString()) + "&ea=" + Uri.EscapeDataString(action.ToString()) + "&el=" + Uri.EscapeDataString(label ?? string.Empty);
             string text = DateTime.Now.ToString("HH:mm:ss") + " Category:" + category + " Action:" + action + " Label:" + label + "\r\n";
             Trace.TraceInformation("TracingUserAction: " + text.TrimEnd());
