@@ -87,6 +87,18 @@ namespace Project.Shell.View
             MouseLeaveChangeButtonStaus(this.DeviceData, ButtonStatus.NarrowHeight);
         }
 
+        private void Recover_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModelBase.CurrentModuleName = NavigationName.Module_DataRecovery;
+            ServiceLocator.Current.GetInstance<IRegionManager>().RequestNavigate(App.MainRegion, NavigationName.Recover_MainView);
+        }
+
+        private void DeviceData_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModelBase.CurrentModuleName = NavigationName.Module_DataManager;
+            ServiceLocator.Current.GetInstance<IRegionManager>().RequestNavigate(App.MainRegion, NavigationName.DataManager_MainView);
+        }
+
         private void DeviceData_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
         {
             MouseLeaveChangeButtonStaus(this.Recover, ButtonStatus.NarrowHeight);

@@ -8,7 +8,8 @@ namespace Utilities.Config
 {
     public enum CRootKey
     {
-        SystemConfig_CommonSetting
+        SystemConfig_CommonSetting,
+        Recover
     }
 
     public enum CSecondNodeKey
@@ -23,7 +24,9 @@ namespace Utilities.Config
         FileSaveFormat_Whatsapp,
         FileSaveFormat_Line,
         FileSaveFormat_Wifi,
-        Update_SkipVersion
+        Update_SkipVersion,
+        SwitchFunctionAlertShow,
+        WhatsAppPDFTipsShow
     }
 
     /// <summary>

@@ -90,5 +90,19 @@ namespace Project.Enums.Control
         public const string Repair_Flash_Complete = Repair_FlashRomCompleteView;
         // Requested by the firmware-code page when there is no internet; no page serves it.
         public const string InstallDriver = "InstallDriver";
+
+        // The recover and device manager modules' pages.
+        public const string Recover_MainView = "Recover_MainView";
+        public const string Recover_Home = "Recover_Home";
+        public const string Recover_WhatsAppDataDisPlay = "Recover_WhatsAppDataDisPlay";
+        public const string Recover_SwitchFunction = "Recover_SwitchFunction";
+        public const string Recover_Complete = "Recover_Complete";
+        public const string DataManager_MainView = "DataManager_MainView";
+        public const string WhatsappManagerNotConnect = "WhatsappManagerNotConnect";
+        public const string WhatsappManagerHasData = "WhatsappManagerHasData";
+        public const string SelectQuality = "SelectQuality";
+        // The WhatsApp data page asks for this name in the extract module's region on an item's
+        // click; no page is registered under it.
+        public const string Extract_SwitchFunction = "Extract_SwitchFunction";
     }
 }
