@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Utilities.CorrectString;
 
@@ -5,6 +6,19 @@ namespace Utilities.Extensions
 {
     public static class StringExtensions
     {
+        /// <summary>
+        /// string.Format with the text as the format.
+        /// </summary>
+        public static string Format(this string format, params object[] args)
+        {
+            return string.Format(format, args);
+        }
+
+        public static bool EqualsIgnoreCase(this string text, string other)
+        {
+            return string.Equals(text, other, StringComparison.OrdinalIgnoreCase);
+        }
+
         public static bool IsNullOrEmpty(this string text)
         {
             return string.IsNullOrEmpty(text);

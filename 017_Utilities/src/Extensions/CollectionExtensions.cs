@@ -5,21 +5,8 @@ using System.Linq;
 
 namespace Utilities.Extensions
 {
-    public static class FormatExtensions
+    public static class CollectionExtensions
     {
-        /// <summary>
-        /// string.Format with the text as the format.
-        /// </summary>
-        public static string Format(this string format, params object[] args)
-        {
-            return string.Format(format, args);
-        }
-
-        public static bool EqualsIgnoreCase(this string text, string other)
-        {
-            return string.Equals(text, other, StringComparison.OrdinalIgnoreCase);
-        }
-
         public static void AddRange<T>(this ObservableCollection<T> collection, IEnumerable<T> items)
         {
             foreach (T item in items)
