@@ -19,7 +19,6 @@ namespace Project.Enums.Control
         RecoverDeviceHint,
         RecoverDeviceSelect,
         RecoverSwitch,
-        SelectBrandWindow,
         SelectSamsungProcessWindow,
         SwitchLanguageWindow,
         TrustAndroidWindow,
