@@ -1,7 +1,7 @@
 using System.Text.RegularExpressions;
-using Core.AndroidConnect.New;
 using Core.AndroidSupport.AdbTool;
 using Project.AndroidData.Connect;
+using Service.Android.Connection;
 
 namespace Service.Android.Device
 {
@@ -30,14 +30,11 @@ namespace Service.Android.Device
         }
 
         /// <summary>
-        /// The connected phone of that serial, or null.
+        /// The connected phone of that serial, or null (AndroidConnect.GetDeviceBySerialNumber).
         /// </summary>
         public AdbDevice GetDeviceFromSerialNumber(string serialNumber)
         {
-            lock (DeviceConnection._adbDevices)
-            {
-                return serialNumber != null && DeviceConnection._adbDevices.TryGetValue(serialNumber, out AdbDevice device) ? device : null;
-            }
+            return AndroidConnect.Instance.GetDeviceBySerialNumber(serialNumber);
         }
     }
 }
