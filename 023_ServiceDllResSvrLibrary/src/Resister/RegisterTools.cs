@@ -1,5 +1,4 @@
-using System;
-using System.Net.Sockets;
+using Utilities.Win32;
 
 namespace Service.DllResSvrLibrary.Resister
 {
@@ -16,25 +15,12 @@ namespace Service.DllResSvrLibrary.Resister
         }
 
         /// <summary>
-        /// True when the licence server answers a connection within five seconds.
+        /// Win32API.VerifyInternetConnected; a licence server that does not answer is told by
+        /// RegisterService's ErrorEvent with an empty Result.
         /// </summary>
         public bool VerifyInternetConnected()
         {
-            if (!Uri.TryCreate(RegisterService.ServerAddress, UriKind.Absolute, out Uri server))
-            {
-                return false;
-            }
-            try
-            {
-                using (TcpClient client = new TcpClient())
-                {
-                    return client.ConnectAsync(server.Host, server.Port).Wait(5000) && client.Connected;
-                }
-            }
-            catch (Exception)
-            {
-                return false;
-            }
+            return Win32API.VerifyInternetConnected();
         }
     }
 }
