@@ -9,6 +9,7 @@ using Project.Enums.Control;
 using Service.Android.Connection;
 using Service.DllResSvrLibrary;
 using Service.DllResSvrLibrary.Model;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Utilities.ThreadInvoke;
@@ -154,7 +155,7 @@ namespace Module.Base.ViewModel.Module
         {
             string feature = GetFeatureCode(page);
             List<CurrentExpiredFeature> products = ServiceLocator.Current.GetInstance<IRegisterService>().GetAllProduct();
-            if (products != null && products.Any(p => p.FeatureName == feature && string.IsNullOrEmpty(p.LimitStr)))
+            if (products != null && products.Any(p => p.FeatureName == feature && string.IsNullOrEmpty(p.LimitStr) && !IsExpired(p.ExpiredTime)))
                 return true;
             WriteInfo("licence check: no active product for " + feature + " (" + page + ", device " + deviceSerial + ")");
             if (showLimit)
@@ -169,6 +170,16 @@ namespace Module.Base.ViewModel.Module
                 OpenDialogWindow(DialogWindowName.MainLimit, "", true);
             }
             return false;
+        }
+
+        /// <summary>
+        /// True when the product's expiry ("-1" or empty: none) is a date already past, or no date.
+        /// </summary>
+        private static bool IsExpired(string expiredTime)
+        {
+            if (expiredTime == "-1" || string.IsNullOrEmpty(expiredTime))
+                return false;
+            return !DateTime.TryParse(expiredTime, out DateTime time) || time < DateTime.Now;
         }
 
         /// <summary>
