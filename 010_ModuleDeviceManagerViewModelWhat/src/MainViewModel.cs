@@ -32,18 +32,5 @@ namespace Module.DeviceManager
             IsShowBackButton = false;
             TitleKey = "ModuleEntry_DataManager_Title";
         }
-
-        protected override void OnCommandBack()
-        {
-            ModuleParameter.OnGoBackEvent();
-        }
-
-        protected override void OnCommandHome()
-        {
-            if (ModuleParameter.OnRequestCanGoHomeEvent())
-            {
-                base.OnCommandHome();
-            }
-        }
     }
 }

@@ -61,21 +61,5 @@ namespace Module.Extract
             IsShowBackButton = false;
             TitleKey = "ModuleEntry_Extract_Title";
         }
-
-        /// <summary>
-        /// The page shown decides where back leads.
-        /// </summary>
-        protected override void OnCommandBack()
-        {
-            ModuleParameter.OnGoBackEvent();
-        }
-
-        protected override void OnCommandHome()
-        {
-            if (ModuleParameter.OnRequestCanGoHomeEvent())
-            {
-                base.OnCommandHome();
-            }
-        }
     }
 }

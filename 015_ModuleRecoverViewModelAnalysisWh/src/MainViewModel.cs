@@ -32,18 +32,5 @@ namespace Module.Recover
             IsShowBackButton = false;
             TitleKey = "ModuleEntry_Recover_Title";
         }
-
-        protected override void OnCommandBack()
-        {
-            ModuleParameter.OnGoBackEvent();
-        }
-
-        protected override void OnCommandHome()
-        {
-            if (ModuleParameter.OnRequestCanGoHomeEvent())
-            {
-                base.OnCommandHome();
-            }
-        }
     }
 }

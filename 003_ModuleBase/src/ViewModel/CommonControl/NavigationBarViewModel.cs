@@ -84,10 +84,12 @@ namespace Module.Base.ViewModel.CommonControl
         }
 
         /// <summary>
-        /// Goes back to the home page.
+        /// Goes back to the home page, when the module parameter lets it (a running step may refuse).
         /// </summary>
         protected virtual void OnCommandHome()
         {
+            if (ModuleParameter != null && !ModuleParameter.OnRequestCanGoHomeEvent())
+                return;
             CurrentModuleName = NavigationName.ModuleEntry_HomePage;
             RequestNavigate(MainRegion, NavigationName.ModuleEntry_HomePage);
         }
