@@ -1,6 +1,4 @@
-using System.Windows;
 using System.Windows.Controls;
-using Module.Base.ViewModel.CommonControl;
 
 namespace Module.DeviceManager.View
 {
@@ -9,11 +7,6 @@ namespace Module.DeviceManager.View
         public MainView()
         {
             InitializeComponent();
-        }
-
-        private void UserControl_Loaded(object sender, RoutedEventArgs e)
-        {
-            ((NavigationBarViewModel)DataContext).CommandLoaded.Execute(null);
         }
     }
 }

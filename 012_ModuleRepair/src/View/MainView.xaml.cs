@@ -1,4 +1,3 @@
-using System.Windows;
 using System.Windows.Controls;
 
 namespace Module.Repair.View
@@ -11,14 +10,6 @@ namespace Module.Repair.View
         public MainView()
         {
             InitializeComponent();
-        }
-
-        /// <summary>
-        /// Loading the host shows the module's first page in its region.
-        /// </summary>
-        private void UserControl_Loaded(object sender, RoutedEventArgs e)
-        {
-            (DataContext as MainViewModel)?.CommandLoaded.Execute(null);
         }
     }
 }

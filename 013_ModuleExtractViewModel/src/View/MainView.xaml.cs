@@ -1,4 +1,3 @@
-using System.Windows;
 using System.Windows.Controls;
 
 namespace Module.Extract.View
@@ -12,14 +11,6 @@ namespace Module.Extract.View
         public MainView()
         {
             InitializeComponent();
-        }
-
-        /// <summary>
-        /// Loading the host shows the module's first page in its region.
-        /// </summary>
-        private void UserControl_Loaded(object sender, RoutedEventArgs e)
-        {
-            (DataContext as MainViewModel)?.CommandLoaded.Execute(null);
         }
     }
 }
