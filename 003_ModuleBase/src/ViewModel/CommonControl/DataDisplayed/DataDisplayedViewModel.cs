@@ -26,7 +26,6 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
         {
             CommandToPC = new DelegateCommand(OnCommandToPC);
             CommandToDevice = new DelegateCommand(OnCommandToDevice);
-            CommandToTrash = new DelegateCommand(OnCommandToTrash);
             ItemsClickCommand = new DelegateCommand<object>(OnItemsClickCommand);
             SelectCategoryCommand = new DelegateCommand<DataCategoryBase>(OnSelectCategoryChanged);
         }
@@ -34,8 +33,6 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
         public DelegateCommand CommandToPC { get; }
 
         public DelegateCommand CommandToDevice { get; }
-
-        public DelegateCommand CommandToTrash { get; }
 
         public DelegateCommand<object> ItemsClickCommand { get; }
 
