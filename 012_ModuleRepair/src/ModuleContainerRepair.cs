@@ -25,14 +25,14 @@ namespace Module.Repair
             RegisterForNavigation<MainView, MainViewModel>(NavigationName.Repair_MainView);
             RegisterForNavigation<View.RepairHomeView, ViewModel.RepairHomeViewModel>(NavigationName.Repair_HomeView);
             // The connect step reuses the recovery guide view under the repair connect name.
-            RegisterForNavigation<View.Guide.RecoveryGuideView, ViewModel.Guide.RecoveryGuideViewModel>(NavigationName.Repair_ConnectView);
+            RegisterForNavigation<Base.View.Guide.RecoveryGuideView, ViewModel.Guide.RecoveryGuideViewModel>(NavigationName.Repair_ConnectView);
             RegisterForNavigation<View.RepairSystemBrandView, ViewModel.RepairSystemBrandViewModel>(NavigationName.Repair_SystemBrandView);
             RegisterForNavigation<View.Guide.AndroidConnectedView, ViewModel.Guide.AndroidConnectedViewModel>(NavigationName.Repair_AndroidConnectView);
             RegisterForNavigation<View.WebDownloadAndroidRomView, ViewModel.WebDownloadAndroidRomViewModel>(NavigationName.Repair_WebDownloadAndroidRomView);
-            RegisterForNavigation<View.DownloadAndroidRomView, ViewModel.DownloadAndroidRomViewModel>(NavigationName.Repair_DownloadAndroidRomView);
-            RegisterForNavigation<View.DownloadAndroidRomCompleteView, ViewModel.DownloadAndroidRomCompleteViewModel>(NavigationName.Repair_DownloadAndroidRomCompleteView);
-            RegisterForNavigation<View.FlashRomView, ViewModel.FlashRomViewmodel>(NavigationName.Repair_FlashRomView);
-            RegisterForNavigation<View.FlashRomCompleteView, ViewModel.FlashRomCompleteViewModel>(NavigationName.Repair_FlashRomCompleteView);
+            RegisterForNavigation<Base.View.Transmisstion.TransmissionView, ViewModel.DownloadAndroidRomViewModel>(NavigationName.Repair_DownloadAndroidRomView);
+            RegisterForNavigation<Base.View.Complete.CompletedView, ViewModel.DownloadAndroidRomCompleteViewModel>(NavigationName.Repair_DownloadAndroidRomCompleteView);
+            RegisterForNavigation<Base.View.Transmisstion.TransmissionView, ViewModel.FlashRomViewmodel>(NavigationName.Repair_FlashRomView);
+            RegisterForNavigation<Base.View.Complete.CompletedView, ViewModel.FlashRomCompleteViewModel>(NavigationName.Repair_FlashRomCompleteView);
             // The download-mode guide is Module.Base's, before the flash.
             RegisterForNavigation<Base.View.Guide.FlashGuideView, Base.ViewModel.CommonControl.Guide.FlashGuideViewModel>(NavigationName.Repair_RepairFeatureView);
 

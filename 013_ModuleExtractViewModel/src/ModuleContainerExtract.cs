@@ -1,5 +1,7 @@
 using Module.Base;
+using Module.Base.View.Complete;
 using Module.Base.View.Guide;
+using Module.Base.View.Transmisstion;
 using Module.Base.ViewModel.CommonControl.Guide;
 using Module.Extract.Service;
 using Module.Extract.View;
@@ -29,8 +31,8 @@ namespace Module.Extract
             RegisterForNavigation<AndroidNotConnectView, AndroidNotConnectViewModel>(NavigationName.DataTransfer_IntoRescue_NotConnected);
             RegisterForNavigation<AndroidConnectedView, AndroidConnectedViewModel>(NavigationName.DS_Auto_Connect);
             RegisterForNavigation<SIMDataDisplayedView, SIMDataDisplayedViewModel>(NavigationName.DS_Auto_Start);
-            RegisterForNavigation<SIMTransmissionView, SIMTransmissionViewModel>(NavigationName.DS_LaunchDevice_AutoTransferring);
-            RegisterForNavigation<SIMTransmissionCompleteView, SIMTransmissionCompleteViewModel>(NavigationName.Complete_Page);
+            RegisterForNavigation<TransmissionView, SIMTransmissionViewModel>(NavigationName.DS_LaunchDevice_AutoTransferring);
+            RegisterForNavigation<CompletedView, SIMTransmissionCompleteViewModel>(NavigationName.Complete_Page);
             // Data from a broken phone: its front page is also where the flash result goes back to.
             RegisterForNavigation<PhoneBreakHomeView, PhoneBreakHomeViewModel>(NavigationName.Extract_FrontPage);
             RegisterForNavigation<PhoneBreakHomeView, PhoneBreakHomeViewModel>(NavigationName.SystemBrokenPhoneView);
@@ -40,12 +42,12 @@ namespace Module.Extract
             RegisterForNavigation<RecoveryGuideView, RecoveryGuideViewModel>(NavigationName.Extract_IntoRecoveryGuide);
             RegisterForNavigation<RepairSystemBrandView, RepairSystemBrandViewModel>(NavigationName.Extract_BrokenContent);
             RegisterForNavigation<ModeSelectView, ModeSelectViewModel>(NavigationName.Extract_ModeSelect);
-            RegisterForNavigation<DownloadAndroidRomView, DownloadAndroidRomViewModel>(NavigationName.DownloadAndroidRom);
+            RegisterForNavigation<TransmissionView, DownloadAndroidRomViewModel>(NavigationName.DownloadAndroidRom);
             RegisterForNavigation<ReinstallRomPathConfirmView, ReinstallRomPathConfirmViewModel>(NavigationName.ReinstallRomPathConfirm);
             // The download-mode guide leads to the flash.
             RegisterForNavigation<FlashGuideView, FlashGuideViewModel>(NavigationName.Extract_GuidePage);
-            RegisterForNavigation<FlashRomView, FlashRomViewmodel>(NavigationName.Extract_IntoDownloadMode_tips);
-            RegisterForNavigation<FlashRomCompleteView, FlashRomCompleteViewModel>(NavigationName.FlashRomComplete);
+            RegisterForNavigation<TransmissionView, FlashRomViewmodel>(NavigationName.Extract_IntoDownloadMode_tips);
+            RegisterForNavigation<CompletedView, FlashRomCompleteViewModel>(NavigationName.FlashRomComplete);
 
             // The Samsung services the broken-phone pages take are the ones the repair module registers.
             RegisterInstance<ISIMDataService>(new SIMDataService());

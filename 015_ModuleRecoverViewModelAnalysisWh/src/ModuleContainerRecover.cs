@@ -19,8 +19,8 @@ namespace Module.Recover
             RegisterForNavigation<MainView, MainViewModel>(NavigationName.Recover_MainView);
             RegisterForNavigation<RecoverHomeView, RecoverHomeViewModel>(NavigationName.Recover_Home);
             RegisterForNavigation<View.Analysis.WhatsApp.WhatsAppDataDisPlayView, ViewModel.Analysis.WhatsApp.WhatsAppDataDisPlayViewModel>(NavigationName.Recover_WhatsAppDataDisPlay);
-            RegisterForNavigation<RecoverTransmissionView, RecoverTransmissionViewModel>(NavigationName.Recover_SwitchFunction);
-            RegisterForNavigation<RecoverCompleteView, RecoverCompleteViewModel>(NavigationName.Recover_Complete);
+            RegisterForNavigation<Base.View.Transmisstion.TransmissionView, RecoverTransmissionViewModel>(NavigationName.Recover_SwitchFunction);
+            RegisterForNavigation<Base.View.Complete.CompletedView, RecoverCompleteViewModel>(NavigationName.Recover_Complete);
 
             RegisterInstance<IGoogle>(new GoogleService());
         }

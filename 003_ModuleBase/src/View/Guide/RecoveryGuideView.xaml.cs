@@ -1,9 +1,12 @@
-using Module.Repair.ViewModel.Guide;
+using Module.Base.ViewModel.CommonControl.Guide;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Module.Repair.View.Guide
+namespace Module.Base.View.Guide
 {
+    /// <summary>
+    /// The recovery-mode guide of an EnterRecoveryViewModel page.
+    /// </summary>
     public partial class RecoveryGuideView : UserControl
     {
         public RecoveryGuideView()
@@ -16,7 +19,7 @@ namespace Module.Repair.View.Guide
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            (DataContext as RecoveryGuideViewModel)?.CommandLoaded.Execute(null);
+            (DataContext as EnterRecoveryViewModel)?.CommandLoaded.Execute(null);
         }
     }
 }
