@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
-using System.Threading;
+using Service.Export.ExportService;
 using Service.Export.Model.SocailModel;
 using Utilities.FileOperation;
 
@@ -9,18 +9,17 @@ namespace Service.Export.Tool
 {
     /// <summary>
     /// Base of the chat exports: the chats to write (socialDetailModel), the folder (_savePath),
-    /// progress over the chats (_index of _count) and the report of each file written.
+    /// progress over the chats (_index of _count) and the report of each file written; skipping
+    /// as every export run does.
     /// </summary>
-    public class HistoryExport
+    public class HistoryExport : ExportBase
     {
-        private readonly ManualResetEventSlim _running = new ManualResetEventSlim(true);
-
         public SocialDetailModel socialDetailModel;
         protected string _savePath;
         protected int _count;
         protected int _index;
         /// <summary>
-        /// Set when the export is stopped: what it wrote is removed.
+        /// When set, what the export wrote is removed (no caller stops an export so).
         /// </summary>
         protected bool stopFlag;
 
@@ -29,43 +28,14 @@ namespace Service.Export.Tool
         /// </summary>
         public event Action<double> ProgressValueChangedEvent;
 
-        /// <summary>
-        /// A file was written: part number, whether it is the chat's last part, path. Answering
-        /// false keeps its messages out of the success count.
-        /// </summary>
-        public event Func<int, bool, string, bool?> SignleFileExportedEvent;
-
-        protected bool IsSkip { get; private set; }
-
         public virtual void HistoryToExport()
         {
             _index = 0;
         }
 
-        /// <summary>
-        /// Asks confirm whether to skip the rest, holding the export at its next check meanwhile;
-        /// stop also removes what was written.
-        /// </summary>
-        public void SkipThread(Func<bool> confirm, bool stop = false)
+        protected override void OnStartExport()
         {
-            _running.Reset();
-            try
-            {
-                if (confirm == null || confirm())
-                {
-                    IsSkip = true;
-                    stopFlag = stop;
-                }
-            }
-            finally
-            {
-                _running.Set();
-            }
-        }
-
-        protected void CheckThread()
-        {
-            _running.Wait();
+            HistoryToExport();
         }
 
         protected void ProgressValueEvent()
@@ -73,9 +43,13 @@ namespace Service.Export.Tool
             ProgressValueChangedEvent?.Invoke(_count == 0 ? 100 : _index * 100.0 / _count);
         }
 
+        /// <summary>
+        /// A file was written (part number, whether it is the chat's last part, path): its
+        /// messages count as exported.
+        /// </summary>
         protected bool? OnSignleFileExported(int part, bool isLast, string path)
         {
-            return SignleFileExportedEvent == null ? true : SignleFileExportedEvent(part, isLast, path);
+            return true;
         }
 
         /// <summary>
