@@ -22,7 +22,6 @@ namespace Service.Export.ExportService
 
         public event Action<string> ExportItemNameEvent;
         public event Action<double> ExportProgressChangedEvent;
-        public event Action<DataCategory> ExportCategoryEvent;
         public event Action<bool> ExportFinishedEvent;
 
         /// <summary>
@@ -117,9 +116,11 @@ namespace Service.Export.ExportService
             ExportItemNameEvent?.Invoke(name);
         }
 
+        /// <summary>
+        /// The category being exported; no page shows it.
+        /// </summary>
         protected void OnExportCategoryEvent(DataCategory category)
         {
-            ExportCategoryEvent?.Invoke(category);
         }
 
         protected void WriteInfo(string message)

@@ -44,7 +44,6 @@ namespace Service.Export.ExportService.Android
                     data.Value.ForEach(p => ResultDataManager.Instance.Record(TransmissionType.CopyFile, EnumTransferResult.Skipped, p));
                     continue;
                 }
-                OnExportCategoryEvent(data.Key);
                 switch (data.Key)
                 {
                     case DataCategory.Contact:
