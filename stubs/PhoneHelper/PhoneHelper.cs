@@ -57,7 +57,7 @@ namespace PhoneHelper
         /// <summary>
         /// The local file that stands for a path on the phone.
         /// </summary>
-        public string PhoneFile(string phonePath)
+        private string PhoneFile(string phonePath)
         {
             string path = Regex.Replace(phonePath ?? "", "^/sdcard(?=/|$)", "/storage/emulated/0");
             return Path.Combine(_phone, "fs", path.TrimStart('/'));
