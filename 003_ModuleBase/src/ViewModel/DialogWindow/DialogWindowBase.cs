@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
+using Utilities.ThreadInvoke;
 
 namespace Module.Base.ViewModel.DialogWindow
 {
@@ -85,13 +86,14 @@ namespace Module.Base.ViewModel.DialogWindow
 
         /// <summary>
         /// Closes the dialog, OK when result is true; value is handed back under the name of its type.
+        /// Callable from any thread (a phone's disconnection closes some dialogs).
         /// </summary>
         public void CloseDialog(bool result, object value = null)
         {
             DialogParameters parameters = new DialogParameters();
             if (value != null)
                 parameters.Add(value.GetType().Name, value);
-            RequestClose?.Invoke(new DialogResult(result ? ButtonResult.OK : ButtonResult.Cancel, parameters));
+            FunctionInvoke.InvokeByMainThread(() => RequestClose?.Invoke(new DialogResult(result ? ButtonResult.OK : ButtonResult.Cancel, parameters)));
         }
 
         public T GetDialogParameterValue<T>(IDialogParameters parameters, DialogWindowParameter key)
