@@ -9,11 +9,13 @@ using Module.DeviceManager;
 using Module.Extract;
 using Module.Recover;
 using Module.Repair;
+using Prism.Events;
 using Prism.Ioc;
 using Prism.Modularity;
 using Prism.Regions;
 using Prism.Unity;
 using Project.Enums.Control;
+using Project.Events;
 using Project.Shell.Utilities;
 using Project.Shell.Utilities.UpdateConfig;
 using Project.Shell.View;
@@ -25,6 +27,7 @@ using Resource.Utilities;
 using Service.Android.Connection;
 using Service.DllResSvrLibrary;
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Threading;
@@ -106,6 +109,9 @@ namespace Project.Shell
                 module.OnInitialized(Container);
             }
             Container.Resolve<IRegionManager>().RequestNavigate(MainRegion, NavigationName.ModuleEntry_HomePage);
+            // Activated (no exit coupon) while the licence store holds an active product.
+            ConfigTool.Instance.IsActivated = Container.Resolve<IRegisterService>().GetAllProduct().Any(p => string.IsNullOrEmpty(p.LimitStr));
+            Container.Resolve<IEventAggregator>().GetEvent<FeatureActivatedEvent>().Subscribe(info => ConfigTool.Instance.IsActivated = info.Features.Count > 0);
             base.OnInitialized();
             AndroidConnect.Instance.MonitorConnection();
 #if DEBUG
