@@ -109,7 +109,7 @@ namespace Prism.Services.Dialogs
         private Window CreateDialogWindow(string name, IDialogParameters parameters, Action<IDialogResult> callback)
         {
             FrameworkElement view = (FrameworkElement)_container.Resolve(typeof(object), name);
-            IDialogAware viewModel = (IDialogAware)_container.Resolve(ViewModelLocationProvider.GetViewModelType(view.GetType()));
+            IDialogAware viewModel = (IDialogAware)_container.Resolve(ViewModelLocationProvider.GetViewModelType(name));
             view.DataContext = viewModel;
 
             Window window = new Window

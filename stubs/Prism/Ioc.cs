@@ -59,7 +59,7 @@ namespace Prism.Ioc
         /// </summary>
         public static void RegisterForNavigation<TView, TViewModel>(this IContainerRegistry registry, string name)
         {
-            ViewModelLocationProvider.Register<TView, TViewModel>();
+            ViewModelLocationProvider.Register<TViewModel>(name);
             registry.Register(typeof(object), typeof(TView), name);
         }
 
@@ -68,7 +68,7 @@ namespace Prism.Ioc
         /// </summary>
         public static void RegisterDialog<TView, TViewModel>(this IContainerRegistry registry, string name)
         {
-            ViewModelLocationProvider.Register<TView, TViewModel>();
+            ViewModelLocationProvider.Register<TViewModel>(name);
             registry.Register(typeof(object), typeof(TView), name);
         }
     }

@@ -27,26 +27,27 @@ namespace Prism.Mvvm
     }
 
     /// <summary>
-    /// Which view model belongs to which view: set when a view is registered for navigation or as a
-    /// dialog, read when the view is created.
+    /// Which view model belongs to which registered name: set when a view is registered for
+    /// navigation or as a dialog, read when the view is created. One view serves several names
+    /// (the shared transmission and completion pages), each with its own view model.
     /// </summary>
     public static class ViewModelLocationProvider
     {
-        private static readonly Dictionary<Type, Type> _viewModels = new Dictionary<Type, Type>();
+        private static readonly Dictionary<string, Type> _viewModels = new Dictionary<string, Type>();
 
-        public static void Register<TView, TViewModel>()
+        public static void Register<TViewModel>(string name)
         {
             lock (_viewModels)
             {
-                _viewModels[typeof(TView)] = typeof(TViewModel);
+                _viewModels[name] = typeof(TViewModel);
             }
         }
 
-        internal static Type GetViewModelType(Type viewType)
+        internal static Type GetViewModelType(string name)
         {
             lock (_viewModels)
             {
-                return _viewModels.TryGetValue(viewType, out Type viewModelType) ? viewModelType : null;
+                return _viewModels.TryGetValue(name, out Type viewModelType) ? viewModelType : null;
             }
         }
     }

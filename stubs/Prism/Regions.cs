@@ -94,7 +94,7 @@ namespace Prism.Regions
                 return;
             }
             NavigationContext context = new NavigationContext(new Uri(source, UriKind.RelativeOrAbsolute));
-            Type viewModelType = ViewModelLocationProvider.GetViewModelType(view.GetType());
+            Type viewModelType = ViewModelLocationProvider.GetViewModelType(source);
             if (viewModelType != null)
                 view.DataContext = _container.Resolve(viewModelType);
 
