@@ -1,4 +1,5 @@
 using CommonServiceLocator;
+using Core.AndroidSupport.AdbTool;
 using Module.Base.Activity.Enum;
 using Module.Base.Activity.Model;
 using Module.Base.Activity.Utilities;
@@ -6,7 +7,6 @@ using Module.Base.Model.Parameter;
 using Module.Base.Utilities;
 using Prism.Regions;
 using Project.Enums.Control;
-using Service.Android.Connection;
 using Service.DllResSvrLibrary;
 using Service.DllResSvrLibrary.Model;
 using System;
@@ -206,11 +206,12 @@ namespace Module.Base.ViewModel.Module
         }
 
         /// <summary>
-        /// True when exactly one phone is connected over ADB; otherwise shows a tip and gives false.
+        /// True when exactly one phone is connected over ADB, in any state (a Xiaomi phone may be in
+        /// sideload mode); otherwise shows a tip and gives false.
         /// </summary>
         public bool CheckIsConnectedSignleAdbDevice()
         {
-            int count = AndroidConnect.Instance.GetAllDevices().Count;
+            int count = AdbHelper.GetDevices().Count;
             if (count == 1)
                 return true;
             OpenConfirmationWindow(GetResourceValue(count == 0 ? "Fix_System_Xiaomi_NotDevice_Tip" : "Fix_System_Xiaomi_MoreDevice_Tip"));
