@@ -25,6 +25,8 @@ namespace Prism.Regions
         void OnNavigatedTo(NavigationContext navigationContext);
 
         void OnNavigatedFrom(NavigationContext navigationContext);
+
+        bool IsNavigationTarget(NavigationContext navigationContext);
     }
 
     public class NavigationContext
@@ -46,6 +48,7 @@ namespace Prism.Regions
             "RegionName", typeof(string), typeof(RegionManager), new PropertyMetadata(null, OnRegionNameChanged));
 
         private readonly Dictionary<string, ContentControl> _regions = new Dictionary<string, ContentControl>();
+        private readonly Dictionary<(ContentControl, string), FrameworkElement> _views = new Dictionary<(ContentControl, string), FrameworkElement>();
         private readonly IContainerProvider _container;
 
         public RegionManager(IContainerExtension container)
@@ -74,8 +77,9 @@ namespace Prism.Regions
         }
 
         /// <summary>
-        /// Creates the view registered under source, sets its view model as DataContext, shows it in
-        /// the region, and tells the view models left and entered.
+        /// Shows in the region the view registered under source: the one the region already holds
+        /// when its view model is the navigation target, as in Prism, else a new one with its view
+        /// model as DataContext; tells the view models left and entered.
         /// </summary>
         public void RequestNavigate(string regionName, string source)
         {
@@ -83,20 +87,24 @@ namespace Prism.Regions
             // registered under, fails without an error.
             ContentControl region;
             FrameworkElement view;
+            NavigationContext context = new NavigationContext(new Uri(source, UriKind.RelativeOrAbsolute));
             try
             {
                 region = _regions[regionName];
-                view = (FrameworkElement)_container.Resolve(typeof(object), source);
+                if (!_views.TryGetValue((region, source), out view) || !(view.DataContext is INavigationAware held && held.IsNavigationTarget(context)))
+                {
+                    view = (FrameworkElement)_container.Resolve(typeof(object), source);
+                    Type viewModelType = ViewModelLocationProvider.GetViewModelType(source);
+                    if (viewModelType != null)
+                        view.DataContext = _container.Resolve(viewModelType);
+                    _views[(region, source)] = view;
+                }
             }
             catch (Exception ex)
             {
                 System.Diagnostics.Trace.TraceWarning("RequestNavigate " + regionName + ", " + source + ": " + ex.Message);
                 return;
             }
-            NavigationContext context = new NavigationContext(new Uri(source, UriKind.RelativeOrAbsolute));
-            Type viewModelType = ViewModelLocationProvider.GetViewModelType(source);
-            if (viewModelType != null)
-                view.DataContext = _container.Resolve(viewModelType);
 
             if ((region.Content as FrameworkElement)?.DataContext is INavigationAware previous)
                 previous.OnNavigatedFrom(context);
