@@ -14,6 +14,7 @@ using Prism.Ioc;
 using Prism.Modularity;
 using Prism.Regions;
 using Prism.Unity;
+using Project.AndroidData.Connect.Enums;
 using Project.Enums.Control;
 using Project.Events;
 using Project.Shell.Utilities;
@@ -109,10 +110,22 @@ namespace Project.Shell
                 module.OnInitialized(Container);
             }
             Container.Resolve<IRegionManager>().RequestNavigate(MainRegion, NavigationName.ModuleEntry_HomePage);
-            // Activated (no exit coupon) while the licence store holds an active product.
-            ConfigTool.Instance.IsActivated = Container.Resolve<IRegisterService>().GetAllProduct().Any(p => string.IsNullOrEmpty(p.LimitStr));
+            // Activated (no exit coupon) while the licence store, once synced with the licence
+            // server in the background, holds an active product.
+            IRegisterService registerService = Container.Resolve<IRegisterService>();
+            FunctionInvoke.InvokeByThread(() =>
+            {
+                registerService.SyncRegisterInfo();
+                ConfigTool.Instance.IsActivated = registerService.GetAllProduct().Any(p => string.IsNullOrEmpty(p.LimitStr));
+            }, "SyncRegisterInfo");
             Container.Resolve<IEventAggregator>().GetEvent<FeatureActivatedEvent>().Subscribe(info => ConfigTool.Instance.IsActivated = info.Features.Count > 0);
             base.OnInitialized();
+            // A phone waiting for USB debugging to be allowed opens the trust dialog.
+            AndroidConnect.Instance.DeviceConnectingMessageEvent += (type, device) =>
+            {
+                if (type == ConnectMessageType.Unauthorized)
+                    FunctionInvoke.InvokeByMainThread(() => DialogWindowTool.Instance.OpenDialogWindow(DialogWindowName.TrustAndroidWindow, null, DialogWindowName.TrustAndroidWindow.ToString(), false));
+            };
             AndroidConnect.Instance.MonitorConnection();
 #if DEBUG
             new GAWindow().Show();

@@ -292,7 +292,7 @@ namespace Program.Tests
                 };
                 wachat.Messages.AddRange(messages);
                 var types = new[] { MsgTypeEnum.Text, MsgTypeEnum.Image, MsgTypeEnum.Location, MsgTypeEnum.Contact };
-                var chat = new SocialChatModel { ChatTitle = "Alice", Account = "Alice", OriginalData = wachat };
+                var chat = new SocialChatModel { ChatTitle = "Alice", Account = "15550000002@s.whatsapp.net", OriginalData = wachat };
                 for (int i = 0; i < messages.Length; i++)
                 {
                     chat.MsgList.Add(new SocialMsgModel { IsChecked = true, MsgDatetime = new DateTime(2026, 1 + i, 5, 9, 0, 0), MsgText = messages[i].Text, MsgType = types[i], OriginalData = messages[i] });
@@ -305,6 +305,7 @@ namespace Program.Tests
                 string folder = Path.Combine(Service.Export.ExportService.ExportBase.ExportPath, "WhatsApp");
                 string html = System.IO.File.ReadAllText(Path.Combine(folder, "Alice.html"));
                 Assert.DoesNotContain("REPLACE_DATA", html);
+                Assert.Contains("\"chat_name\":\"Alice\"", html);
                 Assert.Contains("\"text\":\"hello\"", html);
                 Assert.Contains("\"type\":\"image\"", html);
                 Assert.Contains("\"latitude\":51.5,\"longtitude\":-0.12", html);

@@ -365,7 +365,7 @@ namespace Service.Export.Tool
 
                 var waModel = new WhatsAppChatModel();
                 waModel.chat_list = msgModels;
-                waModel.chat_name = chat.Account;
+                waModel.chat_name = chat.ChatTitle;
                 if (File.Exists(imgPath))
                 {
                     System.IO.DirectoryInfo parentDir = System.IO.Directory.GetParent(imgPath);

@@ -36,9 +36,11 @@ namespace Module.Base.ViewModel.Module
         private static bool _isCallRunning;
 
         /// <summary>
-        /// The region this page was shown in.
+        /// The region this page was shown in, and the name it was shown under.
         /// </summary>
         private string _regionName;
+
+        private string _viewName;
 
         public ModuleParameterBase ModuleParameter { get; set; }
 
@@ -64,7 +66,10 @@ namespace Module.Base.ViewModel.Module
             {
                 int shown = _history.FindLastIndex(h => h.Value == navigationContext?.Uri.OriginalString);
                 if (shown >= 0)
+                {
                     _regionName = _history[shown].Key;
+                    _viewName = _history[shown].Value;
+                }
             }
             ModuleParameterBase parameter = GetNavigateParameterValue<ModuleParameterBase>(NavigationParameter.RegionHost);
             if (parameter != null)
@@ -92,7 +97,9 @@ namespace Module.Base.ViewModel.Module
 
         /// <summary>
         /// Shows again the view shown before the last one of regionName (of this page's region when
-        /// regionName is empty).
+        /// regionName is empty). A page that has itself asked for the view before it (the
+        /// download-mode guide does) has been left by that request: the history forgets the page and
+        /// the request, and nothing more is shown.
         /// </summary>
         public void OnBack(string regionName = "")
         {
@@ -105,6 +112,13 @@ namespace Module.Base.ViewModel.Module
                 if (last < 0)
                     return;
                 string region = _history[last].Key;
+                int shown = _history.FindLastIndex(h => h.Key == region && h.Value == _viewName);
+                if (shown >= 0 && shown < last)
+                {
+                    _history.RemoveAt(last);
+                    _history.RemoveAt(shown);
+                    return;
+                }
                 _history.RemoveAt(last);
                 int before = _history.FindLastIndex(h => h.Key == region);
                 if (before < 0)

@@ -108,8 +108,9 @@ namespace Module.Base.ViewModel.CommonControl.Guide
     }
 
     /// <summary>
-    /// The page of a transfer between two phones: it lists the connected phones, the first is the
-    /// source and the second the target, and Next goes on only when both are there.
+    /// The page of a transfer between two phones: it lists the connected phones (the Android phones
+    /// that allowed USB debugging, and the iPhones), the first is the source and the second the
+    /// target, and Next goes on only when both are there.
     /// </summary>
     public abstract class DoubleDeviceNotConnectViewModel : ModuleBase
     {
@@ -193,7 +194,7 @@ namespace Module.Base.ViewModel.CommonControl.Guide
             FunctionInvoke.InvokeByMainThread(() =>
             {
                 SourceAllDevice.Clear();
-                foreach (AdbDevice device in AndroidConnect.Instance.GetAllDevices())
+                foreach (AdbDevice device in AndroidConnect.Instance.GetAllDevices().Where(d => d.Status == DeviceStatus.Driver))
                     SourceAllDevice.Add(new DeviceModel(device));
                 foreach (AppleDevice device in AppleDeviceManager.Instance.GetAllDevices())
                     SourceAllDevice.Add(new DeviceModel(device));
