@@ -30,8 +30,10 @@ namespace Module.Base.ViewModel.CommonControl.Guide
             StepGuideParameter parameter = GetNavigateParameterValue<StepGuideParameter>(NavigationParameter.CommonParam);
             if (parameter == null)
                 return;
-            string variant = parameter.BrandEnum == BrandEnum.Samsung || parameter.GuideEnum == GuideEnum.Download ? parameter.OperateEnum.ToString() : parameter.BrandEnum.ToString();
-            string prefix = "StepGuide_" + parameter.GuideEnum + "_" + variant + "_Step";
+            // A phone of the Xiaomi family goes into sideload mode, from the download-mode guide too.
+            GuideEnum guide = parameter.IsFixXiaomi ? GuideEnum.Recovery_Fix : parameter.GuideEnum;
+            string variant = parameter.BrandEnum == BrandEnum.Samsung || guide == GuideEnum.Download ? parameter.OperateEnum.ToString() : parameter.BrandEnum.ToString();
+            string prefix = "StepGuide_" + guide + "_" + variant + "_Step";
             List<string> steps = new List<string>();
             for (int i = 1; ResourceManager.GetResourceObject(prefix + i) is string text; i++)
                 steps.Add(text);
