@@ -19,10 +19,6 @@ namespace Module.Extract
     /// </summary>
     public class ModuleContainerExtract : ContainerBase
     {
-        public override void OnInitialized(Prism.Ioc.IContainerProvider containerProvider)
-        {
-        }
-
         public override void OnRegisterTypes()
         {
             RegisterForNavigation<MainView, MainViewModel>(NavigationName.Extract_MainView);

@@ -1,6 +1,5 @@
 using Core.Tracing.Enum;
 using System;
-using System.Diagnostics;
 
 namespace Core.Tracing
 {
@@ -54,7 +53,6 @@ namespace Core.Tracing
         {
             string query = "ec=" + Uri.EscapeDataString(category.ToString()) + "&ea=" + Uri.EscapeDataString(action.ToString()) + "&el=" + Uri.EscapeDataString(label ?? string.Empty);
             string text = DateTime.Now.ToString("HH:mm:ss") + " Category:" + category + " Action:" + action + " Label:" + label + "\r\n";
-            Trace.TraceInformation("TracingUserAction: " + text.TrimEnd());
             SubmitEvent?.Invoke(text);
             TestAction?.Invoke(query);
         }

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Globalization;
 using System.Windows;
 
@@ -56,7 +55,6 @@ namespace Resource.Utilities
             _languageDictionary = dictionary;
             Culture = key;
             CultureInfo.CurrentUICulture = new CultureInfo(key);
-            Trace.TraceInformation("LanguageSwitchTool: language " + key);
         }
 
         /// <summary>

@@ -128,7 +128,6 @@ namespace Core.AndroidConnect.New
         /// </summary>
         public void StartMonitor()
         {
-            Trace.TraceInformation("DeviceConnection: monitor started");
             while (true)
             {
                 if (!ScanUsbDevices() || !ScanAdbDevices())
@@ -212,7 +211,6 @@ namespace Core.AndroidConnect.New
                 }
                 foreach (AdbDevice device in gone)
                 {
-                    Trace.TraceInformation("DeviceConnection: disconnected " + device.SerialNumber);
                     DeviceDisconnectedEvent?.Invoke(device);
                     if (device.IP != null)
                     {
@@ -259,7 +257,6 @@ namespace Core.AndroidConnect.New
 
         private void Connect(AdbDevice device)
         {
-            Trace.TraceInformation("DeviceConnection: connecting " + device.SerialNumber);
             if (!(DeviceConnectingEvent?.Invoke(device) ?? true))
             {
                 Skip(device);
@@ -281,7 +278,6 @@ namespace Core.AndroidConnect.New
             device.Brand = infoGet.Brand;
             CloseSecureFolder(device);
             device.DeviceInfo = info;
-            Trace.TraceInformation("DeviceConnection: connected " + device.SerialNumber + " " + device.Brand + " " + info.model);
             DeviceConnectedEvent?.Invoke(device);
             if (device.IP != null)
             {

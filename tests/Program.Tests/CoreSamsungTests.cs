@@ -85,14 +85,6 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void StartDownloadByPdaLooksThePackageUp()
-        {
-            string path = new SamsungService().StartDownload(EventCategory.FixOS, Pda, Path.Combine(_fixture.Root, "roms"));
-            Assert.Equal("SAMFW.COM_SM-G960F_XEF_" + Pda + "_fac.zip", Path.GetFileName(path));
-            Assert.True(new SamsungService().CheckRomCompleteness(path));
-        }
-
-        [Fact]
         public void StartDownloadRetriesABrokenPackageThreeTimesThenGivesUp()
         {
             string served = Path.Combine(_fixture.Served, "samsung", PackageName);

@@ -26,8 +26,10 @@ namespace Program.Tests
         [Fact]
         public void UpdateCheckReadsTheUpdateDataAndDownloadsThePackageWithProgress()
         {
-            byte[] package = new byte[300000];
+            // Large enough that its download outlasts the first progress report.
+            byte[] package = new byte[16 << 20];
             new Random(7).NextBytes(package);
+            File.WriteAllBytes(Path.Combine(_folder, "update", "package.7z"), package);
             File.WriteAllText(Path.Combine(_folder, "update", "update.json"),
                 "{\"Version\": \"2.1.0\", \"DownloadUrl\": \"update/package.7z\", \"Coupons\": {\"jp\": \"JP20\"}}");
             using (FirmwareServer.FirmwareServer server = new FirmwareServer.FirmwareServer(_folder))
@@ -50,12 +52,8 @@ namespace Program.Tests
 
                 List<double> progress = new List<double>();
                 string target = Path.Combine(_folder, "downloaded.7z");
-                // The package comes in steps, so the download outlasts the first progress report.
-                using (LocalHttpServer packageServer = new LocalHttpServer(new Dictionary<string, byte[]> { ["update/package.7z"] = package }, 5))
-                {
-                    Assert.True(manager.DownloadFile(packageServer.Url("update/package.7z"), target, (percent, size, speed, id) => progress.Add(percent)));
-                }
-                Assert.Equal(package, File.ReadAllBytes(target));
+                Assert.True(manager.DownloadFile(url, target, (percent, size, speed, id) => progress.Add(percent)));
+                Assert.True(package.AsSpan().SequenceEqual(File.ReadAllBytes(target)));
                 Assert.NotEmpty(progress);
             }
         }

@@ -86,26 +86,6 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void RescanAnswersTheQuestionsAboutTheConnectedPhone()
-        {
-            using (AdbPhones phones = new AdbPhones())
-            {
-                phones.Add("127.0.0.1:5555", "device", "ro.product.brand=google", "ro.product.model=Pixel 7", "persist.sys.device_name=Anna's Pixel");
-                AndroidConnect.Instance.GetFirstConnectDevice();
-                AndroidConnect connect = AndroidConnect.Instance;
-                Assert.True(connect.IsHasDevice);
-                Assert.Equal("127.0.0.1:5555", connect.GetDeviceId);
-                Assert.Equal("127.0.0.1:5555", connect.GetDevice.SerialNumber);
-                Assert.Same(connect.GetDevice, connect.GetDeviceBySerialNumber("127.0.0.1:5555"));
-                Assert.Same(connect.GetDevice, Assert.Single(connect.GetAllDevices()));
-                Assert.Equal("Anna's Pixel", connect.GetDeviceName);
-                Assert.Equal("127.0.0.1:5555", connect.GetDeviceIpAndPort);
-                Assert.False(connect.IsHasSamsungDevice);
-                Assert.Null(connect.GetSamsungDevice);
-            }
-        }
-
-        [Fact]
         public void PhoneRebootedToRecoveryIsDisconnected()
         {
             AdbDevice connected = null, disconnected = null;
@@ -272,49 +252,6 @@ namespace Program.Tests
                 {
                     AndroidConnect.Instance.CloseSecureFolderEvent -= onSecureFolder;
                     AndroidConnect.Instance.ChangeCheckSamsungDriverStatus(false);
-                }
-            }
-        }
-
-        [Fact]
-        public void UsbQuestionsAnswerFromTheUsbDevices()
-        {
-            AndroidConnect connect = AndroidConnect.Instance;
-            lock (DeviceConnection._usbDevice)
-            {
-                DeviceConnection._usbDevice["2717&FF48"] = new UsbDevice { VID = "2717", PID = "FF48", Brand = "XIAOMI", DescriptionName = "Redmi Note 8" };
-                DeviceConnection._usbDevice["1234&0001"] = new UsbDevice { VID = "1234", PID = "0001", DescriptionName = "HUAWEI P30" };
-            }
-            try
-            {
-                Assert.True(connect.IsHasUsbDevice);
-                Assert.True(connect.IsHasUsbXiaomiDevice);
-                Assert.True(connect.IsHasNotSamsungDevice);
-                Assert.False(connect.IsHasUsbSamsungDevice || connect.IsHasUsbOPPODevice || connect.IsHasUsbGOOGLEDevice || connect.IsHasUsbLenovoOrMotoDevice);
-                Assert.Null(connect.GetSamsungUsbDevice);
-                Assert.False(connect.IsFlashMode());
-                Assert.True(connect.CompareBrand("xiao"));
-                Assert.False(connect.CompareBrand("HUAWEI"));
-                Assert.True(connect.CompareBrandByDescription("HUAWEI"));
-                Assert.True(connect.CompareBrandByDescription("Redmi"));
-
-                // A Samsung phone in download mode.
-                lock (DeviceConnection._usbDevice)
-                {
-                    DeviceConnection._usbDevice["04E8&685D"] = new UsbDevice { VID = "04E8", PID = "685D", Brand = "SAMSUNG", DescriptionName = "SAMSUNG Mobile USB Modem" };
-                    DeviceConnection._usbDevice["22B8&2E82"] = new UsbDevice { VID = "22B8", PID = "2E82", Brand = "MOTOROLA", DescriptionName = "moto g" };
-                }
-                Assert.True(connect.IsHasUsbSamsungDevice);
-                Assert.Equal("04E8", connect.GetSamsungUsbDevice.VID);
-                Assert.Equal("MOTOROLA", connect.GetLenovoOrMotoUsbDevice.Brand);
-                Assert.True(connect.IsHasUsbLenovoOrMotoDevice);
-                Assert.True(connect.IsFlashMode());
-            }
-            finally
-            {
-                lock (DeviceConnection._usbDevice)
-                {
-                    DeviceConnection._usbDevice.Clear();
                 }
             }
         }

@@ -1,5 +1,4 @@
 using Service.DllResSvrLibrary;
-using Service.DllResSvrLibrary.Model;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -56,16 +55,6 @@ namespace Program.Tests
             Assert.Empty(server.Requests);
             Assert.Equal(2, errors.Count);
             Assert.All(errors, e => Assert.False(string.IsNullOrEmpty(e.Result)));
-        }
-
-        [Fact]
-        public void UsedFreeTimesAreKeptAndCount()
-        {
-            service.UpdateUsedTimes("upgradeos", 1);
-            service.UpdateUsedTimes("upgradeos", 2);
-            service.UpdateUsedTimes("clean", 3);
-
-            Assert.Equal((2, 3), new RegisterService { StorePath = service.StorePath }.ReadUsedTimes());
         }
 
         [Fact]

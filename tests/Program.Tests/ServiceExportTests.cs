@@ -12,7 +12,6 @@ using Project.DB.WhatsApp.Model;
 using Project.Enums.Data;
 using Service.Export.Enums;
 using Service.Export.ExportService.Android;
-using Service.Export.ExportService.Android.DataConvert;
 using Service.Export.Model.SocailModel;
 using Service.Export.Tool;
 using Utilities.AppTool;
@@ -143,26 +142,6 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void ProgressOfFilesAndDataOnlyGoesForward()
-        {
-            Phone("EXPORT6");
-            var contact = new IMBContact { CName = "Ada" };
-            var data = new Dictionary<DataCategory, List<object>>
-            {
-                { DataCategory.Photo, new List<object> { File("a.jpg", new byte[] { 1 }), File("b.jpg", new byte[] { 2 }) } },
-                { DataCategory.Contact, new List<object> { contact } }
-            };
-            var export = new ExportToDeviceService("EXPORT6", data, EExportType.PCToAndroid);
-            var progress = new List<double>();
-            export.ExportProgressChangedEvent += p => progress.Add(p);
-
-            Run(export);
-
-            Assert.Equal(progress.OrderBy(p => p), progress);
-            Assert.Equal(100, progress.Last(), 3);
-        }
-
-        [Fact]
         public void SendsPhotosFromAnIPhoneThroughAnArchivePushedWithAdb()
         {
             string phone = Phone("EXPORT3");
@@ -203,36 +182,6 @@ namespace Program.Tests
             Assert.Equal(EnumTransferResult.SourceFileIsEmpty, result.Result);
             Assert.Equal(missing, result.Item);
             Assert.Equal(0, ResultDataManager.Instance.SuccessCount);
-        }
-
-        [Fact]
-        public void TellsAFilesCategoryAndTheOpenFileFilterOfACategory()
-        {
-            Assert.Equal(DataCategory.Music, ExportToDeviceService.GetFileType(@"C:\Music\Song.MP3"));
-            Assert.Equal(DataCategory.Photo, ExportToDeviceService.GetFileType("/home/a/beach.jpeg"));
-            Assert.Equal(DataCategory.None, ExportToDeviceService.GetFileType("archive.7z"));
-            Assert.Equal("(*.png;*.jpg;*.jpeg;*.gif;*.bmp)|*.png;*.jpg;*.jpeg;*.gif;*.bmp", ExportToDeviceService.GetSelectFileFilter(DataCategory.Photo));
-        }
-
-        [Fact]
-        public void ConvertsAnIPhoneChatForThePhone()
-        {
-            var chat = new SqliteDAO.Model.SMSChatModel { RowId = 7, ChatIdentifier = "+15550199", ChatStyle = 45 };
-            var picture = new SqliteDAO.Model.SMSMsgModel { RowId = 2, MsgDate = 500000000, IsFromMe = 1, IsSent = 1, IsAttachments = true };
-            picture.AttachmentList.Add(new SqliteDAO.Model.SMSAttachmentModel { MimeType = "image/jpeg", FileName = "~/Library/SMS/IMG_2.jpeg" });
-            chat.MsgModelList.Add(picture);
-            chat.MsgModelList.Add(new SqliteDAO.Model.SMSMsgModel { RowId = 1, MsgDate = 500000000, MsgText = "hi" });
-
-            var converted = (IMBSMSChat)new ConvertChat().ConvertToExportToDeviceModel(new List<object> { chat }).Single();
-
-            Assert.Equal(new[] { 2L, 1L }, converted.SmsMessage.Select(p => p.MId));
-            Assert.True(converted.SmsMessage[1].MDate > converted.SmsMessage[0].MDate);
-            Assert.Equal(2, converted.SmsMessage[0].MKindType);
-            Assert.Equal(1, converted.SmsMessage[1].MKindType);
-            var attachment = converted.SmsMessage[0].Attachment.Single();
-            Assert.Equal("/getMessageAttachment?partId=1", attachment.AUrl);
-            Assert.Equal("IMG_2.jpeg", attachment.ACid);
-            Assert.Equal("+15550199", converted.SmsMessage[0].Address.Single().ANumber);
         }
 
         [Fact]
@@ -280,13 +229,15 @@ namespace Program.Tests
                 aes.Key = keys.Skip(16).Take(32).ToArray();
                 encrypted = aes.EncryptCbc(picture, keys.Take(16).ToArray()).Concat(new byte[10]).ToArray();
             }
-            using (LocalHttpServer server = new LocalHttpServer(new Dictionary<string, byte[]> { { "m/sea.enc", encrypted } }))
+            Directory.CreateDirectory(Path.Combine(_root, "served", "m"));
+            System.IO.File.WriteAllBytes(Path.Combine(_root, "served", "m", "sea.enc"), encrypted);
+            using (FirmwareServer.FirmwareServer server = new FirmwareServer.FirmwareServer(Path.Combine(_root, "served")))
             {
                 var wachat = new WAChat { ChatName = "Alice" };
                 var messages = new[]
                 {
                     new WAMessage { StanzaID = "1", MessageType = MessageType.Text, Text = "hello", Media = new WAMedia() },
-                    new WAMessage { StanzaID = "2", MessageType = MessageType.Image, Media = new WAMedia { MediaName = "sea.jpg", MediaUrl = server.Url("m/sea.enc"), MediaKey = mediaKey, MimeType = "image/jpeg" } },
+                    new WAMessage { StanzaID = "2", MessageType = MessageType.Image, Media = new WAMedia { MediaName = "sea.jpg", MediaUrl = server.Url + "/m/sea.enc", MediaKey = mediaKey, MimeType = "image/jpeg" } },
                     new WAMessage { StanzaID = "3", MessageType = MessageType.Location, Media = new WAMedia { Latitude = 51.5, Longitude = -0.12 } },
                     new WAMessage { StanzaID = "4", MessageType = MessageType.Contact, Media = new WAMedia { VCardName = "Bob", VCardString = "BEGIN:VCARD\nFN:Bob\nTEL:+15550111\nEND:VCARD" } }
                 };

@@ -9,7 +9,6 @@ namespace Utilities.TWeb
         /// </summary>
         public static void OpenWebPage(string url)
         {
-            Trace.TraceInformation("WebTool: open " + url);
             Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
         }
     }

@@ -171,7 +171,6 @@ namespace Module.Base.ViewModel.Module
             List<CurrentExpiredFeature> products = ServiceLocator.Current.GetInstance<IRegisterService>().GetAllProduct();
             if (products != null && products.Any(p => p.FeatureName == feature && string.IsNullOrEmpty(p.LimitStr) && !IsExpired(p.ExpiredTime)))
                 return true;
-            WriteInfo("licence check: no active product for " + feature + " (" + page + ", device " + deviceSerial + ")");
             if (showLimit)
             {
                 AddDialogWindowParameter(DialogWindowParameter.LimitPageMode, new LimitPageMode

@@ -4,7 +4,6 @@ using Service.DllResSvrLibrary;
 using Service.DllResSvrLibrary.Model;
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using Utilities.EncryptAndDecrypt;
 
@@ -89,7 +88,6 @@ namespace Module.Base.Model.Activation.Preferences
             List<int> productIds = new List<int> { ProductID };
             List<ProductConifginfo> result = service.BindFeature(email.AESDecrypt(), orderID.AESDecrypt(), ref productIds);
             bool bound = result != null && result.Any(p => string.IsNullOrEmpty(p.Limit));
-            Trace.TraceInformation("Preferences: bind " + NameCode + (bound ? " done" : " refused"));
             if (bound)
                 service.SyncRegisterInfo();
             RefreshView?.Invoke(bound);
