@@ -229,7 +229,7 @@ namespace Service.Android.Fix
                     Trace.TraceWarning("firmware url is empty");
                     return null;
                 }
-                string fileName = firmwareResponse.CurrentRom.filename;
+                string fileName = firmwareResponse.LatestRom.filename;
                 SHA1CryptoServiceProvider sHA1 = new SHA1CryptoServiceProvider();
                 // The local file name is the lowercase hex SHA-1 of the server file name: 40
                 // characters, stable for the same ROM, so repeat downloads land on the same path.
@@ -247,9 +247,9 @@ namespace Service.Android.Fix
                     downloadCompletedCallBack?.Invoke();
                     if (result)
                     {
-                        // The downloaded file counts only if its MD5 matches CurrentRom. LatestRom
-                        // was used to build the URL.
-                        result = FileTool.GetFileMD5(firmwarePath).Equals(firmwareResponse.CurrentRom.md5, StringComparison.OrdinalIgnoreCase);
+                        // The downloaded file counts only if its MD5 matches LatestRom, which the
+                        // URL was built from.
+                        result = FileTool.GetFileMD5(firmwarePath).Equals(firmwareResponse.LatestRom.md5, StringComparison.OrdinalIgnoreCase);
                     }
                 }
                 catch (Exception ex)
@@ -420,7 +420,7 @@ namespace Service.Android.Fix
         }
 
         /// <summary>
-        /// Accepts a user-chosen firmware file only when its MD5 matches CurrentRom. That needs a
+        /// Accepts a user-chosen firmware file only when its MD5 matches LatestRom. That needs a
         /// prior server response, otherwise it returns false.
         /// </summary>
         public bool UpdateLocalFirmwarePath(string path)
@@ -433,13 +433,13 @@ namespace Service.Android.Fix
             {
                 return false;
             }
-            if (firmwareResponse?.CurrentRom == null)
+            if (firmwareResponse?.LatestRom == null)
             {
                 return false;
             }
             string md5 = FileTool.GetFileMD5(path);
-            Trace.TraceInformation($"compare selected firmware<{path}> md5, local: {md5}, service: {firmwareResponse.CurrentRom.md5}");
-            bool result = md5.Equals(firmwareResponse.CurrentRom.md5, StringComparison.OrdinalIgnoreCase);
+            Trace.TraceInformation($"compare selected firmware<{path}> md5, local: {md5}, service: {firmwareResponse.LatestRom.md5}");
+            bool result = md5.Equals(firmwareResponse.LatestRom.md5, StringComparison.OrdinalIgnoreCase);
             if (result)
             {
                 firmwarePath = path;
@@ -448,13 +448,13 @@ namespace Service.Android.Fix
         }
 
         /// <summary>
-        /// Sideloads firmwarePath with CurrentRom.Validate as the extra argument. It needs a prior
+        /// Sideloads firmwarePath with LatestRom.Validate as the extra argument. It needs a prior
         /// successful firmware response and a selected device. The exit code is only logged, and
         /// success is judged by the parsed progress.
         /// </summary>
         public bool Fix()
         {
-            string arguments = $"-s {QuoteArgument(serialNumber)} sideload {QuoteArgument(firmwarePath)} {QuoteArgument(firmwareResponse.CurrentRom.Validate)}";
+            string arguments = $"-s {QuoteArgument(serialNumber)} sideload {QuoteArgument(firmwarePath)} {QuoteArgument(firmwareResponse.LatestRom.Validate)}";
             fix_progress = 0d;
             try
             {

@@ -2,9 +2,9 @@
 // that answers from a folder of firmware files:
 //   POST /updates/miotaV3.php   the Xiaomi update server: decrypts the request (AES-128-CBC, the
 //                               key and IV the program uses) and answers, encrypted the same way,
-//                               with the file under miui/<version>/ that fits the phone: named
-//                               miui_<DEVICE>[Global]_<version>_..._<release>.0.zip, "Global" for
-//                               zone 2, without for zone 1.
+//                               with the newest file under miui/<version>/ that fits the phone:
+//                               named miui_<DEVICE>[Global]_<version>_..._<release>.0.zip, "Global"
+//                               for zone 2, without for zone 1.
 //   GET  /firmware              the Samsung firmware catalogue: one entry per file under samsung/
 //                               named <Model>_<Region>_<PDA>_<CSC>_<CP>.zip
 //   GET  /firmware/<m>/<r>/<p>  the samfw page of that firmware: answers its file's download link
@@ -148,8 +148,9 @@ namespace FirmwareServer
         }
 
         /// <summary>
-        /// The reply to a decrypted update request: CurrentRom and LatestRom both name the file that
-        /// fits its device (d), release (c) and zone; LatestRom is null when none fits.
+        /// The reply to a decrypted update request: LatestRom names the newest file that fits its
+        /// device (d), release (c) and zone, null when none fits; CurrentRom the one of the phone's
+        /// own version (v, e.g. MIUI-V12.0.2.0 for V12.0.2.0.QFAMIXM), else the same file.
         /// </summary>
         private string MiuiAnswer(string requestJson)
         {
@@ -158,28 +159,34 @@ namespace FirmwareServer
             string release = info.GetProperty("c").GetString();
             bool global = info.GetProperty("options").GetProperty("zone").GetString() == "2";
             string dir = Path.Combine(_folder, "miui");
-            string file = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.zip", SearchOption.AllDirectories).FirstOrDefault(f =>
+            string[] files = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.zip", SearchOption.AllDirectories).Where(f =>
             {
                 string name = Path.GetFileName(f);
                 return name.StartsWith("miui_" + device.ToUpperInvariant(), StringComparison.Ordinal)
                     && name.EndsWith("_" + release + ".0.zip", StringComparison.Ordinal)
                     && name.Contains("Global") == global;
-            }) : null;
+            }).OrderBy(f => f, StringComparer.Ordinal).ToArray() : new string[0];
+            string file = files.LastOrDefault();
             if (file == null)
             {
                 return "{\"CurrentRom\":null,\"LatestRom\":null}";
             }
-            string md5 = Md5Hex(File.ReadAllBytes(file));
-            var rom = new
+            string own = (info.GetProperty("v").GetString() ?? "").Replace("MIUI-", "") + ".";
+            string current = files.FirstOrDefault(f => Path.GetFileName(Path.GetDirectoryName(f)).StartsWith(own, StringComparison.Ordinal)) ?? file;
+            object Rom(string path)
             {
-                device = device,
-                md5 = md5,
-                filename = Path.GetFileName(file),
-                filesize = new FileInfo(file).Length.ToString(),
-                version = Path.GetFileName(Path.GetDirectoryName(file)),
-                Validate = ValidateToken(info.GetProperty("sn").GetString(), md5)
-            };
-            return JsonSerializer.Serialize(new { CurrentRom = rom, LatestRom = rom });
+                string md5 = Md5Hex(File.ReadAllBytes(path));
+                return new
+                {
+                    device = device,
+                    md5 = md5,
+                    filename = Path.GetFileName(path),
+                    filesize = new FileInfo(path).Length.ToString(),
+                    version = Path.GetFileName(Path.GetDirectoryName(path)),
+                    Validate = ValidateToken(info.GetProperty("sn").GetString(), md5)
+                };
+            }
+            return JsonSerializer.Serialize(new { CurrentRom = Rom(current), LatestRom = Rom(file) });
         }
 
         /// <summary>

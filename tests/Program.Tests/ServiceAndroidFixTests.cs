@@ -86,6 +86,22 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void APhoneOnAnOlderFirmwareGetsTheLatestDownloadedCheckedAndSideloaded()
+        {
+            Serve("miui", "V12.0.2.0.QFAMIXM", "miui_CEPHEUSGlobal_V12.0.2.0.QFAMIXM_1b2ea5a5d1_10.0.zip", new byte[4096]);
+            FixM fixM = Connected();
+            Assert.True(fixM.DownloadFirware(RomDir, null));
+            Assert.Equal(_firmware, File.ReadAllBytes(fixM.CurrentFirmwarePath));
+            Assert.True(fixM.UpdateLocalFirmwarePath(fixM.CurrentFirmwarePath));
+            byte[] newer = new byte[8192];
+            new Random(2).NextBytes(newer);
+            Serve("miui", "V12.0.4.0.QFAMIXM", "miui_CEPHEUSGlobal_V12.0.4.0.QFAMIXM_2c2ea5a5d1_10.0.zip", newer);
+            Assert.True(fixM.DownloadFirware(RomDir, null));
+            Assert.True(fixM.Fix());
+            Assert.Equal(Convert.ToHexString(MD5.HashData(newer)).ToLowerInvariant(), _fixture.Read("SN1", "installed"));
+        }
+
+        [Fact]
         public void UpdateLocalFirmwarePathAcceptsOnlyTheServedFirmware()
         {
             FixM fixM = FixM.NewInstance;
