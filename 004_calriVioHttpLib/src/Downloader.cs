@@ -63,15 +63,6 @@ namespace calriVio.HttpLib
                 taskID = Guid.NewGuid().ToString();
             }
 
-            var tempSavePath = savePath;
-            // With overwrite, data goes to savePath plus ".download" and the existing target is
-            // deleted first; without it, data is written straight to savePath.
-            if (isOverWrite)
-            {
-                tempSavePath = savePath + ".download";
-                FileTool.DeleteFile(savePath);
-            }
-
             //下载开始预处理
             if (string.IsNullOrEmpty(downloadUrl))
             {
@@ -80,6 +71,15 @@ namespace calriVio.HttpLib
             if (string.IsNullOrEmpty(savePath))
             {
                 throw new ArgumentNullException();
+            }
+
+            var tempSavePath = savePath;
+            // With overwrite, data goes to savePath plus ".download" and the existing target is
+            // deleted first; without it, data is written straight to savePath.
+            if (isOverWrite)
+            {
+                tempSavePath = savePath + ".download";
+                FileTool.DeleteFile(savePath);
             }
 
             // Throws UriFormatException for a null, empty or malformed address.
@@ -239,11 +239,24 @@ namespace calriVio.HttpLib
         /// </summary>
         public void Pause()
         {
+            if (multiPartDownload != null)
+            {
+                // Unhooked while paused, so the pause does not end Download; Start hooks it again.
+                multiPartDownload.DownloadStopped -= MultiPartDownload_DownloadStopped;
+            }
             multiPartDownload?.Stop();
             dlSaver?.Dispose();
         }
         public void Start()
         {
+            if (multiPartDownload != null && multiPartDownload.State == DownloadState.Stopped && !finished)
+            {
+                // The paused download's saver is disposed, so a new one writes the rest to the file.
+                dlSaver = new DownloadToFileSaver(file);
+                dlSaver.Attach(multiPartDownload);
+                dlSaver.DownloadCompletedEvent += DlSaver_DownloadCompletedEvent;
+                multiPartDownload.DownloadStopped += MultiPartDownload_DownloadStopped;
+            }
             multiPartDownload?.Start();
         }
         #region 自定义方法        

@@ -79,6 +79,25 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void PauseThenStartResumesTheDownload()
+        {
+            Downloader downloader = new Downloader();
+            string savePath = Path.Combine(folder, "rom.zip");
+            ManualResetEventSlim started = new ManualResetEventSlim();
+            downloader.DownloadingCallback += (s, e) => started.Set();
+            Task<bool> download = Task.Run(() => downloader.Download(server.Url + "/rom.zip", savePath));
+            Assert.True(started.Wait(10_000));
+
+            downloader.Pause();
+            Thread.Sleep(500);
+            downloader.Start();
+
+            Assert.True(download.Wait(30_000));
+            Assert.True(download.Result);
+            Assert.True(content.AsSpan().SequenceEqual(File.ReadAllBytes(savePath)));
+        }
+
+        [Fact]
         public void DownloadOfAMissingFileGivesFalse()
         {
             Assert.False(new Downloader().Download(server.Url + "/none.zip", Path.Combine(folder, "none.zip")));
