@@ -1408,7 +1408,7 @@ namespace calriVio.Service.WhatsApp.Merge
 
                         try
                         {
-                            var process = new Process();
+                            using var process = new Process();
                             process.StartInfo.WorkingDirectory = Directory.GetParent(javaPath).FullName;
                             process.StartInfo.FileName = javaPath;
                             process.StartInfo.UseShellExecute = false;
@@ -1588,7 +1588,7 @@ namespace calriVio.Service.WhatsApp.Merge
                     if (string.IsNullOrEmpty(item.mime_type))
                     {
                         Trace.TraceInformation("Whatsapp deleted media file mimetype is null:" + item.file_path);
-                        var ext = Path.GetExtension(item.file_path);
+                        var ext = Path.GetExtension(item.file_path) ?? "";
                         string mimeType;
                         if (_mimeType.TryGetValue(ext, out mimeType))
                         {

@@ -126,6 +126,25 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void DeletedMediaWithoutTypeOrPathKeepsTheRecoveredRowsAfterIt()
+        {
+            using (var backup = new B(wal: true).NewSchema())
+            {
+                backup.Row("chat", new { _id = 1, jid_row_id = 2 });
+                backup.Message(1, 1, false, 9, null);
+                backup.Row("message_media", new { message_row_id = 1 });
+                backup.Message(2, 1, false, 0, "see https://example.org/a");
+                backup.Row("message_link", new { _id = 1, message_row_id = 2 });
+                backup.Row("message_text", new { message_row_id = 2, page_title = "Example" });
+                backup.Exec("PRAGMA wal_checkpoint(TRUNCATE)", "DELETE FROM message", "DELETE FROM message_media", "DELETE FROM message_link", "DELETE FROM message_text");
+
+                var messages = new FromAndroid2022(backup.Folder, true).GetWAChats()[0].Messages;
+
+                Assert.Equal((MessageType.URLText, "Example"), (messages[1].MessageType, messages[1].Link?.Title));
+            }
+        }
+
+        [Fact]
         public void BackupWithoutAccountFileUsesThePlaceholderAccount()
         {
             using (var backup = new B().NewSchema())
