@@ -5,6 +5,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading.Tasks;
 
 using CalrivioLib.Parsers.Photo;
 using DB.AndroidDataBase.Model.InfomationModel;
@@ -68,6 +69,20 @@ namespace Program.Tests
             string path = Path.Combine(_root, name);
             System.IO.File.WriteAllBytes(path, data);
             return path;
+        }
+
+        /// <summary>
+        /// The data as a WhatsApp media file holds it: encrypted with the keys the media key gives
+        /// an image, followed by a 10-byte tag.
+        /// </summary>
+        private static byte[] Encrypted(byte[] data, byte[] mediaKey)
+        {
+            byte[] keys = HKDF.DeriveKey(HashAlgorithmName.SHA256, mediaKey, 112, new byte[32], Encoding.UTF8.GetBytes("WhatsApp Image Keys"));
+            using (Aes aes = Aes.Create())
+            {
+                aes.Key = keys.Skip(16).Take(32).ToArray();
+                return aes.EncryptCbc(data, keys.Take(16).ToArray()).Concat(new byte[10]).ToArray();
+            }
         }
 
         private static bool Run(ExportToDeviceService export)
@@ -165,6 +180,30 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AnExportEndsWhenThePhoneGoesOfflineDuringTheTransfer()
+        {
+            Phone("EXPORT6");
+            string iphones = Path.Combine(_root, "iphones");
+            Directory.CreateDirectory(Path.Combine(iphones, "IPHONE2", "DCIM"));
+            System.IO.File.WriteAllBytes(Path.Combine(iphones, "IPHONE2", "DCIM", "IMG_0002.JPG"), new byte[] { 1 });
+            Environment.SetEnvironmentVariable("IPHONES_DIR", iphones);
+            var data = new Dictionary<DataCategory, List<object>>
+            {
+                { DataCategory.Photo, new List<object> { new NewPhoto { FileName = "IMG_0002.JPG", FilePath = "/DCIM/IMG_0002.JPG", FileSize = 1 } } }
+            };
+            var export = new ExportToDeviceService("IPHONE2", "EXPORT6", data, EExportType.AppleToAndroid);
+            export.ExportProgressChangedEvent += p =>
+            {
+                if (p >= 40)
+                {
+                    _phones.Write("EXPORT6", "state", "offline");
+                }
+            };
+
+            Assert.True(Task.Run(() => Run(export)).Wait(TimeSpan.FromSeconds(60)));
+        }
+
+        [Fact]
         public void UnsupportedCategoriesAndMissingFilesAreNotSent()
         {
             string phone = Phone("EXPORT4");
@@ -218,19 +257,27 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AGifInAMessageWithOtherAttachmentsKeepsItsOwnName()
+        {
+            var message = new IMBSMSChat.Types.Message { MName = "look", MDate = 1767600000000 };
+            message.Attachment.Add(new IMBSMSChat.Types.Message.Types.Attachment { ACt = "image/jpeg", ACl = "cat" });
+            message.Attachment.Add(new IMBSMSChat.Types.Message.Types.Attachment { ACt = "image/gif", ACl = "dance" });
+            var sms = new IMBSMSChat { CName = "Dan" };
+            sms.SmsMessage.Add(message);
+
+            new ExportToPCService("EXPORT7", new Dictionary<DataCategory, List<object>> { { DataCategory.SMS, new List<object> { sms } } }).StartExport();
+
+            string page = System.IO.File.ReadAllText(Path.Combine(Service.Export.ExportService.ExportBase.ExportPath, "Messages", "Dan.html"));
+            Assert.Contains(Path.Combine("Attachment", "dance.gif"), page);
+        }
+
+        [Fact]
         public void ExportsAWhatsAppChatToHtmlWithItsMediaDownloadedAndDecrypted()
         {
             byte[] picture = Encoding.UTF8.GetBytes("a picture of the sea");
             byte[] mediaKey = Enumerable.Range(1, 32).Select(p => (byte)p).ToArray();
-            byte[] keys = HKDF.DeriveKey(HashAlgorithmName.SHA256, mediaKey, 112, new byte[32], Encoding.UTF8.GetBytes("WhatsApp Image Keys"));
-            byte[] encrypted;
-            using (Aes aes = Aes.Create())
-            {
-                aes.Key = keys.Skip(16).Take(32).ToArray();
-                encrypted = aes.EncryptCbc(picture, keys.Take(16).ToArray()).Concat(new byte[10]).ToArray();
-            }
             Directory.CreateDirectory(Path.Combine(_root, "served", "m"));
-            System.IO.File.WriteAllBytes(Path.Combine(_root, "served", "m", "sea.enc"), encrypted);
+            System.IO.File.WriteAllBytes(Path.Combine(_root, "served", "m", "sea.enc"), Encrypted(picture, mediaKey));
             using (FirmwareServer.FirmwareServer server = new FirmwareServer.FirmwareServer(Path.Combine(_root, "served")))
             {
                 var wachat = new WAChat { ChatName = "Alice" };
@@ -266,6 +313,56 @@ namespace Program.Tests
                 Assert.Contains("TEL:+15550111", System.IO.File.ReadAllText(Path.Combine(folder, "Attachment", "Bob.vcf")));
                 Assert.Equal(4, ResultDataManager.Instance.SuccessCount);
             }
+        }
+
+        [Fact]
+        public void SameNamedAttachmentsOfAWhatsAppChatAreEachKeptAndLinked()
+        {
+            byte[] mediaKey = Enumerable.Range(1, 32).Select(p => (byte)p).ToArray();
+            Directory.CreateDirectory(Path.Combine(_root, "served", "m"));
+            System.IO.File.WriteAllBytes(Path.Combine(_root, "served", "m", "1.enc"), Encrypted(Encoding.UTF8.GetBytes("first sea"), mediaKey));
+            System.IO.File.WriteAllBytes(Path.Combine(_root, "served", "m", "2.enc"), Encrypted(Encoding.UTF8.GetBytes("second sea"), mediaKey));
+            Directory.CreateDirectory(Path.Combine(_root, "one"));
+            Directory.CreateDirectory(Path.Combine(_root, "two"));
+            using (FirmwareServer.FirmwareServer server = new FirmwareServer.FirmwareServer(Path.Combine(_root, "served")))
+            {
+                var wachat = new WAChat { ChatName = "Eve" };
+                var chat = new SocialChatModel { ChatTitle = "Eve", OriginalData = wachat };
+                for (int i = 1; i <= 2; i++)
+                {
+                    var sea = new WAMessage { StanzaID = "s" + i, MessageType = MessageType.Image, Media = new WAMedia { MediaName = "sea.jpg", MediaUrl = server.Url + $"/m/{i}.enc", MediaKey = mediaKey, MimeType = "image/jpeg" } };
+                    var card = new WAMessage { StanzaID = "c" + i, MessageType = MessageType.Contact, Media = new WAMedia { VCardName = "Bob", VCardString = $"BEGIN:VCARD\nFN:Bob\nTEL;type=CELL:+1555011{i}\nEND:VCARD" } };
+                    wachat.Messages.AddRange(new[] { sea, card });
+                    string photo = Path.Combine(_root, i == 1 ? "one" : "two", "a.jpg");
+                    System.IO.File.WriteAllBytes(photo, new byte[] { (byte)i });
+                    chat.MsgList.Add(new SocialMsgModel { IsChecked = true, MsgType = MsgTypeEnum.Image, AttachUri = photo, AttachFileName = "a.jpg", OriginalData = new WAMessage { MessageType = MessageType.Image } });
+                    chat.MsgList.Add(new SocialMsgModel { IsChecked = true, MsgType = MsgTypeEnum.Image, OriginalData = sea });
+                    chat.MsgList.Add(new SocialMsgModel { IsChecked = true, MsgType = MsgTypeEnum.Contact, OriginalData = card });
+                }
+                var export = new ChatHistoryToHtml(DataCategory.WhatsApp) { socialDetailModel = new SocialDetailModel() };
+                export.socialDetailModel.ChatCollection.Add(chat);
+
+                export.HistoryToExport();
+
+                string folder = Path.Combine(Service.Export.ExportService.ExportBase.ExportPath, "WhatsApp");
+                string html = System.IO.File.ReadAllText(Path.Combine(folder, "Eve.html"));
+                Assert.Contains("\"url\":\"Attachment\\/a(1).jpg\"", html);
+                Assert.Contains("\"url\":\"Attachment\\/Bob(1).vcf\"", html);
+                Assert.Contains("\"contactNumber\":\"+15550112\"", html);
+                Assert.Equal("first sea", System.IO.File.ReadAllText(Path.Combine(folder, "Attachment", "sea.jpg")));
+                Assert.Equal("second sea", System.IO.File.ReadAllText(Path.Combine(folder, "Attachment", "sea(1).jpg")));
+            }
+        }
+
+        [Fact]
+        public void DecryptingAFileThatAlreadyHasItsTypesNameKeepsIt()
+        {
+            byte[] mediaKey = Enumerable.Range(1, 32).Select(p => (byte)p).ToArray();
+            File("shell.jpg", Encrypted(Encoding.UTF8.GetBytes("a shell"), mediaKey));
+
+            string decrypted = Service.Export.Tool.ChatHistoryExport.Attachment.Decrypt("image/jpeg", Convert.ToBase64String(mediaKey), _root + "//shell.jpg");
+
+            Assert.Equal("a shell", System.IO.File.ReadAllText(decrypted));
         }
     }
 }

@@ -103,13 +103,13 @@ namespace Service.Export.Tool
         {
             if (mimeType.Contains("pdf"))
                 return WhatsAppDocType.pdf;
-            else if (mimeType.Contains("excel"))
+            else if (mimeType.Contains("excel") || mimeType.Contains("spreadsheet"))
                 return WhatsAppDocType.xls;
             else if (mimeType.Contains("word"))
                 return WhatsAppDocType.doc;
             else if (mimeType.Contains("text"))
                 return WhatsAppDocType.txt;
-            else if (mimeType.Contains("powerpoint"))
+            else if (mimeType.Contains("powerpoint") || mimeType.Contains("presentation"))
                 return WhatsAppDocType.ppt;
             else
                 return WhatsAppDocType.generic;
@@ -169,7 +169,7 @@ namespace Service.Export.Tool
                             FileTool.CopyFile(editMod.AttachUri, path);
                             if (path.IsExistsFile())
                             {
-                                msgModel.url = System.IO.Directory.GetParent(path).Name + "/" + name;
+                                msgModel.url = System.IO.Directory.GetParent(path).Name + "/" + Path.GetFileName(path);
                             }
                         }
                         else if (editMod.MsgType != MsgTypeEnum.Text
@@ -199,7 +199,7 @@ namespace Service.Export.Tool
                                     string fileName = CorrectStringTool.TryGetFileName(media.MediaName);
                                     if (string.IsNullOrEmpty(fileName) || fileName == "." || fileName == "..")
                                         fileName = Guid.NewGuid().ToString("N");
-                                    string path = Path.Combine(dataPath, fileName);
+                                    string path = FileTool.GetAvailableFilePath(dataPath, fileName);
                                     bool b = false;
                                     try
                                     {
@@ -289,10 +289,10 @@ namespace Service.Export.Tool
                                     if (((WAMessage)editMod.OriginalData).Media.VCardString != null)
                                     {
                                         string[] vCards = ((WAMessage)editMod.OriginalData).Media.VCardString.Split('\n');
-                                        if (vCards.FirstOrDefault(v => v.StartsWith("FN:")) != null)
+                                        if (vCards.FirstOrDefault(v => v.Split(':')[0].Contains("TEL")) != null)
                                         {
-                                            msgModel.contactNumber = vCards.First(v => v.StartsWith("FN:"))
-                                                                           .Substring(3);
+                                            msgModel.contactNumber = vCards.First(v => v.Split(':')[0].Contains("TEL"))
+                                                                           .Split(new[] { ':' }, 2).Last();
                                         }
                                     }
                                     else
@@ -305,7 +305,7 @@ namespace Service.Export.Tool
                                     File.WriteAllBytes(path, Encoding.UTF8.GetBytes(((WAMessage)editMod.OriginalData).Media.VCardString ?? ""));
                                     if (path.IsExistsFile())
                                     {
-                                        msgModel.url = System.IO.Directory.GetParent(path).Name + "/" + name;
+                                        msgModel.url = System.IO.Directory.GetParent(path).Name + "/" + Path.GetFileName(path);
                                     }
                                 }
                                 break;

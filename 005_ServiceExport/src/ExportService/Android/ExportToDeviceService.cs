@@ -699,9 +699,10 @@ namespace Service.Export.ExportService.Android
             p.StandardInput.WriteLine(cmd + "&exit");
             p.StandardInput.AutoFlush = true;
             //cmd命令后添加exit以保证cmd执行完后自动退出
+            var errorReading = p.StandardError.ReadToEndAsync();
             string output = p.StandardOutput.ReadToEnd();
             Trace.TraceInformation(output);
-            string error = p.StandardError.ReadToEnd();
+            string error = errorReading.Result;
             if (!string.IsNullOrEmpty(error))
             {
                 Trace.TraceInformation(error);
@@ -1163,8 +1164,9 @@ namespace Service.Export.ExportService.Android
             _currentProcess.Start();
 
             // The trailing exit closes the shell, so that WaitForExit can return once the command
-            // chain completes.
+            // chain completes; closing its input ends it too when a failed command skips the exit.
             _currentProcess.StandardInput.WriteLine(cmd + " && exit");
+            _currentProcess.StandardInput.Close();
             _currentProcess.BeginOutputReadLine();
             _currentProcess.BeginErrorReadLine();
             if (waitSeconds > 0)

@@ -83,9 +83,9 @@ namespace Service.Export.Tool.ChatHistoryExport
             // existing file of that name.
             dirPath = Path.Combine(dirPath, newName);
             File.WriteAllBytes(dirPath, data);
-            // When the source already has the target name it was just overwritten, so it must not
-            // be deleted.
-            if (!filePath.Equals(dirPath))
+            // When the source already has the target name (in any letter case or separator style)
+            // it was just overwritten, so it must not be deleted.
+            if (!string.Equals(Path.GetFullPath(filePath), Path.GetFullPath(dirPath), StringComparison.OrdinalIgnoreCase))
             {
                 FileTool.DeleteFile(filePath);
             }

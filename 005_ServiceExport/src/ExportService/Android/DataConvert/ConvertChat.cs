@@ -343,6 +343,7 @@ namespace Service.Export.ExportService.Android.DataConvert
                         if (att != null)
                         {
                             var da = new DownloadModel();
+                            attFile = "";
                             // Matching is by substring, so "image/gif" takes the image branch and
                             // is then changed to Gif further down.
                             if (att.ACt.Contains("image/"))
@@ -406,16 +407,14 @@ namespace Service.Export.ExportService.Android.DataConvert
                             {
                                 msg.MsgType = MsgTypeEnum.Gif;
                                 attFile = ".gif";
-                                // The GIF path comes from the first attachment whose AText is
-                                // empty. This throws if there is no such attachment.
-                                savePath = Path.Combine(sp, p.Attachment.FirstOrDefault(j => j.AText == "").ACl.GetAvailableFileName());
+                                // The GIF path comes from this attachment's ACl.
+                                savePath = Path.Combine(sp, att.ACl.GetAvailableFileName());
                             }
                             // APartName is replaced with ACl after use, so a second export of the
                             // same chat names the file by ACl.
                             att.APartName = att.ACl;
-                            // A default extension is added only when the name has none. For
-                            // application types attFile may still be empty or left over from an
-                            // earlier attachment.
+                            // A default extension is added only when the name has none. Text and
+                            // application types have none.
                             if (string.IsNullOrEmpty(Path.GetExtension(savePath)))
                             {
                                 savePath += attFile;
