@@ -108,9 +108,11 @@ namespace Service.Android.Connection
         public void GetFirstConnectDevice()
         {
             // Clears the cached adb devices before asking for a fresh scan, so getters return null
-            // or false until the scan repopulates them. This clear is not taken under the lock
-            // used by the readers.
-            DeviceConnection._adbDevices.Clear();
+            // or false until the scan repopulates them. The clear takes the lock the readers use.
+            lock (DeviceConnection._adbDevices)
+            {
+                DeviceConnection._adbDevices.Clear();
+            }
             DeviceConnection.Instance.GetFirstConnectDevice();
         }
 
@@ -198,22 +200,27 @@ namespace Service.Android.Connection
         /// <returns></returns>
         public AdbDevice Devices(string number)
         {
-            // Not locked, unlike the getters. It throws if any stored device has a null
-            // SerialNumber, and it matches case-insensitively using the current culture.
-            return DeviceConnection._adbDevices.Values.FirstOrDefault(p => p.SerialNumber.Equals(number, StringComparison.CurrentCultureIgnoreCase));
+            // Locked like the getters. It throws if any stored device has a null SerialNumber,
+            // and it matches case-insensitively using the current culture.
+            lock (DeviceConnection._adbDevices)
+            {
+                return DeviceConnection._adbDevices.Values.FirstOrDefault(p => p.SerialNumber.Equals(number, StringComparison.CurrentCultureIgnoreCase));
+            }
         }
 
         /// <summary>
         /// Returns a snapshot copy, so later connects and disconnects do not change the returned
-        /// collection. The enumeration is unlocked and can fail if the monitor changes the
-        /// dictionary during the copy.
+        /// collection. The copy is taken under the dictionary's lock.
         /// </summary>
         public ObservableCollection<AdbDevice> GetAllDevices()
         {
             ObservableCollection<AdbDevice> devices = new ObservableCollection<AdbDevice>();
-            foreach (AdbDevice device in DeviceConnection._adbDevices.Values)
+            lock (DeviceConnection._adbDevices)
             {
-                devices.Add(device);
+                foreach (AdbDevice device in DeviceConnection._adbDevices.Values)
+                {
+                    devices.Add(device);
+                }
             }
             return devices;
         }
@@ -389,9 +396,9 @@ namespace Service.Android.Connection
                 {
                     if (DeviceConnection._usbDevice.Any())
                     {
-                        // True if any branded USB device is not Samsung, even when a Samsung
-                        // device is attached at the same time. Entries with no brand are ignored.
-                        if (DeviceConnection._usbDevice.Where(i => string.IsNullOrEmpty(i.Value.Brand) == false && i.Value.Brand.ToUpper() != "SAMSUNG").ToList().Count() > 0)
+                        // True if any branded USB device is not Samsung and no Samsung device is
+                        // attached at the same time. Entries with no brand are ignored.
+                        if (DeviceConnection._usbDevice.Where(i => string.IsNullOrEmpty(i.Value.Brand) == false && i.Value.Brand.ToUpper() != "SAMSUNG").ToList().Count() > 0 && !IsHasUsbSamsungDevice)
                         {
                             return true;
                         }
@@ -557,7 +564,7 @@ namespace Service.Android.Connection
                 RedirectStandardOutput = true,
                 RedirectStandardError = true
             };
-            Process process = new Process { StartInfo = start };
+            using Process process = new Process { StartInfo = start };
             process.Start();
             // Reads only standard error and treats any text there as failure. Standard output is
             // redirected but never read, so a large amount of output could block the child before
@@ -583,7 +590,10 @@ namespace Service.Android.Connection
             AdbDevice adbDevice = null;
             // Dictionary lookup by exact key, with no case folding, unlike Devices(). A null
             // serial makes TryGetValue throw.
-            DeviceConnection._adbDevices.TryGetValue(serialNumber, out adbDevice);
+            lock (DeviceConnection._adbDevices)
+            {
+                DeviceConnection._adbDevices.TryGetValue(serialNumber, out adbDevice);
+            }
             return adbDevice;
         }
 
@@ -640,9 +650,11 @@ namespace Service.Android.Connection
         {
             get
             {
-                // Unlocked read of whichever USB entry the dictionary yields first, branded or
-                // not.
-                return DeviceConnection._usbDevice.Values.FirstOrDefault()?.DescriptionName;
+                // Locked read of whichever USB entry the dictionary yields first, branded or not.
+                lock (DeviceConnection._usbDevice)
+                {
+                    return DeviceConnection._usbDevice.Values.FirstOrDefault()?.DescriptionName;
+                }
             }
         }
 

@@ -127,6 +127,25 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void RescanWaitsForAReaderOfTheDeviceList()
+        {
+            using (AdbPhones phones = new AdbPhones())
+            {
+                phones.Add("R58M10LCK", "device", Samsung);
+                AndroidConnect.Instance.GetFirstConnectDevice();
+                Thread rescan = new Thread(AndroidConnect.Instance.GetFirstConnectDevice);
+                lock (DeviceConnection._adbDevices)
+                {
+                    rescan.Start();
+                    Thread.Sleep(500);
+                    Assert.True(DeviceConnection._adbDevices.ContainsKey("R58M10LCK"));
+                }
+                rescan.Join();
+                Assert.Equal("R58M10LCK", AndroidConnect.Instance.GetDeviceId);
+            }
+        }
+
+        [Fact]
         public void EnterDownloadModelRebootsThePhoneToDownloadMode()
         {
             using (AdbPhones phones = new AdbPhones())
