@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Program.Tests
@@ -103,6 +104,9 @@ namespace Program.Tests
             SamsungService service = new SamsungService();
             service.ProgressEvent += (step, done, total) => service.Stop();
             Assert.Null(service.StartDownload(EventCategory.FixOS, G960F(), Path.Combine(_fixture.Root, "roms")));
+            SamsungRomDownload download = new SamsungRomDownload();
+            download.progressEvent += (done, total) => download.StopDownload();
+            Assert.False(download.DownloadFile(_fixture.Server.Url + "/samsung/" + PackageName, Path.Combine(_fixture.Root, "part.zip")));
         }
 
         private string ExtractedPackage(FlashService service, params string[] apImages)
@@ -143,29 +147,35 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void RepairFlashWithoutUserdataOrAfterStopFlashesNothing()
+        public void RepairFlashWithoutUserdataOrWithAFailedApExtractionOrAfterStopFlashesNothing()
         {
             _fixture.Phone("R58M", "download");
             FlashService service = new FlashService();
             List<bool> completed = new List<bool>();
             service.CompleteEvent += completed.Add;
             service.StartFlash(ExtractedPackage(service, "boot.img"), true);
+            // A file where the AP folder goes makes the AP extraction throw.
+            string blocked = ExtractedPackage(service, "boot.img", "userdata.img");
+            File.WriteAllText(Path.Combine(blocked, "AP"), "");
+            Assert.True(Task.Run(() => service.StartFlash(blocked, true)).Wait(TimeSpan.FromSeconds(30)));
             string extracted = ExtractedPackage(service, "boot.img", "userdata.img");
             service.Stop();
             service.StartFlash(extracted, true);
-            Assert.Equal(new[] { false, false }, completed);
+            Assert.Equal(new[] { false, false, false }, completed);
             Assert.Null(_fixture.Read("R58M", "flashed"));
         }
 
         [Fact]
-        public void FullFlashGivesEachTarItsSlot()
+        public void FullFlashGivesEachTarItsSlotAndFailsWithNoPhoneInDownloadMode()
         {
-            _fixture.Phone("R58M", "download");
+            _fixture.Phone("R58M", "device");
             FlashService service = new FlashService();
             List<bool> completed = new List<bool>();
             service.CompleteEvent += completed.Add;
             service.StartFlash(ExtractedPackage(service, "boot.img"), false);
-            Assert.Equal(new[] { true }, completed);
+            _fixture.Phone("R58M", "download");
+            service.StartFlash(ExtractedPackage(service, "boot.img"), false);
+            Assert.Equal(new[] { false, true }, completed);
             Assert.Equal(new[] { "a boot.img", "b sboot.bin", "c modem.bin", "s cache.img" }, _fixture.Read("R58M", "flashed").Split('\n').OrderBy(l => l));
         }
     }

@@ -89,9 +89,14 @@ namespace Core.Samsung.Service
         {
             return await Task.Run(() =>
             {
-                var result = OnExtractAp(files,zip_7z);
-                tokenSource.Cancel();
-                return result;
+                try
+                {
+                    return OnExtractAp(files,zip_7z);
+                }
+                finally
+                {
+                    tokenSource.Cancel();
+                }
             });
         }
 
@@ -124,7 +129,7 @@ namespace Core.Samsung.Service
         {
             DirectoryInfo di = new DirectoryInfo(Path.Combine(ApplicationTool.GetApplicationCachePath(), $"AP{DateTime.Now:yyyyMMddHHmmss}"));
             di.Create();
-            foreach (var file in new DirectoryInfo(ap.Substring(0, ap.IndexOf("."))).GetFiles())
+            foreach (var file in new DirectoryInfo(ap).GetFiles())
             {
                 if (!file.Name.Contains("userdata"))
                 {
@@ -132,7 +137,7 @@ namespace Core.Samsung.Service
                     Trace.TraceInformation($"Copy Img To Temp {file.Name}");
                 }
             }
-            foreach (var dir in new DirectoryInfo(ap.Substring(0, ap.IndexOf("."))).GetDirectories())
+            foreach (var dir in new DirectoryInfo(ap).GetDirectories())
             {
                 foreach (var file in dir.GetFiles())
                 {
@@ -157,9 +162,14 @@ namespace Core.Samsung.Service
         {
             return await Task.Run(() =>
             {
-                var result = OnBaleNewAp(zip_7z,dir);
-                tokenSource.Cancel();
-                return result;
+                try
+                {
+                    return OnBaleNewAp(zip_7z,dir);
+                }
+                finally
+                {
+                    tokenSource.Cancel();
+                }
             });
         }
 
@@ -237,15 +247,15 @@ namespace Core.Samsung.Service
                 string blPath = GetRomPath(romFiles, "BL_");
                 string cspPath = GetRomPath(romFiles, "CSC_");
                 string cpPath = GetRomPath(romFiles, "CP");
-                SyncCmdExcute($"\"{FlashEXEPath}\" -a \"{apPath}\" -b \"{blPath}\" -c \"{cpPath}\" -s \"{cspPath}\"");
+                bool flashed = SyncCmdExcute($"\"{FlashEXEPath}\" -a \"{apPath}\" -b \"{blPath}\" -c \"{cpPath}\" -s \"{cspPath}\"");
                 KillProcess();
-                OnComplete(true);
+                OnComplete(flashed);
             }
             else
             {
                 try
                 {
-                    bool hasUserdata = GetRomPath(romFiles, "USERDATA_") != null;
+                    bool hasUserdata = romFiles.Any(t => t.Name.StartsWith("USERDATA_"));
                     ZIP_7z zip_7z = new ZIP_7z();
                     string apPath = ExtractAp(romFiles,zip_7z);
                     if (stop || string.IsNullOrEmpty(apPath))
@@ -292,9 +302,9 @@ namespace Core.Samsung.Service
                     }
                     if (File.Exists(pacPath))
                     {
-                        SyncCmdExcute($"\"{FlashEXEPath}\" -a \"{pacPath}\"");
+                        bool flashed = SyncCmdExcute($"\"{FlashEXEPath}\" -a \"{pacPath}\"");
                         KillProcess();
-                        OnComplete(true);
+                        OnComplete(flashed);
                     }
                     else
                     {
@@ -309,7 +319,10 @@ namespace Core.Samsung.Service
             }
         }
 
-        public void SyncCmdExcute(String cmd)
+        /// <summary>
+        /// Runs the command in cmd.exe; true when it exits with code 0.
+        /// </summary>
+        public bool SyncCmdExcute(String cmd)
         {
             Trace.TraceInformation($"Samsung Cmd: {cmd}");
             var process = new Process
@@ -326,11 +339,14 @@ namespace Core.Samsung.Service
             process.StartInfo.RedirectStandardInput = true;
             process.StartInfo.RedirectStandardOutput = true;
             process.Start();
-            process.StandardInput.WriteLine(cmd);
-            process.StandardInput.WriteLine("exit");
+            process.StandardInput.WriteLine(cmd + " && exit 0");
+            process.StandardInput.WriteLine("exit 1");
             process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
             process.WaitForExit();
+            bool result = process.ExitCode == 0;
             process.Close();
+            return result;
         }
 
         private void Process_OutputDataReceived(object sender, DataReceivedEventArgs e)
@@ -367,7 +383,11 @@ namespace Core.Samsung.Service
                 {
                     foreach (var item in process)
                     {
-                        item.Kill();
+                        try
+                        {
+                            item.Kill();
+                        }
+                        catch { }
                     }
                 }
             }

@@ -21,7 +21,7 @@ namespace Core.Samsung.Service
                     try
                     {
                         Thread.Sleep(1000);
-                        SerialPort serialPort = new SerialPort();
+                        using SerialPort serialPort = new SerialPort();
                         serialPort.PortName = mObject["deviceid"].ToString();
                         serialPort.DataBits = 8;
                         serialPort.BaudRate = 19200;
@@ -51,7 +51,7 @@ namespace Core.Samsung.Service
                         {
                             Regex regex = new Regex(@"MN\((.*?)\);BASE\((.*?)\);VER\((.*?)/(.*?)/(.*?)/(.*?)\);HIDVER\(.*?\);MNC\(.*?\);MCC\(.*?\);PRD\((.*?)\);.*?SN\((.*?)\);IMEI\((.*?)\);UN\((.*?)\);");
                             GroupCollection matches = regex.Match(result).Groups;
-                            if (matches.Count > 1)
+                            if (matches[0].Success)
                             {
                                 DeviceInfo deviceInfo = new DeviceInfo();
                                 deviceInfo.Model = matches[1].Value;
@@ -71,7 +71,7 @@ namespace Core.Samsung.Service
                         {
                             Regex regex = new Regex(@"MODEL=(.*?);UN=(.*?);CAPA=(.*?);VENDOR=(.*?);FWVER=(.*?);PRODUCT=(.*?);PROV=(.*?);SALES=(.*?);VER=(.*?);DID=(.*?);TMU_TEMP=(.*?)");
                             GroupCollection matches = regex.Match(result).Groups;
-                            if (matches.Count > 1)
+                            if (matches[0].Success)
                             {
                                 DeviceInfo deviceInfo = new DeviceInfo();
                                 deviceInfo.Model = matches[1].Value;

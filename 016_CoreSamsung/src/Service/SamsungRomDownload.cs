@@ -59,6 +59,7 @@ namespace Core.Samsung.Service
 
                 if (isSkip)
                 {
+                    webResponse.Close();
                     return false;
                 }
 
@@ -100,7 +101,12 @@ namespace Core.Samsung.Service
                 }
                 fileStream.Close();
                 stream.Close();
-                flag = true;
+                if (isSkip)
+                {
+                    // A stop while the file was open could not delete it.
+                    File.Delete(savePath);
+                }
+                flag = !isSkip;
             }
             catch (Exception ex)
             {

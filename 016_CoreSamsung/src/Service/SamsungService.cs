@@ -144,7 +144,13 @@ namespace Core.Samsung.Service
                 {
                     foreach (Process p in allProcess)
                     {
-                        p.Kill();
+                        try
+                        {
+                            p.Kill();
+                        }
+                        catch
+                        {
+                        }
                     }
                 }
             }
@@ -333,8 +339,9 @@ namespace Core.Samsung.Service
             {
                 samfwurl = "Timeout";
                 Trace.TraceInformation("get downloadurl is timeout,get url failed");
-                //cancel the task 
+                //cancel the task and end the helper it waits on
                 cs.Cancel();
+                KillProcess();
             }
             cs.Dispose();
             return samfwurl;
@@ -359,10 +366,11 @@ namespace Core.Samsung.Service
                 _cmd1.StartInfo.CreateNoWindow = true;
                 _cmd1.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 _cmd1.Start(); 
+                // error, read alongside the output so neither pipe fills
+                Task<string> strErrOutput = _cmd1.StandardError.ReadToEndAsync();
                 // strOutput
                 strOutput = _cmd1.StandardOutput.ReadToEnd(); 
-                // error
-                string strErrOutput = _cmd1.StandardError.ReadToEnd();
+                strErrOutput.Wait();
                 // WaitForExit
                 _cmd1.WaitForExit();
                 // Close
