@@ -153,10 +153,10 @@ namespace Module.Repair.ViewModel
 
                     DirectoryTool.DeleteFolder(Directory.GetParent(downloadedrom).FullName);
 
-                    // Only one retry is made; the second result is not checked again and is stored
-                    // as the rom path as it is.
+                    // Only one retry is made; the second result is checked for a file, not for
+                    // completeness, before it is stored as the rom path.
                     downloadedrom = this.DownloadRom(romPath);
-                    if (this._isCancel)
+                    if (this._isCancel || string.IsNullOrEmpty(downloadedrom) || !System.IO.File.Exists(downloadedrom))
                     {
                         this._romGetError = true;
                         return;
@@ -255,8 +255,10 @@ namespace Module.Repair.ViewModel
             var fixM = FixM.Instance;
             fixM.EventDownloadProgress += this.Fix_EventDownloadProgress;
             // The result is a nullable bool: null means no firmware URL, false means the download
-            // failed, true means success.
+            // failed, true means success. _isDownloading makes going back ask first, as for Samsung.
+            _isDownloading = true;
             var downloadedrom = fixM.DownloadFirware(romPath, OnDownloadComplted);
+            _isDownloading = false;
             fixM.EventDownloadProgress -= this.Fix_EventDownloadProgress;
 
             if (downloadedrom == null)
@@ -300,8 +302,6 @@ namespace Module.Repair.ViewModel
 
         public override void OnGoBackEvent()
         {
-            base.OnGoBackEvent();
-
             // When no download is running, going back needs no confirmation.
             if (_isDownloading == false)
             {
@@ -311,7 +311,10 @@ namespace Module.Repair.ViewModel
 
             if (this.OpenConfirmationWindow(this.GetResourceValue("Reinstall_RomList_BackConfirm_When_Downloading"), ConfirmWindowButtonType.OKAndCancel))
             {
-                _samsungService?.Stop();
+                // As for the stop button, _isCancel keeps the completion callback from navigating
+                // after OnBack, and both downloads are stopped.
+                this._isCancel = true;
+                OnExcuteStop();
                 _isDownloading = false;
                 OnBack();
             }
