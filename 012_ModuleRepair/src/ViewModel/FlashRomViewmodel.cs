@@ -35,10 +35,6 @@ namespace Module.Repair.ViewModel
         {
             this._iEvent = iEvent;
             this._flashRomService = flashRomService;
-
-            // Subscribed in the constructor but removed in OnNavigatedFrom, so a later visit to
-            // the same instance no longer gets disconnect events.
-            Service.Android.Connection.AndroidConnect.Instance.DeviceDisconnectedEvent += Instance_DeviceDisconnectedEvent;
         }
 
         /// <summary>
@@ -89,6 +85,9 @@ namespace Module.Repair.ViewModel
             }
 
             this.InitUI();
+            // Subscribed on every visit and removed in OnNavigatedFrom, so each flash gets
+            // disconnect events once.
+            Service.Android.Connection.AndroidConnect.Instance.DeviceDisconnectedEvent += Instance_DeviceDisconnectedEvent;
             Utilities.ThreadInvoke.FunctionInvoke.InvokeByThread(() =>
             {
                 this.StartTransfer();
@@ -126,6 +125,8 @@ namespace Module.Repair.ViewModel
             this._iEvent.GetEvent<FlashEvent>().Unsubscribe(new System.Action<FlashEventData>(this.OnFlashMsg));
             this._flashRomService.ProgressEvent -= this._flashRomService_ProgressEvent;
             this._flashRomService.CompleteEvent -= this._flashRomService_CompleteEvent;
+            // A Fix that threw has not removed its progress handler itself.
+            FixM.Instance.EventFixProgress -= this.Instance_EventFixProgress;
 
             Service.Android.Connection.AndroidConnect.Instance.DeviceDisconnectedEvent -= Instance_DeviceDisconnectedEvent;
         }
