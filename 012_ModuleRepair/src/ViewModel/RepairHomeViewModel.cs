@@ -85,6 +85,8 @@ namespace Module.Repair.ViewModel
                 // Set before starting the thread and cleared only in the main-thread callback; if
                 // the work fails, the error callback leaves it true.
                 this.IsLoading = true;
+                // A model read on an earlier click must not stand for this read, which may fail.
+                samRomModel = null;
                 FunctionInvoke.InvokeByThread(
                     action: () =>
                     {

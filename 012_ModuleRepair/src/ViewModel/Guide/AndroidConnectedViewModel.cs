@@ -123,17 +123,18 @@ namespace Module.Repair.ViewModel.Guide
                 "Get_MTP_RomInfo",
                 (string errorEvent) =>
                 {
-
+                    // A failed read leaves no model, not the one of an earlier visit.
+                    _samsungRomModel = null;
                 },
                 (bool result) =>
                 {
                     FunctionInvoke.InvokeByMainThread(() =>
                     {
                         IsLoading = false;
-                        // Reading the device can fail, so an empty PDA version sends the user back
-                        // instead of continuing.
-                        AndroidSystemVersion = _samsungRomModel.PDAVersion;
-                        if(string.IsNullOrEmpty(_samsungRomModel.PDAVersion))
+                        // Reading the device can fail, so a missing model or an empty PDA version
+                        // sends the user back instead of continuing.
+                        AndroidSystemVersion = _samsungRomModel?.PDAVersion;
+                        if(string.IsNullOrEmpty(_samsungRomModel?.PDAVersion))
                         {
                             OnGoBackEvent();
                         }
@@ -147,7 +148,9 @@ namespace Module.Repair.ViewModel.Guide
             }
             else
             {
+                // The page is left at once, so no disconnect handler is added.
                 OnGoBackEvent();
+                return;
             }
             // The flag is reset on every visit so that a disconnect triggers only one back
             // navigation. The handler is removed again in OnNavigatedFrom.
