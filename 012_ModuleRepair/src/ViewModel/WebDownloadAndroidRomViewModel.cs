@@ -101,7 +101,7 @@ namespace Module.Repair.ViewModel
         }
 
         /// <summary>
-        /// Only a name ending in ".zip" (case-sensitive here) is accepted; any other name shows the
+        /// Only a name ending in ".zip" (in any case) is accepted; any other name shows the
         /// step-one error text. The background step makes sure WebSamRomModel exists before the
         /// repair page reads it.
         /// </summary>
@@ -109,7 +109,7 @@ namespace Module.Repair.ViewModel
         {
             var fileInfo = new FileInfo(path);
             WriteInfo($"selected samsung firmware: {path}, size:{fileInfo.Length}");
-            if (fileInfo.Name.EndsWith(".zip"))
+            if (fileInfo.Name.EndsWith(".zip", StringComparison.OrdinalIgnoreCase))
             {
                 Loading = true;
                 FunctionInvoke.InvokeByThread(() =>

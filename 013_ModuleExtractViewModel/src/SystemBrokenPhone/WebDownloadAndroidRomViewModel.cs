@@ -88,7 +88,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                 // FileInfo.Length throws if the file vanished between selection and this line.
                 WriteInfo($"select firmware: {fileSelect[0]}, length: {fileInfo.Length}");
                 //判断文件名
-                if (fileInfo.Name.ToLower().StartsWith("samfw.com_") && fileInfo.Name.EndsWith(".zip"))
+                if (fileInfo.Name.ToLower().StartsWith("samfw.com_") && fileInfo.Name.EndsWith(".zip", StringComparison.OrdinalIgnoreCase))
                 {
                     // Cleared only in the completion callback on the main thread, so the spinner
                     // stays up until navigation starts.
