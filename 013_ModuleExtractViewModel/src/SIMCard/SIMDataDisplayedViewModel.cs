@@ -145,8 +145,8 @@ namespace Module.Extract.ViewModel.SIMCard
                 itemContact.IsCheckEnabled = true;
             }, "QuerySIMData", (error) =>
              {
-                 // On failure the category keeps its loading state; nothing else handles the
-                 // error.
+                 // On failure the category stays empty; LoadDataFinished below still ends its
+                 // loading state.
                  Trace.TraceError("Load contact from sim card error:" + error);
              }, (result) =>
              {

@@ -90,7 +90,6 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
 
         public override void OnGoBackEvent()
         {
-            base.OnGoBackEvent();
             // With no download running, going back needs no confirmation and nothing to stop.
             if (!_isDownloading)
             {
@@ -102,7 +101,8 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             if (result)
             {
                 // Stopping the service before leaving keeps the download from continuing after the
-                // page is gone.
+                // page is gone; _isCancel keeps the completion callback from navigating.
+                _isCancel = true;
                 _samsungService?.Stop();
                 _isDownloading = false;
                 OnBack("");
@@ -150,15 +150,15 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             }
 
             // Below 99% progress the package is checked for completeness; an incomplete one has
-            // its folder deleted and is downloaded once more. The second result is not checked
-            // again.
+            // its folder deleted and is downloaded once more. The second result is checked for a
+            // file only.
             if (TransmissionProgress < 99 && !_samsungService.CheckRomCompleteness(fileRomPath))
             {
                 ModuleParameter.SubmitAction(EventAction.BreakingToPhonePturn, TrackingLableType.Android_Downloadrom, "Partial Success", (ModuleParameter as ExtractModuleParameter).SelectedTypeString);
                 DirectoryTool.DeleteFolder(new FileInfo(fileRomPath).DirectoryName);
 
                 fileRomPath = DownloadRom(romPath);
-                if (_isCancel)
+                if (_isCancel || fileRomPath == null || !File.Exists(fileRomPath))
                 {
                     _romGetError = true;
                     ModuleParameter.IsTransferSuccess = false;

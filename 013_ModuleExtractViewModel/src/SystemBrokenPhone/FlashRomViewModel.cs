@@ -76,8 +76,9 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                 "Flash_Rom_Thread",
                 error =>
                 {
-
-
+                    // A package that cannot be unpacked or flashed ends the step as failed.
+                    ModuleParameter.IsTransferSuccess = false;
+                    RequestNavigate("Extract_SwitchFunction", NavigationName.FlashRomComplete);
                 });
         }
 
@@ -179,7 +180,8 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
         {
             IsWaittingAnimation = true;
             var romPath = (ModuleParameter as ExtractModuleParameter).phoneParameter.romPath;
-            // Blocks on the worker thread; the result is reported only through CompleteEvent.
+            // Blocks on the worker thread; the result is reported through CompleteEvent, and a
+            // thrown error through the error callback.
             var flashPath = _flashRomService.ExtractRom(romPath);
             _flashRomService.StartFlash(flashPath, true, false);
         }

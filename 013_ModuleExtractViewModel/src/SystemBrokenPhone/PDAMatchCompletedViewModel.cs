@@ -71,8 +71,8 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             }
 
             var device = _parameter?.adbDevice;
-            // A phone on adb is read over it on a worker thread. An empty PDA result sends
-            // the user back.
+            // A phone on adb is read over it on a worker thread. A failed read or an empty PDA
+            // result sends the user back.
             if (device != null && device.Status == DeviceStatus.Driver)
             {
                 IsLoading = true;
@@ -85,16 +85,17 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                         "Get_MTP_RomInfo",
                         errorEvent =>
                         {
-
+                            // A failed read leaves no model, not the one of an earlier visit.
+                            _samsungRomModel = null;
                         },
                         (result) =>
                         {
                             FunctionInvoke.InvokeByMainThread(() =>
                             {
                                 IsLoading = false;
-                                AndroidSystemVersion = _samsungRomModel.PDAVersion;
+                                AndroidSystemVersion = _samsungRomModel?.PDAVersion;
 
-                                if (string.IsNullOrEmpty(_samsungRomModel.PDAVersion))
+                                if (string.IsNullOrEmpty(_samsungRomModel?.PDAVersion))
                                 {
                                     OnGoBackEvent();
                                 }
@@ -102,14 +103,16 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
 
                         });
             }
-            else if (_parameter.usbDevice != null)
+            else if (_parameter?.usbDevice != null)
             {
                 _samsungRomModel = _parameter.phoneParameter?.SamRomModel;
                 AndroidSystemVersion = _samsungRomModel.PDAVersion;
             }
             else
             {
+                // The page is left at once, so no unplug handler is added.
                 OnGoBackEvent();
+                return;
             }
             // Resets the guard so that one Samsung unplug on this visit triggers exactly one back
             // navigation.

@@ -148,6 +148,8 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
 
                 // Blocks repeat clicks until the callback below clears it on the main thread.
                 IsLoading = true;
+                // A model read on an earlier click must not stand for this read, which may fail.
+                samRomModel = null;
                 // 开始后台运行流水完成整机修复配置线程
 
                 FunctionInvoke.InvokeByThread(delegate
