@@ -45,6 +45,10 @@ namespace Service.Android.Fix
 
         private Downloader downloader = null;
         /// <summary>
+        /// Set by StopDownload, so a download stopped before any progress switches to no other mirror.
+        /// </summary>
+        private bool stopped = false;
+        /// <summary>
         /// Last flash percentage parsed from adb output. Fix treats anything above 10 as success.
         /// </summary>
         private double fix_progress = 0d;
@@ -220,6 +224,7 @@ namespace Service.Android.Fix
         /// </summary>
         public bool? DownloadFirware(string directoryPath,Action downloadCompletedCallBack)
         {
+            stopped = false;
             do
             {
                 progress = 0;
@@ -256,9 +261,9 @@ namespace Service.Android.Fix
                 {
                     Trace.TraceWarning($"download firmware from \"{CurrentDownloadUrl}\" ex: " + ex.Message);
                 }
-                // Only failures with zero reported progress switch mirrors. A partial download
-                // returns false instead of retrying.
-                if (result == false && progress == 0 && isCanRetry)
+                // Only failures with zero reported progress switch mirrors, unless stopped. A partial
+                // download returns false instead of retrying.
+                if (result == false && progress == 0 && isCanRetry && !stopped)
                 {
                     continue;
                 }
@@ -416,6 +421,7 @@ namespace Service.Android.Fix
 
         public void StopDownload()
         {
+            stopped = true;
             downloader?.Stop();
         }
 
