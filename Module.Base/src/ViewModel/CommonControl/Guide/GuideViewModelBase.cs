@@ -405,7 +405,7 @@ namespace Module.Base.ViewModel.CommonControl.Guide
         public override void OnNavigatedFrom(NavigationContext navigationContext)
         {
             base.OnNavigatedFrom(navigationContext);
-            AndroidConnect.Instance.USBDeviceConnectingEvent -= Instance_USBDeviceConnectingEvent; ;
+            AndroidConnect.Instance.USBDeviceConnectingEvent -= Instance_USBDeviceConnectingEvent;
         }
 
         private void Instance_USBDeviceConnectingEvent(Project.AndroidData.Connect.UsbDevice obj)
