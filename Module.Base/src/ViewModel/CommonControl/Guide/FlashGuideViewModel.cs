@@ -147,10 +147,10 @@ namespace Module.Base.ViewModel.CommonControl.Guide
         /// <summary>
         /// 导航状态改变
         /// </summary>
-        /// <param name="obj">The object.</param>
-        private void OnGuideChange(string obj)
+        /// <param name="buttonLayout">The phone's button layout the user picked.</param>
+        private void OnGuideChange(string buttonLayout)
         {
-            switch (obj)
+            switch (buttonLayout)
             {
                 case "WithoutHomeButton":
                     GoToGuideStep(OperateEnum.Samsung_Without_Home);

@@ -199,14 +199,14 @@ namespace Module.Base.ViewModel.CommonControl.Guide
         /// <summary>
         /// 导航状态改变
         /// </summary>
-        /// <param name="obj">The object.</param>
-        private void OnGuideChange(string obj)
+        /// <param name="buttonLayout">The phone's button layout the user picked.</param>
+        private void OnGuideChange(string buttonLayout)
         {
             // Any unknown value, including null, falls back to Samsung_With_Home.
             // FlashGuideViewModel instead ignores unknown values.
-            if (obj == "WithoutHomeButton")
+            if (buttonLayout == "WithoutHomeButton")
                 GoToGuideStep(OperateEnum.Samsung_Without_Home);
-            else if (obj == "WithBixbyHomeButton")
+            else if (buttonLayout == "WithBixbyHomeButton")
                 GoToGuideStep(OperateEnum.Samsung_With_Bixby_Home);
             else
                 GoToGuideStep(OperateEnum.Samsung_With_Home);
@@ -408,7 +408,7 @@ namespace Module.Base.ViewModel.CommonControl.Guide
             AndroidConnect.Instance.USBDeviceConnectingEvent -= Instance_USBDeviceConnectingEvent;
         }
 
-        private void Instance_USBDeviceConnectingEvent(Project.AndroidData.Connect.UsbDevice obj)
+        private void Instance_USBDeviceConnectingEvent(Project.AndroidData.Connect.UsbDevice device)
         {
             // Several connection events can arrive; only the first one navigates.
             if (_jumpNext == false)
