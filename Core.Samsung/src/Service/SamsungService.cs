@@ -56,7 +56,7 @@ namespace Core.Samsung.Service
         private long _currentSize;
         private long _totalSize;
         private bool _isRetry = false;
-        private Process _cmd1 = null;
+        private Process _samdownloaderProcess = null;
 
         /// <summary>
         /// Check that the downloaded firmware compression pack is complete
@@ -356,25 +356,25 @@ namespace Core.Samsung.Service
             string strOutput = "";
             try
             {
-                _cmd1 = new Process();
-                _cmd1.StartInfo.FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Samdownloader.exe");
-                _cmd1.StartInfo.Arguments = paramsStr;
-                _cmd1.StartInfo.UseShellExecute = false;
-                _cmd1.StartInfo.RedirectStandardInput = true;
-                _cmd1.StartInfo.RedirectStandardError = true; 
-                _cmd1.StartInfo.RedirectStandardOutput = true;
-                _cmd1.StartInfo.CreateNoWindow = true;
-                _cmd1.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                _cmd1.Start(); 
+                _samdownloaderProcess = new Process();
+                _samdownloaderProcess.StartInfo.FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Samdownloader.exe");
+                _samdownloaderProcess.StartInfo.Arguments = paramsStr;
+                _samdownloaderProcess.StartInfo.UseShellExecute = false;
+                _samdownloaderProcess.StartInfo.RedirectStandardInput = true;
+                _samdownloaderProcess.StartInfo.RedirectStandardError = true; 
+                _samdownloaderProcess.StartInfo.RedirectStandardOutput = true;
+                _samdownloaderProcess.StartInfo.CreateNoWindow = true;
+                _samdownloaderProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                _samdownloaderProcess.Start(); 
                 // error, read alongside the output so neither pipe fills
-                Task<string> strErrOutput = _cmd1.StandardError.ReadToEndAsync();
+                Task<string> strErrOutput = _samdownloaderProcess.StandardError.ReadToEndAsync();
                 // strOutput
-                strOutput = _cmd1.StandardOutput.ReadToEnd(); 
+                strOutput = _samdownloaderProcess.StandardOutput.ReadToEnd(); 
                 strErrOutput.Wait();
                 // WaitForExit
-                _cmd1.WaitForExit();
+                _samdownloaderProcess.WaitForExit();
                 // Close
-                _cmd1.Close(); 
+                _samdownloaderProcess.Close(); 
             }
             catch (Exception e)
             {
