@@ -161,10 +161,10 @@ namespace Core.Samsung.Service
 
         public string GetRomPath(string romDir, RomInfo samsungRomModel)
         {
-            string path1 = Path.Combine(romDir);
-            if (Directory.Exists(path1))
+            string romFolder = Path.Combine(romDir);
+            if (Directory.Exists(romFolder))
             {
-                var files = new DirectoryInfo(path1).GetFiles()?.ToList();
+                var files = new DirectoryInfo(romFolder).GetFiles()?.ToList();
                 // Returns the first .zip in the folder, or null if the folder is missing or holds
                 // none.
                 return files?.FirstOrDefault(p => p.FullName.EndsWith(".zip"))?.FullName;
@@ -191,21 +191,20 @@ namespace Core.Samsung.Service
             }
             var samsungRomModel = _samsungRomModels.First();
             Trace.TraceInformation("download rom, info: model<" + samsungRomModel.Model + ">, region<" + samsungRomModel.Region + ">, pda<" + samsungRomModel.PDA + ">");
-            string path1 = ROMPath;
             // The folder name is a stable hash of Model+Region+PDA, so a later run finds it again.
-            string path2 = Path.Combine(path1, BitConverter.ToInt32(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(samsungRomModel.Model + samsungRomModel.Region + samsungRomModel.PDA))).ToString());
-            Trace.TraceInformation("rom save folder path: " + path2);
+            string romFolder = Path.Combine(ROMPath, BitConverter.ToInt32(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(samsungRomModel.Model + samsungRomModel.Region + samsungRomModel.PDA))).ToString());
+            Trace.TraceInformation("rom save folder path: " + romFolder);
             // A package name already set skips both the folder scan and the new download; Reset
             // clears it before each StartDownload.
             if (string.IsNullOrEmpty(_tempRomName))
             {
-                if (!Directory.Exists(path2))
-                    Directory.CreateDirectory(path2);
+                if (!Directory.Exists(romFolder))
+                    Directory.CreateDirectory(romFolder);
                 else
                 {
-                    if (new DirectoryInfo(path2).GetFiles().Length > 0)
+                    if (new DirectoryInfo(romFolder).GetFiles().Length > 0)
                     {
-                        foreach (var file in new DirectoryInfo(path2).GetFiles())
+                        foreach (var file in new DirectoryInfo(romFolder).GetFiles())
                         {
                             // Any file whose name contains "fac.zip" counts as an earlier download
                             // and is reused without fetching the link.
@@ -234,14 +233,14 @@ namespace Core.Samsung.Service
                     }
                     _tempRomName = "SAMFW.COM_" + samsungRomModel.Model + "_" + samsungRomModel.Region + "_" + samsungRomModel.PDA + "_fac.zip";
 
-                    string path3 = Path.Combine(path2, _tempRomName);
-                    Trace.TraceInformation("start downloading Rom:" + path3);
+                    string romFilePath = Path.Combine(romFolder, _tempRomName);
+                    Trace.TraceInformation("start downloading Rom:" + romFilePath);
                     _samRomDownload = new SamsungRomDownload();
                     _samRomDownload.progressEvent += _samRomDownload_progressEvent;
                     _samRomDownload.downloadErrorEvent += _samRomDownload_downloadErrorEvent;
                     // The code after this call treats the download as finished once it returns,
                     // and checks the file on disk.
-                    _samRomDownload.DownloadFile(url, path3);
+                    _samRomDownload.DownloadFile(url, romFilePath);
                 }
             }
             // Stop may have been called while downloading, so the partial file must not be checked
@@ -250,11 +249,11 @@ namespace Core.Samsung.Service
             {
                 return null;
             }
-            var path = Path.Combine(path2, _tempRomName);
+            var path = Path.Combine(romFolder, _tempRomName);
             if (File.Exists(path))
             {
                 Trace.TraceInformation("DownloadRom success:" + path);
-                string result = DecryptRom(path2, path);
+                string result = DecryptRom(romFolder, path);
                 if (stop)
                 {
                     return null;
@@ -263,7 +262,7 @@ namespace Core.Samsung.Service
                 // the retry fetches a new link and starts again.
                 if (result == null)
                 {
-                    DirectoryTool.DeleteFolder(path2);
+                    DirectoryTool.DeleteFolder(romFolder);
                     _tempRomName = null;
                     _currentPrepareRomStep = PrepareRomStep.download;
                     
@@ -312,8 +311,8 @@ namespace Core.Samsung.Service
             if (Task.Run(() => 
             {
                 //get download url(not time out)
-                string sssss = string.Format(FirmwareHost + "/firmware/{0}/{1}/{2}", Uri.EscapeDataString(model ?? ""), Uri.EscapeDataString(region ?? ""), Uri.EscapeDataString(pda ?? ""));
-                string result = SyncCmdExcuteSamfw("samfw " + sssss);
+                string firmwarePageUrl = string.Format(FirmwareHost + "/firmware/{0}/{1}/{2}", Uri.EscapeDataString(model ?? ""), Uri.EscapeDataString(region ?? ""), Uri.EscapeDataString(pda ?? ""));
+                string result = SyncCmdExcuteSamfw("samfw " + firmwarePageUrl);
                 string[] keywords = result.Split('\n');
                 if (keywords.Count() > 0)
                 {
