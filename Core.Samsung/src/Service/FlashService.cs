@@ -71,9 +71,9 @@ namespace Core.Samsung.Service
             return tempDir;
         }
 
-        private void OnExtractProgress(double obj)
+        private void OnExtractProgress(double progress)
         {
-            ProgressEvent?.Invoke(FlashStep.Extract, 100, obj);
+            ProgressEvent?.Invoke(FlashStep.Extract, 100, progress);
         }
 
         private String ExtractAp(List<FileInfo> files,ZIP_7z zip_7z)
@@ -120,9 +120,9 @@ namespace Core.Samsung.Service
             return apPath;
         }
 
-        private void OnExtractAProgress(double obj)
+        private void OnExtractAProgress(double progress)
         {
-            ProgressEvent?.Invoke(FlashStep.ExtractAP, 100, obj);
+            ProgressEvent?.Invoke(FlashStep.ExtractAP, 100, progress);
         }
 
         private DirectoryInfo CopyImgToTemp(string ap)
@@ -189,9 +189,9 @@ namespace Core.Samsung.Service
             return newAPpath;
         }
 
-        private void OnBuildAP(double obj)
+        private void OnBuildAP(double progress)
         {
-            ProgressEvent?.Invoke(FlashStep.BaleAP, 100, obj);
+            ProgressEvent?.Invoke(FlashStep.BaleAP, 100, progress);
         }
 
         private string GetRomPath(List<FileInfo> files, string key)
@@ -394,11 +394,11 @@ namespace Core.Samsung.Service
             catch { }
         }
 
-        private void OnComplete(bool flag)
+        private void OnComplete(bool succeeded)
         {
             Trace.TraceInformation("delete rom path: " + romSavePath);
             DirectoryTool.DeleteFolder(romSavePath);
-            CompleteEvent?.Invoke(flag);
+            CompleteEvent?.Invoke(succeeded);
         }
 
         private async Task CreateProgress(int seconds,CancellationToken cancellation, Action<double> progress)

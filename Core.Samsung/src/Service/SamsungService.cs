@@ -275,14 +275,14 @@ namespace Core.Samsung.Service
             return null;
         }
 
-        private void _samRomDownload_downloadErrorEvent(string obj)
+        private void _samRomDownload_downloadErrorEvent(string error)
         {
-            TracingUserAction.Instance.SubmitAction(_ec, EventAction.Download_Result,"Error:"+ obj);
+            TracingUserAction.Instance.SubmitAction(_ec, EventAction.Download_Result,"Error:"+ error);
         }
 
-        private void _samRomDownload_progressEvent(long arg1, long arg2)
+        private void _samRomDownload_progressEvent(long downloaded, long total)
         {
-            ProgressEvent?.Invoke(PrepareRomStep.download, arg1, arg2);
+            ProgressEvent?.Invoke(PrepareRomStep.download, downloaded, total);
         }
 
         /// <summary>
