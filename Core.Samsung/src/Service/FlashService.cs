@@ -245,9 +245,9 @@ namespace Core.Samsung.Service
             {
                 string apPath = GetRomPath(romFiles, "AP_");
                 string blPath = GetRomPath(romFiles, "BL_");
-                string cspPath = GetRomPath(romFiles, "CSC_");
+                string cscPath = GetRomPath(romFiles, "CSC_");
                 string cpPath = GetRomPath(romFiles, "CP");
-                bool flashed = SyncCmdExcute($"\"{FlashEXEPath}\" -a \"{apPath}\" -b \"{blPath}\" -c \"{cpPath}\" -s \"{cspPath}\"");
+                bool flashed = SyncCmdExcute($"\"{FlashEXEPath}\" -a \"{apPath}\" -b \"{blPath}\" -c \"{cpPath}\" -s \"{cscPath}\"");
                 KillProcess();
                 OnComplete(flashed);
             }
@@ -271,16 +271,16 @@ namespace Core.Samsung.Service
                         OnComplete(false);
                         return;
                     }
-                    bool hasdelete = false;
+                    bool deleteFailed = false;
                     foreach (var item in imgs)
                     {
                         if (item.Contains("userdata"))
                         {
-                            hasdelete = !FileTool.DeleteFile(item);
+                            deleteFailed = !FileTool.DeleteFile(item);
                         }
                     }
                     DirectoryInfo newDir;
-                    if (hasdelete)
+                    if (deleteFailed)
                     {
                         Trace.TraceInformation("copy ap file to temp");
                         newDir = CopyImgToTemp(apPath);

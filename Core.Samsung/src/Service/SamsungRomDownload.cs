@@ -30,7 +30,7 @@ namespace Core.Samsung.Service
         public bool DownloadFile(string url, string savePath)
         {
             isSkip = false;
-            bool flag = false;
+            bool downloaded = false;
             long offset = 0;
             long progress = 0;
             file = new FileInfo(savePath);
@@ -67,20 +67,20 @@ namespace Core.Samsung.Service
                 Stream stream = httpWebRequest.GetResponse().GetResponseStream();
                 try
                 {
-                    byte[] read = new byte[1024 * 1024];
-                    int num = stream.Read(read, 0, read.Length);
-                    while (num > 0)
+                    byte[] buffer = new byte[1024 * 1024];
+                    int bytesRead = stream.Read(buffer, 0, buffer.Length);
+                    while (bytesRead > 0)
                     {
                         if (isSkip)
                             break;
-                        progress += num;
+                        progress += bytesRead;
                         if (progress >= fileLength)
                         {
                             progress = (long)(fileLength * 0.99);
                         }
                         progressEvent?.Invoke(progress, fileLength);
-                        fileStream.Write(read, 0, num);
-                        num = stream.Read(read, 0, read.Length);
+                        fileStream.Write(buffer, 0, bytesRead);
+                        bytesRead = stream.Read(buffer, 0, buffer.Length);
                     }
                     while (progress < fileLength)
                     {
@@ -106,14 +106,14 @@ namespace Core.Samsung.Service
                     // A stop while the file was open could not delete it.
                     File.Delete(savePath);
                 }
-                flag = !isSkip;
+                downloaded = !isSkip;
             }
             catch (Exception ex)
             {
                 Trace.TraceWarning("download from \"" + url + "\" ex: " + ex.Message);
-                flag = false;
+                downloaded = false;
             }
-            return flag;
+            return downloaded;
         }
     }
 }
