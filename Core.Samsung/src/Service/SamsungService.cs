@@ -174,8 +174,7 @@ namespace Core.Samsung.Service
 
         public bool CheckRomCompleteness(string romPath)
         {
-            bool result = new Utilities.ZIP_7z.ZIP_7z().Completeness(romPath);
-            return result;
+            return new Utilities.ZIP_7z.ZIP_7z().Completeness(romPath);
         }
 
         private string DownloadRom(EventCategory ec, string ROMPath, int retryCount = 3)
