@@ -13,7 +13,7 @@ namespace Core.Samsung.Interface
         event Action<string, bool> DeviceConnectEvent;
 
         /// <summary>
-        /// Reports the step with current and total progress values.
+        /// Reports the step with total and current progress values.
         /// </summary>
         event Action<FlashStep, double, double> ProgressEvent;
 
