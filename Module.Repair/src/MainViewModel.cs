@@ -24,7 +24,7 @@ namespace Module.Repair
             // The parameter is attached before navigating so the home view can reach the shared
             // module state.
             AddNavigateParameter(NavigationParameter.RegionHost, ModuleParameter);
-            base.RequestNavigate(RegionNames.Repair_MainView.ToString(), NavigationName.Repair_HomeView);
+            base.RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_HomeView);
         }
 
         public override void OnNavigatedTo(NavigationContext navigationContext)

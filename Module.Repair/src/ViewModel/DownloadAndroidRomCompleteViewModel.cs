@@ -32,9 +32,9 @@ namespace Module.Repair.ViewModel
             }
             GuideParameter guideParameter = new GuideParameter()
             {
-                PreRegionName = RegionNames.Repair_MainView.ToString(),
+                PreRegionName = RegionNames.Repair_MainView,
                 PreViewName = NavigationName.Repair_DownloadAndroidRomCompleteView,
-                NextRegionName = RegionNames.Repair_MainView.ToString(),
+                NextRegionName = RegionNames.Repair_MainView,
                 NextViewName = NavigationName.Repair_FlashRomView,
             };
             // The guide data is added before the login check, so it is already in place for the
@@ -84,12 +84,12 @@ namespace Module.Repair.ViewModel
                         // user stays on this page.
                         if (_hasFlash)
                         {
-                            base.RequestNavigate(RegionNames.Repair_MainView.ToString(), NavigationName.Repair_FlashRomView);
+                            base.RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_FlashRomView);
                             return;
                         }
                         else if (OnlyOnDevice)
                         {
-                            base.RequestNavigate(RegionNames.Repair_MainView.ToString(), NavigationName.Repair_RepairFeatureView);
+                            base.RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_RepairFeatureView);
                             return;
                         }
                         else
@@ -100,7 +100,7 @@ namespace Module.Repair.ViewModel
                     break;
                 // Other brands skip the device check entirely.
                 default:
-                    base.RequestNavigate(RegionNames.Repair_MainView.ToString(), NavigationName.Repair_RepairFeatureView);
+                    base.RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_RepairFeatureView);
                     break;
             }
 
@@ -153,7 +153,7 @@ namespace Module.Repair.ViewModel
         {
             (ModuleParameter as RepairModuleParameter).SamRomModel = null;
             (ModuleParameter as RepairModuleParameter).WebSamRomModel = null;
-            this.RequestNavigate(RegionNames.Repair_MainView.ToString(), NavigationName.Repair_HomeView);
+            this.RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_HomeView);
         }
     }
 }
