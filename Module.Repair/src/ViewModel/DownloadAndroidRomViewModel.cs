@@ -73,11 +73,11 @@ namespace Module.Repair.ViewModel
                 if (_romGetError == true)
                 {
                     ModuleParameter.IsTransferSuccess = !_romGetError;
-                    RequestNavigate("Repair_MainView", Project.Enums.Control.NavigationName.Repair_Failed);
+                    RequestNavigate(Project.Enums.Control.RegionNames.Repair_MainView, Project.Enums.Control.NavigationName.Repair_Failed);
                 }
                 else
                 {
-                    RequestNavigate("Repair_MainView", Project.Enums.Control.NavigationName.Repair_Flash_Root);
+                    RequestNavigate(Project.Enums.Control.RegionNames.Repair_MainView, Project.Enums.Control.NavigationName.Repair_Flash_Root);
                 }
             });
         }
@@ -269,7 +269,7 @@ namespace Module.Repair.ViewModel
                 this._isCancel = true;
                 (this.ModuleParameter as RepairModuleParameter).SamRomModel = null;
                 (this.ModuleParameter as RepairModuleParameter).WebSamRomModel = null;
-                this.RequestNavigate("Repair_MainView", Project.Enums.Control.NavigationName.Repair_Home);
+                this.RequestNavigate(Project.Enums.Control.RegionNames.Repair_MainView, Project.Enums.Control.NavigationName.Repair_Home);
                 return;
             }
 
@@ -390,7 +390,7 @@ namespace Module.Repair.ViewModel
             StopMonitorDownload();
             OnExcuteStop();
             ModuleParameter.IsTransferSuccess = false;
-            this.RequestNavigate("Repair_MainView", Project.Enums.Control.NavigationName.Repair_Failed);
+            this.RequestNavigate(Project.Enums.Control.RegionNames.Repair_MainView, Project.Enums.Control.NavigationName.Repair_Failed);
         }
 
         private void StopMonitorDownload()

@@ -24,7 +24,7 @@ namespace Module.Repair.ViewModel
         {
             (this.ModuleParameter as RepairModuleParameter).SamRomModel = null;
             (this.ModuleParameter as RepairModuleParameter).WebSamRomModel = null;
-            this.RequestNavigate("Repair_MainView", Project.Enums.Control.NavigationName.Repair_Home);
+            this.RequestNavigate(RegionNames.Repair_MainView, Project.Enums.Control.NavigationName.Repair_Home);
         }
 
         public override void OnCommandRightButton()

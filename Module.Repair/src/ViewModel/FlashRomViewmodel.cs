@@ -62,7 +62,7 @@ namespace Module.Repair.ViewModel
             {
                 this.ModuleParameter.IsTransferSuccess = false;
                 this._flashRomService.Stop();
-                this.RequestNavigate("Repair_MainView", Project.Enums.Control.NavigationName.Repair_Flash_Complete);
+                this.RequestNavigate(RegionNames.Repair_MainView, Project.Enums.Control.NavigationName.Repair_Flash_Complete);
             }
         }
 
@@ -95,7 +95,7 @@ namespace Module.Repair.ViewModel
             {
                 WriteWarning("flash rom ex: " + error);
                 this.ModuleParameter.IsTransferSuccess = false;
-                this.RequestNavigate("Repair_MainView", Project.Enums.Control.NavigationName.Repair_Flash_Complete);
+                this.RequestNavigate(RegionNames.Repair_MainView, Project.Enums.Control.NavigationName.Repair_Flash_Complete);
             });
         }
 
@@ -179,7 +179,7 @@ namespace Module.Repair.ViewModel
             this.ModuleParameter.SubmitAction(EventAction.RepairRecovery, TrackingLableType.Repair_FlashRom, this.ModuleParameter.IsTransferSuccess ? "Successfully" : "Failure", string.Format("{0}", this.repairModuleParameter.DeviceBrand));
 
             _flashRomService.Stop();
-            this.RequestNavigate("Repair_MainView", Project.Enums.Control.NavigationName.Repair_Flash_Complete);
+            this.RequestNavigate(RegionNames.Repair_MainView, Project.Enums.Control.NavigationName.Repair_Flash_Complete);
             // Set after navigating so a later disconnect does not navigate a second time.
             _alreayJump = true;
         }
@@ -234,7 +234,7 @@ namespace Module.Repair.ViewModel
             // Fix blocks until done, and its result is stored before the page navigates.
             this.ModuleParameter.IsTransferSuccess = fixM.Fix();
             fixM.EventFixProgress -= Instance_EventFixProgress;
-            this.RequestNavigate("Repair_MainView", Project.Enums.Control.NavigationName.Repair_Flash_Complete);
+            this.RequestNavigate(RegionNames.Repair_MainView, Project.Enums.Control.NavigationName.Repair_Flash_Complete);
             this.ModuleParameter.SubmitAction(EventAction.RepairRecovery, TrackingLableType.Repair_FlashRom, this.ModuleParameter.IsTransferSuccess ? "Successfully" : "Failure", string.Format("{0}", this.repairModuleParameter.DeviceBrand));
         }
 
