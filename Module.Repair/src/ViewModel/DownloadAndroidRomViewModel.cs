@@ -223,29 +223,29 @@ namespace Module.Repair.ViewModel
             return result;
         }
 
-        private void _samsungService_ErrorEvent(RomGetError obj)
+        private void _samsungService_ErrorEvent(RomGetError error)
         {
-            Trace.TraceWarning(string.Format("Get rom error:{0}", obj));
+            Trace.TraceWarning(string.Format("Get rom error:{0}", error));
             // Any reported error marks the download failed; only a CRC error also shows a message
             // asking for the PDA.
             _romGetError = true;
-            if (obj == RomGetError.CheckCrcError)
+            if (error == RomGetError.CheckCrcError)
             {
                 this.OpenConfirmationWindow(this.GetResourceValue("Repair_Flash_Input_PDA"));
             }
         }
 
-        private void _samsungService_ProgressEvent(PrepareRomStep step, long arg1, long arg2)
+        private void _samsungService_ProgressEvent(PrepareRomStep step, long downloaded, long total)
         {
             this.IsShowStopButton = true;
             this.IsWaittingAnimation = false;
             // Decrypt maps to 0–100 on its own; any other step fills 90–100, e.g. 5 of 10 gives
             // 95.
-            this.TransmissionProgress = (step == PrepareRomStep.Decrypt ? arg1 * 100d / arg2 : 90d + (arg1 * 10d / arg2));
-            string totalSize = UnitTool.GetFileSizeString(arg2, 2);
+            this.TransmissionProgress = (step == PrepareRomStep.Decrypt ? downloaded * 100d / total : 90d + (downloaded * 10d / total));
+            string totalSize = UnitTool.GetFileSizeString(total, 2);
             // Received size is derived from the percentage, not reported directly, e.g. 2000 bytes
             // total at 95 shows 1900 bytes.
-            string recived = UnitTool.GetFileSizeString((long)(arg2 * this.TransmissionProgress / 100), 2);
+            string recived = UnitTool.GetFileSizeString((long)(total * this.TransmissionProgress / 100), 2);
             this.TransmissionProgressTip = this.GetResourceValue("Download_Rom_Progress").Format(recived, totalSize, this.TransmissionProgress.ToString("0.00"));
         }
 
@@ -286,16 +286,15 @@ namespace Module.Repair.ViewModel
             StopMonitorDownload();
         }
 
-        private void Fix_EventDownloadProgress(double obj, double obj2)
+        private void Fix_EventDownloadProgress(double percent, double totalBytes)
         {
             this.IsShowStopButton = true;
             this.IsWaittingAnimation = false;
 
-            // obj is the percent done and obj2 the total size in bytes; the percentage is rounded
-            // to two decimals and the received size follows from it.
-            this.TransmissionProgress = Math.Round(obj, 2);
-            string totalSize = UnitTool.GetFileSizeString((long)Math.Ceiling(obj2), 2);
-            string recived = UnitTool.GetFileSizeString((long)Math.Floor(obj2 * obj / 100), 2);
+            // The percentage is rounded to two decimals and the received size follows from it.
+            this.TransmissionProgress = Math.Round(percent, 2);
+            string totalSize = UnitTool.GetFileSizeString((long)Math.Ceiling(totalBytes), 2);
+            string recived = UnitTool.GetFileSizeString((long)Math.Floor(totalBytes * percent / 100), 2);
 
             this.TransmissionProgressTip = this.GetResourceValue("Download_Rom_Progress").Format(recived, totalSize, this.TransmissionProgress.ToString("0.00"));
         }

@@ -40,7 +40,7 @@ namespace Module.Repair.ViewModel
         /// <summary>
         /// Only Samsung flashing reacts to a disconnect; other brands ignore it.
         /// </summary>
-        private void Instance_DeviceDisconnectedEvent(Project.AndroidData.Connect.AdbDevice obj)
+        private void Instance_DeviceDisconnectedEvent(Project.AndroidData.Connect.AdbDevice device)
         {
             // 判断是否是三星刷机
             if (!isSamsungFalsh)
@@ -165,7 +165,7 @@ namespace Module.Repair.ViewModel
             this._flashRomService.StartFlash(romPath, true, false);
         }
 
-        private void _flashRomService_CompleteEvent(bool obj)
+        private void _flashRomService_CompleteEvent(bool succeeded)
         {
             // Below 98 percent the flash counts as failed even when the service reports success.
             if (this.TransmissionProgress < 98)
@@ -174,7 +174,7 @@ namespace Module.Repair.ViewModel
             }
             else
             {
-                this.ModuleParameter.IsTransferSuccess = obj;
+                this.ModuleParameter.IsTransferSuccess = succeeded;
             }
             this.ModuleParameter.SubmitAction(EventAction.RepairRecovery, TrackingLableType.Repair_FlashRom, this.ModuleParameter.IsTransferSuccess ? "Successfully" : "Failure", string.Format("{0}", this.repairModuleParameter.DeviceBrand));
 
@@ -188,42 +188,42 @@ namespace Module.Repair.ViewModel
         /// Steps map onto weighted ranges: info 0–20, initialize 20–40, flash 40–60, post-process
         /// 60–100.
         /// </summary>
-        private void _flashRomService_ProgressEvent(FlashStep step, double arg2, double arg3)
+        private void _flashRomService_ProgressEvent(FlashStep step, double total, double current)
         {
             switch (step)
             {
                 case FlashStep.GetDeviceInfo:
                     // GetDeviceInfo is ignored until a positive value arrives; the waiting
                     // animation ends with the first real progress.
-                    if (arg3 > 0)
+                    if (current > 0)
                     {
-                        UpdateProgress(0, 0.2, arg2, arg3);
+                        UpdateProgress(0, 0.2, total, current);
                         this.IsWaittingAnimation = false;
                     }
                     break;
                 case FlashStep.Initialize:
-                    UpdateProgress(20, 0.2, arg2, arg3);
+                    UpdateProgress(20, 0.2, total, current);
                     break;
                 case FlashStep.FlashROM:
-                    UpdateProgress(40, 0.2, arg2, arg3);
+                    UpdateProgress(40, 0.2, total, current);
                     break;
                 case FlashStep.PostProcess:
-                    UpdateProgress(60, 0.4, arg2, arg3);
+                    UpdateProgress(60, 0.4, total, current);
                     break;
                 default:
                     break;
             }
         }
 
-        private void UpdateProgress(int step, double rate, double arg2, double arg3)
+        private void UpdateProgress(int start, double rate, double total, double current)
         {
             // A zero total returns early so the progress is never divided by zero.
-            if (arg2 == 0)
+            if (total == 0)
             {
                 return;
             }
-            // Progress = base + percent × rate, e.g. base 40, 50 of 100, rate 0.2 gives 50.
-            this.TransmissionProgress = step + (arg3 * 100 / arg2) * rate;
+            // Progress = start + percent × rate, e.g. start 40, 50 of 100, rate 0.2 gives 50.
+            this.TransmissionProgress = start + (current * 100 / total) * rate;
             this.TransmissionProgressTip = this.GetResourceValue("Repair_Flash_Rom_Progress").Format(this.TransmissionProgress.ToString("0.00"));
         }
 
@@ -238,10 +238,10 @@ namespace Module.Repair.ViewModel
             this.ModuleParameter.SubmitAction(EventAction.RepairRecovery, TrackingLableType.Repair_FlashRom, this.ModuleParameter.IsTransferSuccess ? "Successfully" : "Failure", string.Format("{0}", this.repairModuleParameter.DeviceBrand));
         }
 
-        private void Instance_EventFixProgress(double obj)
+        private void Instance_EventFixProgress(double progress)
         {
             this.IsWaittingAnimation = false;
-            this.TransmissionProgress = obj;
+            this.TransmissionProgress = progress;
             this.TransmissionProgressTip = this.GetResourceValue("Repair_Flash_Rom_Progress").Format(this.TransmissionProgress.ToString());
         }
     }

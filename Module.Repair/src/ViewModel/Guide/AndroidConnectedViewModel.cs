@@ -159,10 +159,10 @@ namespace Module.Repair.ViewModel.Guide
         }
 
         bool jumpBack;
-        private void Instance_UsbDeviceDisconnectedEvent(UsbDevice obj)
+        private void Instance_UsbDeviceDisconnectedEvent(UsbDevice device)
         {
             // Only a Samsung disconnect leaves the page; other brands are ignored.
-            if ((!string.IsNullOrEmpty(obj.Brand)) && obj.Brand.ToUpper() == "SAMSUNG" && (!jumpBack))
+            if ((!string.IsNullOrEmpty(device.Brand)) && device.Brand.ToUpper() == "SAMSUNG" && (!jumpBack))
             {
                 jumpBack = true;
                 OnGoBackEvent();
