@@ -151,8 +151,7 @@ namespace Service.Android.Fix
                 {
                     // adb lists each device as "serial<TAB>state". The text before the tab is the
                     // serial.
-                    string sn = item.Split(new string[] { "\t" }, StringSplitOptions.None)[0];
-                    serialNumber = sn;
+                    serialNumber = item.Split(new string[] { "\t" }, StringSplitOptions.None)[0];
                     return GetInfo();
                 }
             }
