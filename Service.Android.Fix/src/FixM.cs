@@ -173,9 +173,9 @@ namespace Service.Android.Fix
             string arguments = $"-s {QuoteArgument(serialNumber)} getinfo";
             string result = ExecuteCmd(path_FixM, arguments);
             Trace.TraceInformation("device info: " + result.Replace("\r\n", "\t"));
-            var res = result.Split(new string[] { "\r\n" }, StringSplitOptions.None);
+            var lines = result.Split(new string[] { "\r\n" }, StringSplitOptions.None);
             deviceInfo = new DeviceInfo();
-            foreach (var item in res)
+            foreach (var item in lines)
             {
                 if (string.IsNullOrEmpty(item))
                 {
@@ -514,8 +514,8 @@ namespace Service.Android.Fix
             // fragments are ignored.
             if (e.Data.Contains("~") && e.Data.Contains("%"))
             {
-                string p = e.Data.Split('~')[1].Split('%')[0];
-                if (int.TryParse(p, out int current))
+                string percent = e.Data.Split('~')[1].Split('%')[0];
+                if (int.TryParse(percent, out int current))
                 {
                     EventFixProgress?.Invoke(current);
                     fix_progress = current;
@@ -542,7 +542,7 @@ namespace Service.Android.Fix
         /// </summary>
         private string ExecuteCmd(string fileName, string arguments)
         {
-            Process p = new Process()
+            Process process = new Process()
             {
                 StartInfo = new ProcessStartInfo()
                 {
@@ -558,7 +558,7 @@ namespace Service.Android.Fix
 
             try
             {
-                p.Start();
+                process.Start();
             }
             catch (Exception ex)
             {
@@ -568,10 +568,10 @@ namespace Service.Android.Fix
 
             // Stdout is read fully before stderr, so output that fills the stderr buffer first can
             // stall this call.
-            string output = p.StandardOutput.ReadToEnd();
-            string error = p.StandardError.ReadToEnd();
-            p.WaitForExit();
-            p.Close();
+            string output = process.StandardOutput.ReadToEnd();
+            string error = process.StandardError.ReadToEnd();
+            process.WaitForExit();
+            process.Close();
             return output + error;
         }
     }
