@@ -50,9 +50,7 @@ namespace Module.Repair.ViewModel
                 return;
             }
 
-            BrandEnum _brand = _moduleParameter.DeviceBrand;
-                
-            switch (_brand)
+            switch (_moduleParameter.DeviceBrand)
             {
                 case BrandEnum.Xiaomi:
                 case BrandEnum.Redmi:
