@@ -20,13 +20,13 @@ namespace Module.Repair.ViewModel
     {
         public override void OnCommandLeftButton()
         {
-            RepairModuleParameter _moduleParameter = (RepairModuleParameter)ModuleParameter;
+            RepairModuleParameter repairModuleParameter = (RepairModuleParameter)ModuleParameter;
             // On failure the left button is the retry, which flips IsRetry and goes back to the
             // previous page.
             if (!ModuleParameter.IsTransferSuccess)
             {
                 // This is a toggle, not a set, so a second failed retry clears the flag again.
-                _moduleParameter.IsRetry = !_moduleParameter.IsRetry;
+                repairModuleParameter.IsRetry = !repairModuleParameter.IsRetry;
                 this.OnBack();
                 return;
             }
@@ -41,7 +41,7 @@ namespace Module.Repair.ViewModel
             // navigation that follows.
             AddNavigateParameter(NavigationParameter.GuideData, guideParameter);
             //埋点
-            ModuleParameter.SubmitAction(Core.Tracing.Enum.EventAction.RepairFlashRom, TrackingLableType.RepairBrand, $"Click", $"{_moduleParameter.DeviceBrand}");
+            ModuleParameter.SubmitAction(Core.Tracing.Enum.EventAction.RepairFlashRom, TrackingLableType.RepairBrand, $"Click", $"{repairModuleParameter.DeviceBrand}");
 
             // If the user is not registered, the check stops the flow here, after the tracking
             // event has already been sent.
@@ -50,7 +50,7 @@ namespace Module.Repair.ViewModel
                 return;
             }
 
-            switch (_moduleParameter.DeviceBrand)
+            switch (repairModuleParameter.DeviceBrand)
             {
                 case BrandEnum.Xiaomi:
                 case BrandEnum.Redmi:
@@ -59,19 +59,19 @@ namespace Module.Repair.ViewModel
                     // Ignores repeat clicks while the device check is still running.
                     if (LeftLoading) return;
                     guideParameter.IsFixXiaomi = true;
-                    guideParameter.BrandEnum = _moduleParameter.DeviceBrand;
+                    guideParameter.BrandEnum = repairModuleParameter.DeviceBrand;
                     LeftLoading = true;
                     // Home and back stay disabled while the background check runs, so the user
                     // cannot leave mid-check; the completion callback turns them back on.
                     ModuleParameter.NavigationBarVM.IsHomeButtonEnabled = false;
                     ModuleParameter.NavigationBarVM.IsBackButtonEnabled = false;
-                    bool _hasFlash = false;
-                    bool OnlyOnDevice = false;
+                    bool hasFlashModeDevice = false;
+                    bool onlyOneDevice = false;
                     // The flash-mode check runs off the UI thread, and the callback reads the two
                     // flags that the worker wrote.
                     FunctionInvoke.InvokeByThread(() =>
                     {
-                       _hasFlash = Service.Android.Fix.FixM.Instance.CheckFlashModeDevice(out OnlyOnDevice);
+                       hasFlashModeDevice = Service.Android.Fix.FixM.Instance.CheckFlashModeDevice(out onlyOneDevice);
                     }, "", null, (final) =>
                     {
                         LeftLoading = false;
@@ -80,12 +80,12 @@ namespace Module.Repair.ViewModel
                         // A device in flash mode goes straight to flashing; a device only in
                         // normal mode goes to the feature page; otherwise a tip is shown and the
                         // user stays on this page.
-                        if (_hasFlash)
+                        if (hasFlashModeDevice)
                         {
                             base.RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_FlashRomView);
                             return;
                         }
-                        else if (OnlyOnDevice)
+                        else if (onlyOneDevice)
                         {
                             base.RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_RepairFeatureView);
                             return;

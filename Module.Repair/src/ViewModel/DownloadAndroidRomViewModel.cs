@@ -257,11 +257,11 @@ namespace Module.Repair.ViewModel
             // The result is a nullable bool: null means no firmware URL, false means the download
             // failed, true means success. _isDownloading makes going back ask first, as for Samsung.
             _isDownloading = true;
-            var downloadedrom = fixM.DownloadFirware(romPath, OnDownloadComplted);
+            var downloaded = fixM.DownloadFirware(romPath, OnDownloadComplted);
             _isDownloading = false;
             fixM.EventDownloadProgress -= this.Fix_EventDownloadProgress;
 
-            if (downloadedrom == null)
+            if (downloaded == null)
             {
                 // Without a URL the user is told, the stored rom models are cleared and the page
                 // goes home; _isCancel makes the completion callback skip its own navigation.
@@ -273,7 +273,7 @@ namespace Module.Repair.ViewModel
                 return;
             }
 
-            if (downloadedrom == false)
+            if (downloaded == false)
             {
                 _romGetError = true;
             }

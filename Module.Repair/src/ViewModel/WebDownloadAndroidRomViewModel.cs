@@ -82,11 +82,11 @@ namespace Module.Repair.ViewModel
             {
                 return;
             }
-            RepairModuleParameter par = (RepairModuleParameter)ModuleParameter;
-            ModuleParameter.SubmitAction(EventAction.F29, TrackingLableType.Common, $"By:Click; Brand:{par.DeviceBrand}");
+            RepairModuleParameter parameter = (RepairModuleParameter)ModuleParameter;
+            ModuleParameter.SubmitAction(EventAction.F29, TrackingLableType.Common, $"By:Click; Brand:{parameter.DeviceBrand}");
             // Xiaomi, OnePlus and Redmi share the fastboot flashing path; every other brand,
             // Samsung included, goes through the Samsung path.
-            switch (par.DeviceBrand)
+            switch (parameter.DeviceBrand)
             {
                 case BrandEnum.Xiaomi:
                 case BrandEnum.OnePlus:

@@ -17,7 +17,7 @@ namespace Module.Repair.ViewModel.Guide
         /// </summary>
         public override void NextPage(OperateEnum operateEnum)
         {
-            Model.RepairModuleParameter par = ModuleParameter as Model.RepairModuleParameter;
+            Model.RepairModuleParameter repairModuleParameter = ModuleParameter as Model.RepairModuleParameter;
             ModuleParameter.SubmitAction(Core.Tracing.Enum.EventAction.F26, Module.Base.Model.Parameter.TrackingLableType.Brand,
                 $"{GuideParameter.BrandEnum}");
             switch (GuideParameter.BrandEnum)
@@ -30,7 +30,7 @@ namespace Module.Repair.ViewModel.Guide
                     {
                         return;
                     }
-                    bool ret = false;
+                    bool inFlashMode = false;
                     IsLoading = true;
                     ModuleParameter.NavigationBarVM.IsHomeButtonEnabled = false;
                     ModuleParameter.NavigationBarVM.IsBackButtonEnabled = false;
@@ -40,7 +40,7 @@ namespace Module.Repair.ViewModel.Guide
                         // A new FixM instance is used for each check rather than the shared
                         // Instance.
                         var fix = Service.Android.Fix.FixM.NewInstance;
-                        ret = fix.CheckFlashModeDevice(out onlyOneDevice); 
+                        inFlashMode = fix.CheckFlashModeDevice(out onlyOneDevice); 
                     },
                     errorCallback: (string error) =>
                     {
@@ -50,7 +50,7 @@ namespace Module.Repair.ViewModel.Guide
                     {
                         ModuleParameter.NavigationBarVM.IsHomeButtonEnabled = true;
                         ModuleParameter.NavigationBarVM.IsBackButtonEnabled = true;
-                        if (!ret)
+                        if (!inFlashMode)
                         {
                             IsLoading = false;
                             // When the check fails, onlyOneDevice true selects the "not found"
@@ -60,13 +60,13 @@ namespace Module.Repair.ViewModel.Guide
                         }
                         // The brand is stored only after a successful check, so a failed check
                         // leaves DeviceBrand unchanged.
-                        par.DeviceBrand = GuideParameter.BrandEnum;
+                        repairModuleParameter.DeviceBrand = GuideParameter.BrandEnum;
                         RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_Android_Connect);
                         IsLoading = false;
                     });
                     break;
                 default:
-                    par.DeviceBrand = BrandEnum.Samsung;
+                    repairModuleParameter.DeviceBrand = BrandEnum.Samsung;
                     RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_Guide_Rom);
                     break;
             }
