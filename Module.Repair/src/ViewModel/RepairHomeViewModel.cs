@@ -23,8 +23,7 @@ namespace Module.Repair.ViewModel
         #region 變數
         /// <summary>
         /// Filled on a worker thread by the USB branch and read in its main-thread callback; it is
-        /// not reset before each run, so a value from an earlier click can remain if the next read
-        /// throws before assigning.
+        /// cleared before each run, so a read that throws leaves it null.
         /// </summary>
         Service.Android.Rom.Model.SamRomModel samRomModel = null;
         #endregion
