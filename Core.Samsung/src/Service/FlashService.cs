@@ -71,9 +71,9 @@ namespace Core.Samsung.Service
             return tempDir;
         }
 
-        private void OnExtractProgress(double obj)
+        private void OnExtractProgress(double progress)
         {
-            ProgressEvent?.Invoke(FlashStep.Extract, 100, obj);
+            ProgressEvent?.Invoke(FlashStep.Extract, 100, progress);
         }
 
         private String ExtractAp(List<FileInfo> files,ZIP_7z zip_7z)
@@ -120,9 +120,9 @@ namespace Core.Samsung.Service
             return apPath;
         }
 
-        private void OnExtractAProgress(double obj)
+        private void OnExtractAProgress(double progress)
         {
-            ProgressEvent?.Invoke(FlashStep.ExtractAP, 100, obj);
+            ProgressEvent?.Invoke(FlashStep.ExtractAP, 100, progress);
         }
 
         private DirectoryInfo CopyImgToTemp(string ap)
@@ -189,9 +189,9 @@ namespace Core.Samsung.Service
             return newAPpath;
         }
 
-        private void OnBuildAP(double obj)
+        private void OnBuildAP(double progress)
         {
-            ProgressEvent?.Invoke(FlashStep.BaleAP, 100, obj);
+            ProgressEvent?.Invoke(FlashStep.BaleAP, 100, progress);
         }
 
         private string GetRomPath(List<FileInfo> files, string key)
@@ -245,9 +245,9 @@ namespace Core.Samsung.Service
             {
                 string apPath = GetRomPath(romFiles, "AP_");
                 string blPath = GetRomPath(romFiles, "BL_");
-                string cspPath = GetRomPath(romFiles, "CSC_");
+                string cscPath = GetRomPath(romFiles, "CSC_");
                 string cpPath = GetRomPath(romFiles, "CP");
-                bool flashed = SyncCmdExcute($"\"{FlashEXEPath}\" -a \"{apPath}\" -b \"{blPath}\" -c \"{cpPath}\" -s \"{cspPath}\"");
+                bool flashed = SyncCmdExcute($"\"{FlashEXEPath}\" -a \"{apPath}\" -b \"{blPath}\" -c \"{cpPath}\" -s \"{cscPath}\"");
                 KillProcess();
                 OnComplete(flashed);
             }
@@ -271,16 +271,16 @@ namespace Core.Samsung.Service
                         OnComplete(false);
                         return;
                     }
-                    bool hasdelete = false;
+                    bool deleteFailed = false;
                     foreach (var item in imgs)
                     {
                         if (item.Contains("userdata"))
                         {
-                            hasdelete = !FileTool.DeleteFile(item);
+                            deleteFailed = !FileTool.DeleteFile(item);
                         }
                     }
                     DirectoryInfo newDir;
-                    if (hasdelete)
+                    if (deleteFailed)
                     {
                         Trace.TraceInformation("copy ap file to temp");
                         newDir = CopyImgToTemp(apPath);
@@ -394,11 +394,11 @@ namespace Core.Samsung.Service
             catch { }
         }
 
-        private void OnComplete(bool flag)
+        private void OnComplete(bool succeeded)
         {
             Trace.TraceInformation("delete rom path: " + romSavePath);
             DirectoryTool.DeleteFolder(romSavePath);
-            CompleteEvent?.Invoke(flag);
+            CompleteEvent?.Invoke(succeeded);
         }
 
         private async Task CreateProgress(int seconds,CancellationToken cancellation, Action<double> progress)

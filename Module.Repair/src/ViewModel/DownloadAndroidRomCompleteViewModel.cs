@@ -20,28 +20,28 @@ namespace Module.Repair.ViewModel
     {
         public override void OnCommandLeftButton()
         {
-            RepairModuleParameter _moduleParameter = (RepairModuleParameter)ModuleParameter;
+            RepairModuleParameter repairModuleParameter = (RepairModuleParameter)ModuleParameter;
             // On failure the left button is the retry, which flips IsRetry and goes back to the
             // previous page.
             if (!ModuleParameter.IsTransferSuccess)
             {
                 // This is a toggle, not a set, so a second failed retry clears the flag again.
-                _moduleParameter.IsRetry = !_moduleParameter.IsRetry;
+                repairModuleParameter.IsRetry = !repairModuleParameter.IsRetry;
                 this.OnBack();
                 return;
             }
             GuideParameter guideParameter = new GuideParameter()
             {
-                PreRegionName = RegionNames.Repair_MainView.ToString(),
+                PreRegionName = RegionNames.Repair_MainView,
                 PreViewName = NavigationName.Repair_DownloadAndroidRomCompleteView,
-                NextRegionName = RegionNames.Repair_MainView.ToString(),
+                NextRegionName = RegionNames.Repair_MainView,
                 NextViewName = NavigationName.Repair_FlashRomView,
             };
             // The guide data is added before the login check, so it is already in place for the
             // navigation that follows.
             AddNavigateParameter(NavigationParameter.GuideData, guideParameter);
             //埋点
-            ModuleParameter.SubmitAction(Core.Tracing.Enum.EventAction.RepairFlashRom, TrackingLableType.RepairBrand, $"Click", $"{_moduleParameter.DeviceBrand}");
+            ModuleParameter.SubmitAction(Core.Tracing.Enum.EventAction.RepairFlashRom, TrackingLableType.RepairBrand, $"Click", $"{repairModuleParameter.DeviceBrand}");
 
             // If the user is not registered, the check stops the flow here, after the tracking
             // event has already been sent.
@@ -50,9 +50,7 @@ namespace Module.Repair.ViewModel
                 return;
             }
 
-            BrandEnum _brand = _moduleParameter.DeviceBrand;
-                
-            switch (_brand)
+            switch (repairModuleParameter.DeviceBrand)
             {
                 case BrandEnum.Xiaomi:
                 case BrandEnum.Redmi:
@@ -61,19 +59,19 @@ namespace Module.Repair.ViewModel
                     // Ignores repeat clicks while the device check is still running.
                     if (LeftLoading) return;
                     guideParameter.IsFixXiaomi = true;
-                    guideParameter.BrandEnum = _moduleParameter.DeviceBrand;
+                    guideParameter.BrandEnum = repairModuleParameter.DeviceBrand;
                     LeftLoading = true;
                     // Home and back stay disabled while the background check runs, so the user
                     // cannot leave mid-check; the completion callback turns them back on.
                     ModuleParameter.NavigationBarVM.IsHomeButtonEnabled = false;
                     ModuleParameter.NavigationBarVM.IsBackButtonEnabled = false;
-                    bool _hasFlash = false;
-                    bool OnlyOnDevice = false;
+                    bool hasFlashModeDevice = false;
+                    bool onlyOneDevice = false;
                     // The flash-mode check runs off the UI thread, and the callback reads the two
                     // flags that the worker wrote.
                     FunctionInvoke.InvokeByThread(() =>
                     {
-                       _hasFlash = Service.Android.Fix.FixM.Instance.CheckFlashModeDevice(out OnlyOnDevice);
+                       hasFlashModeDevice = Service.Android.Fix.FixM.Instance.CheckFlashModeDevice(out onlyOneDevice);
                     }, "", null, (final) =>
                     {
                         LeftLoading = false;
@@ -82,14 +80,14 @@ namespace Module.Repair.ViewModel
                         // A device in flash mode goes straight to flashing; a device only in
                         // normal mode goes to the feature page; otherwise a tip is shown and the
                         // user stays on this page.
-                        if (_hasFlash)
+                        if (hasFlashModeDevice)
                         {
-                            base.RequestNavigate(RegionNames.Repair_MainView.ToString(), NavigationName.Repair_FlashRomView);
+                            base.RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_FlashRomView);
                             return;
                         }
-                        else if (OnlyOnDevice)
+                        else if (onlyOneDevice)
                         {
-                            base.RequestNavigate(RegionNames.Repair_MainView.ToString(), NavigationName.Repair_RepairFeatureView);
+                            base.RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_RepairFeatureView);
                             return;
                         }
                         else
@@ -100,7 +98,7 @@ namespace Module.Repair.ViewModel
                     break;
                 // Other brands skip the device check entirely.
                 default:
-                    base.RequestNavigate(RegionNames.Repair_MainView.ToString(), NavigationName.Repair_RepairFeatureView);
+                    base.RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_RepairFeatureView);
                     break;
             }
 
@@ -153,7 +151,7 @@ namespace Module.Repair.ViewModel
         {
             (ModuleParameter as RepairModuleParameter).SamRomModel = null;
             (ModuleParameter as RepairModuleParameter).WebSamRomModel = null;
-            this.RequestNavigate(RegionNames.Repair_MainView.ToString(), NavigationName.Repair_HomeView);
+            this.RequestNavigate(RegionNames.Repair_MainView, NavigationName.Repair_HomeView);
         }
     }
 }
