@@ -479,11 +479,11 @@ namespace Service.Export.ExportService.Android
             }
         }
 
-        private void Restore_UploadProgressEvent(string arg1, double arg2)
+        private void Restore_UploadProgressEvent(string name, double percent)
         {
             // Example: with 1 of 4 categories done, the current one at 50%, and a 0.2 share, the
             // result is 80 + (1 + 0.5) / 4 * 100 * 0.2 = 87.5.
-            double progress = (1 - otherDataProgressProportion) * 100 + (this.uploaded + arg2 / 100) / total * 100 * otherDataProgressProportion;
+            double progress = (1 - otherDataProgressProportion) * 100 + (this.uploaded + percent / 100) / total * 100 * otherDataProgressProportion;
             OnExportProgressChangedEvent(progress);
         }
 
@@ -671,11 +671,11 @@ namespace Service.Export.ExportService.Android
             }
         }
 
-        private void Http_UploadProgressEvent(string arg1, double arg2)
+        private void Http_UploadProgressEvent(string name, double percent)
         {
             // Example: 3 of 10 files done, the current file at 50%, and a 0.2 share gives 0.8
             // * 3.5 / 10 * 100 = 28%.
-            OnExportProgressChangedEvent((1 - otherDataProgressProportion) * (exportedCount + arg2 / 100) / totalCount * 100);
+            OnExportProgressChangedEvent((1 - otherDataProgressProportion) * (exportedCount + percent / 100) / totalCount * 100);
         }
 
         public string ExecuteCmd(string cmd)
@@ -972,11 +972,11 @@ namespace Service.Export.ExportService.Android
             device.ECopySignleFileProgress -= Device_ECopySignleFileProgress;
         }
 
-        private void Device_ECopySignleFileProgress(double obj)
+        private void Device_ECopySignleFileProgress(double percent)
         {
             // Example: 2 of 10 done, the current file at 50%, and a 0.4 share gives (2.5 / 10) *
             // 100 * 0.4 = 10%.
-            double progress = (downloaded + obj / 100.0) / totalCount * 100 * downloadProgressProportion;
+            double progress = (downloaded + percent / 100.0) / totalCount * 100 * downloadProgressProportion;
             OnExportProgressChangedEvent(progress);
         }
 
