@@ -403,7 +403,7 @@ namespace Service.Export.ExportService.Android
                 {
                     return;
                 }
-                int timeOutInSeconds = 60000;
+                int timeoutMs = 60000;
                 IMBDevice imbDevice = new IMBDevice();
                 // Every value in this dictionary comes from ConvertToExportToDeviceModel in
                 // OnStartExport, and it is cast back to a list here. The OfType filters drop any
@@ -463,12 +463,12 @@ namespace Service.Export.ExportService.Android
                 }
                 // The timeout is 60000 for each started block of 100 items. For example, 250 items
                 // gives ceil(2.5) = 3, so 180000. With zero items the multiplier is zero.
-                timeOutInSeconds *= (int)Math.Ceiling(fileCount / 100.0);
+                timeoutMs *= (int)Math.Ceiling(fileCount / 100.0);
                 FileTool.DeleteFile(infoTempPath);
                 // The item list is written as the protobuf encoding of an IMBDevice, and the
                 // upload reads it from cachePath plus infoPath.
                 FileTool.SaveFile(infoTempPath, imbDevice.ToByteArray());
-                if (restore.UploadInfo("", d.Key, cachePath, infoPath, timeOutInSeconds))
+                if (restore.UploadInfo("", d.Key, cachePath, infoPath, timeoutMs))
                 {
                     // The success count is added only when the upload reports success. The temp
                     // file is deleted either way.
