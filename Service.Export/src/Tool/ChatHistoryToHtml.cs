@@ -647,7 +647,7 @@ namespace Service.Export.Tool
                     {
                         var buffer = new byte[1024 * 1024];
                         int len;
-                        while ((len = tempStream.Read(buffer, 0, (int)buffer.Length)) > 0)
+                        while ((len = tempStream.Read(buffer, 0, buffer.Length)) > 0)
                             tempRead.Write(buffer, 0, len);
                         htmlContent = tempRead.ToArray();
                     }
@@ -673,7 +673,7 @@ namespace Service.Export.Tool
                     {
                         var buffer = new byte[1024 * 1024];
                         int len;
-                        while ((len = tempStream.Read(buffer, 0, (int)buffer.Length)) > 0)
+                        while ((len = tempStream.Read(buffer, 0, buffer.Length)) > 0)
                         {
                             tempRead.Write(buffer, 0, len);
                         }

@@ -583,7 +583,7 @@ namespace Service.Export.ExportService.Android
                         foreach (var child1 in child.Child)
                         {
                             OnExportItemNameEvent(child1.FileName);
-                            if (http.UploadFile(child1.PhonePath, ((UploadFileModel)child1).UploadSavePath))
+                            if (http.UploadFile(child1.PhonePath, child1.UploadSavePath))
                             {
                                 ResultDataManager.Instance.AddSuccessCount(1);
                                 ResultDataManager.Instance.Record(TransmissionType.CopyFile, EnumTransferResult.Success, child1.Data);

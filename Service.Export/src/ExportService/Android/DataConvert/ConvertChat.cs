@@ -78,7 +78,7 @@ namespace Service.Export.ExportService.Android.DataConvert
                     FromMe = p.IsFromMe == 0,
                     Text = p.MsgText,
                     MessageDate = p.MsgDate.ConvertDateTimeAuto(1970),
-                    MessageType = MatchWAType( p.MessageType.GetHashCode())
+                    MessageType = MatchWAType( p.MessageType)
                 };
                 chat.Messages.Add(iMBSMS);
             });
