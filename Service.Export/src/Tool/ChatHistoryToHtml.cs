@@ -443,8 +443,7 @@ namespace Service.Export.Tool
                 if (html != null)
                 {
                     var origHtml = Encoding.UTF8.GetString(html);
-                    string htmlStyln = HtmlStyle.GetHtmlStyle();
-                    origHtml = origHtml.Replace("REPLACE_STYLE", htmlStyln);
+                    origHtml = origHtml.Replace("REPLACE_STYLE", HtmlStyle.GetHtmlStyle());
                     var newList = new List<ChatModel>();
                     foreach (var Msg in chat.MsgList)
                     {

@@ -328,8 +328,7 @@ namespace Service.Export.ExportService.Android
                     break;
                 case DataCategory.Chat:
                     {
-                        string savePath = "/storage/emulated/0/Android/data/com.calrivio.droidkit/cache/mms/" + fileName;
-                        return savePath;
+                        return "/storage/emulated/0/Android/data/com.calrivio.droidkit/cache/mms/" + fileName;
                     }
                 default:
                     childFolderName = category.ToString();

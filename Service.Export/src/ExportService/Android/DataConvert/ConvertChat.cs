@@ -337,9 +337,8 @@ namespace Service.Export.ExportService.Android.DataConvert
                 {
                     var attFile = "";
                     msg.MesChild = new List<SocialMsgModel>();
-                    p.Attachment.ToList().ForEach(i =>
+                    p.Attachment.ToList().ForEach(att =>
                     {
-                        var att = i;
                         if (att != null)
                         {
                             var da = new DownloadModel();
@@ -395,7 +394,7 @@ namespace Service.Export.ExportService.Android.DataConvert
                                     AttachThumbUri = sp,
                                     MsgDateStr = msg.MsgDateStr,
                                     MsgType = MsgTypeEnum.Text,
-                                    MsgText = i.AText
+                                    MsgText = att.AText
                                 });
                                 msg.MsgType = MsgTypeEnum.File;
                             }
