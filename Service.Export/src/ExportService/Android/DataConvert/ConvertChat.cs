@@ -145,7 +145,7 @@ namespace Service.Export.ExportService.Android.DataConvert
         /// </summary>
         private IMBSMSChat CreateMessageModel(SqliteDAO.Model.SMSChatModel model,ref long index)
         {
-            long aindex = index;
+            long nextPartId = index;
             var msg = new IMBSMSChat
             {
                 CDate = model.LastMsgDate,
@@ -213,8 +213,8 @@ namespace Service.Export.ExportService.Android.DataConvert
                     {
                         // The part id is also written back onto the source attachment, so the URL
                         // and later downloads use the same number.
-                        att.APartId = aindex++;
-                        var patt = new IMBSMSChat.Types.Message.Types.Attachment
+                        att.APartId = nextPartId++;
+                        var attachment = new IMBSMSChat.Types.Message.Types.Attachment
                         {
                             ACt = string.IsNullOrEmpty(att.MimeType) ? "" : att.MimeType,
                             ACid = Path.GetFileName(att.FileName) ?? "",
@@ -223,21 +223,21 @@ namespace Service.Export.ExportService.Android.DataConvert
                             StateValue = IMBSMSChat.Types.Message.Types.Attachment.Types.Control.UnDownloaded,
                         };
 
-                        patt.AUrl = $"/getMessageAttachment?partId={patt.APartId}";
+                        attachment.AUrl = $"/getMessageAttachment?partId={attachment.APartId}";
                         // vCard parts are relabelled text/x-vcard and given a .vcf name so the
                         // receiving side reads them as contact cards.
-                        if (patt.ACt == "text/vcard")
+                        if (attachment.ACt == "text/vcard")
                         {
-                            patt.ACt = "text/x-vcard";
-                            patt.ACid = $"{patt.ACid}.vcf";
-                            patt.ACharset = 106;
+                            attachment.ACt = "text/x-vcard";
+                            attachment.ACid = $"{attachment.ACid}.vcf";
+                            attachment.ACharset = 106;
                         }
-                        iMBSMS.Attachment.Add(patt);
+                        iMBSMS.Attachment.Add(attachment);
                     });
                 }
                 msg.SmsMessage.Add(iMBSMS);
             });
-            index = aindex;
+            index = nextPartId;
             return msg;
         }
 
@@ -335,21 +335,21 @@ namespace Service.Export.ExportService.Android.DataConvert
                 }
                 else
                 {
-                    var attFile = "";
+                    var defaultExtension = "";
                     msg.MesChild = new List<SocialMsgModel>();
                     p.Attachment.ToList().ForEach(att =>
                     {
                         if (att != null)
                         {
-                            var da = new DownloadModel();
-                            attFile = "";
+                            var download = new DownloadModel();
+                            defaultExtension = "";
                             // Matching is by substring, so "image/gif" takes the image branch and
                             // is then changed to Gif further down.
                             if (att.ACt.Contains("image/"))
                             {
                                 msg.MesChild.Add(new SocialMsgModel
                                 {
-                                    DownloadedAttachment = da,
+                                    DownloadedAttachment = download,
                                     AttachThumbUri = sp,
                                     AttachFileName = att.APartName,
                                     MsgType = MsgTypeEnum.Image,
@@ -357,13 +357,13 @@ namespace Service.Export.ExportService.Android.DataConvert
                                     AttachUri = att.AUrl
                                 });
                                 msg.MsgType = MsgTypeEnum.Image;
-                                attFile = ".png";
+                                defaultExtension = ".png";
                             }
                             else if (att.ACt.Contains("audio/"))
                             {
                                 msg.MesChild.Add(new SocialMsgModel
                                 {
-                                    DownloadedAttachment = da,
+                                    DownloadedAttachment = download,
                                     AttachThumbUri = sp,
                                     AttachFileName = att.APartName,
                                     MsgDateStr = msg.MsgDateStr,
@@ -371,26 +371,26 @@ namespace Service.Export.ExportService.Android.DataConvert
                                     AttachUri = att.AUrl
                                 });
                                 msg.MsgType = MsgTypeEnum.Audio;
-                                attFile = ".mp3";
+                                defaultExtension = ".mp3";
                             }
                             else if (att.ACt.Contains("video/"))
                             {
                                 msg.MesChild.Add(new SocialMsgModel
                                 {
-                                    DownloadedAttachment = da,
+                                    DownloadedAttachment = download,
                                     AttachThumbUri = sp,
                                     MsgDateStr = msg.MsgDateStr,
                                     MsgType = MsgTypeEnum.Video,
                                     AttachUri = att.AUrl
                                 });
                                 msg.MsgType = MsgTypeEnum.Video;
-                                attFile = ".mp4";
+                                defaultExtension = ".mp4";
                             }
                             else if (!att.ACt.Contains("application/"))
                             {
                                 msg.MesChild.Add(new SocialMsgModel
                                 {
-                                    DownloadedAttachment = da,
+                                    DownloadedAttachment = download,
                                     AttachThumbUri = sp,
                                     MsgDateStr = msg.MsgDateStr,
                                     MsgType = MsgTypeEnum.Text,
@@ -405,7 +405,7 @@ namespace Service.Export.ExportService.Android.DataConvert
                             if (att.ACt.Contains("/gif"))
                             {
                                 msg.MsgType = MsgTypeEnum.Gif;
-                                attFile = ".gif";
+                                defaultExtension = ".gif";
                                 // The GIF path comes from this attachment's ACl.
                                 savePath = Path.Combine(sp, att.ACl.GetAvailableFileName());
                             }
@@ -416,14 +416,14 @@ namespace Service.Export.ExportService.Android.DataConvert
                             // application types have none.
                             if (string.IsNullOrEmpty(Path.GetExtension(savePath)))
                             {
-                                savePath += attFile;
+                                savePath += defaultExtension;
                             }
-                            da.Category = DataCategory.Messages;
-                            da.DownloadUrl = att.AUrl;
-                            da.FileName = filename;
-                            da.Data = att;
-                            da.SavePath = savePath;
-                            Attachments.Add(da);
+                            download.Category = DataCategory.Messages;
+                            download.DownloadUrl = att.AUrl;
+                            download.FileName = filename;
+                            download.Data = att;
+                            download.SavePath = savePath;
+                            Attachments.Add(download);
                             // With several attachments, the parent keeps only the last one's path
                             // and type.
                             msg.AttachUri = savePath;
