@@ -64,10 +64,10 @@ namespace Service.Export.Tool.ChatHistoryExport
                 return filePath;
             }
             var dirPath = Path.GetDirectoryName(filePath);
-            var aesKeyLength = 112;
+            var expandedKeyLength = 112;
             // 112 bytes of expanded key: IV from bytes 0-15, AES key from 16-47; the rest is not
             // used here.
-            byte[] mediaKeyExpanded = HKDF(Convert.FromBase64String(decryptKey), aesKeyLength, appInfos[decryptKeyType]);
+            byte[] mediaKeyExpanded = HKDF(Convert.FromBase64String(decryptKey), expandedKeyLength, appInfos[decryptKeyType]);
             byte[] file = File.ReadAllBytes(filePath);
             // The last 10 bytes of the file are left off the ciphertext. A file shorter than 10
             // bytes makes this length negative and throws.
@@ -144,9 +144,9 @@ namespace Service.Export.Tool.ChatHistoryExport
                     offset += prev.Length;
                 }
             }
-            byte[] tmp = buffer.array();
+            byte[] expanded = buffer.array();
             byte[] result = new byte[length];
-            Array.Copy(tmp, result, result.Length);
+            Array.Copy(expanded, result, result.Length);
             return result;
         }
     }
