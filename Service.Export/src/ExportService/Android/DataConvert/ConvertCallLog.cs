@@ -195,7 +195,7 @@ namespace Service.Export.ExportService.Android.DataConvert
             {
                 contact.History.ToList().ForEach(p =>
                 {
-                    var records = new ECallHistory
+                    var record = new ECallHistory
                     {
                         Duration = (uint)p.HDuration
                     };
@@ -204,11 +204,11 @@ namespace Service.Export.ExportService.Android.DataConvert
                     // producing the 1970 epoch.
                     if (p.HDate > 0)
                     {
-                        records.CreateDateTime = p.HDate.ConvertDateTimeAuto(1970);
+                        record.CreateDateTime = p.HDate.ConvertDateTimeAuto(1970);
                     }
-                    records.PhoneNumber = p.HPhoneNumber;
-                    records.Type = MatchCallLogType(p.HType);
-                    model.Records.Add(records);
+                    record.PhoneNumber = p.HPhoneNumber;
+                    record.Type = MatchCallLogType(p.HType);
+                    model.Records.Add(record);
                 });
             }
             return model;
