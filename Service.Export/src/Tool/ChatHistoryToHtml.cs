@@ -200,16 +200,16 @@ namespace Service.Export.Tool
                                     if (string.IsNullOrEmpty(fileName) || fileName == "." || fileName == "..")
                                         fileName = Guid.NewGuid().ToString("N");
                                     string path = FileTool.GetAvailableFilePath(dataPath, fileName);
-                                    bool b = false;
+                                    bool downloaded = false;
                                     try
                                     {
-                                        b = downloader.Download(media.MediaUrl, path);
+                                        downloaded = downloader.Download(media.MediaUrl, path);
                                     }
                                     catch (Exception ex)
                                     {
                                         Trace.TraceWarning("download attactment ex: " + ex.Message);
                                     }
-                                    if (b)
+                                    if (downloaded)
                                     {
                                         path = DecryptFile(media, path);
                                         msgModel.url = path;
