@@ -579,20 +579,20 @@ namespace Service.Export.ExportService.Android
                     OnExportCategoryEvent(child.Category);
                     if (child.IsAlbum)
                     {
-                        foreach (var child1 in child.Child)
+                        foreach (var albumFile in child.Child)
                         {
-                            OnExportItemNameEvent(child1.FileName);
-                            if (http.UploadFile(child1.PhonePath, child1.UploadSavePath))
+                            OnExportItemNameEvent(albumFile.FileName);
+                            if (http.UploadFile(albumFile.PhonePath, albumFile.UploadSavePath))
                             {
                                 ResultDataManager.Instance.AddSuccessCount(1);
-                                ResultDataManager.Instance.Record(TransmissionType.CopyFile, EnumTransferResult.Success, child1.Data);
+                                ResultDataManager.Instance.Record(TransmissionType.CopyFile, EnumTransferResult.Success, albumFile.Data);
                             }
                             else
                             {
-                                ResultDataManager.Instance.Record(TransmissionType.CopyFile, EnumTransferResult.Failed, child1.Data);
+                                ResultDataManager.Instance.Record(TransmissionType.CopyFile, EnumTransferResult.Failed, albumFile.Data);
                             }
                             this.exportedCount++;
-                            this.exportedSize += child1.FileSize;
+                            this.exportedSize += albumFile.FileSize;
                             OnExportProgressChangedEvent((1 - otherDataProgressProportion) * this.exportedCount / totalCount * 100);
                         }
                     }
@@ -1036,18 +1036,18 @@ namespace Service.Export.ExportService.Android
                     {
                         if (child.Child.Count != 0)
                         {
-                            string savePath1 = "";
+                            string albumSavePath = "";
                             if (child.Category == DataCategory.Chat)
                             {
                                 // Chat attachments are saved flat into the category folder, not
                                 // into a per-album folder.
-                                savePath1 = savePath;
+                                albumSavePath = savePath;
                             }
                             else
                             {
-                                savePath1 = Path.Combine(savePath, child.AlbumName);
+                                albumSavePath = Path.Combine(savePath, child.AlbumName);
                             }
-                            DownloadFromAndroid(savePath1, child.Child.OfType<UploadFileModel>().ToList(), false);
+                            DownloadFromAndroid(albumSavePath, child.Child.OfType<UploadFileModel>().ToList(), false);
                         }
                     }
                     else if (string.IsNullOrEmpty(child.FileName))
