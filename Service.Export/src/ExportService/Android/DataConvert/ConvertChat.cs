@@ -73,14 +73,14 @@ namespace Service.Export.ExportService.Android.DataConvert
             var chat = new Project.DB.WhatsApp.Model.WAChat { ChatName = model.ContactNames};
             model.MsgModelList?.ForEach(p =>
             {
-                var iMBSMS = new WAMessage
+                var message = new WAMessage
                 {
                     FromMe = p.IsFromMe == 0,
                     Text = p.MsgText,
                     MessageDate = p.MsgDate.ConvertDateTimeAuto(1970),
                     MessageType = MatchWAType( p.MessageType)
                 };
-                chat.Messages.Add(iMBSMS);
+                chat.Messages.Add(message);
             });
             return chat;
         }
@@ -305,17 +305,17 @@ namespace Service.Export.ExportService.Android.DataConvert
             return models.OfType<object>().ToList();
         }
 
-        private SocialChatModel CreateChat(IMBSMSChat m1, string sp)
+        private SocialChatModel CreateChat(IMBSMSChat smsChat, string sp)
         {
             var chat = new SocialChatModel
             {
-                ChatTitle = m1.CName,
-                IsGroup = m1.CType == 1,
-                Snippet = m1.CLastName
+                ChatTitle = smsChat.CName,
+                IsGroup = smsChat.CType == 1,
+                Snippet = smsChat.CLastName
             };
             // Starting from MinValue ensures the first message always shows its date.
             var lastTime = DateTime.MinValue;
-            m1.SmsMessage.ToList().ForEach(p =>
+            smsChat.SmsMessage.ToList().ForEach(p =>
             {
                 var msg = new SocialMsgModel
                 {
@@ -439,14 +439,14 @@ namespace Service.Export.ExportService.Android.DataConvert
         /// Line messages keep their date string as it is, so no send time or date header is set.
         /// Unknown type codes become File.
         /// </summary>
-        private SocialChatModel CreateChat(DB.AndroidDataBase.Model.InfomationModel.LineChatDALModel m1, string sp)
+        private SocialChatModel CreateChat(DB.AndroidDataBase.Model.InfomationModel.LineChatDALModel lineChat, string sp)
         {
             var chat = new SocialChatModel
             {
-                ChatTitle = m1.ContactNames,
-                Snippet = m1.LastMsgText
+                ChatTitle = lineChat.ContactNames,
+                Snippet = lineChat.LastMsgText
             };
-            m1.MsgModelList?.ForEach(p =>
+            lineChat.MsgModelList?.ForEach(p =>
             {
                 var msg = new SocialMsgModel
                 {
@@ -475,15 +475,15 @@ namespace Service.Export.ExportService.Android.DataConvert
             return chat;
         }
 
-        private SocialChatModel CreateChat(DB.AndroidDataBase.Model.InfomationModel.WAChatDALModel m1, string sp)
+        private SocialChatModel CreateChat(DB.AndroidDataBase.Model.InfomationModel.WAChatDALModel waChat, string sp)
         {
             var chat = new SocialChatModel
             {
-                ChatTitle = m1.ContactNames,
-                Snippet = m1.LastMsgText
+                ChatTitle = waChat.ContactNames,
+                Snippet = waChat.LastMsgText
             };
             // Throws if MsgModelList is null, unlike the Line handler.
-            m1.MsgModelList.ForEach(p =>
+            waChat.MsgModelList.ForEach(p =>
             {
                 var msg = new SocialMsgModel
                 {
@@ -524,14 +524,14 @@ namespace Service.Export.ExportService.Android.DataConvert
             return chat;
         }
 
-        private SocialChatModel CreateChat(SMSChatDALModel m1, string sp)
+        private SocialChatModel CreateChat(SMSChatDALModel smsChat, string sp)
         {
             var chat = new SocialChatModel
             {
-                ChatTitle = GetAvailableName(new string[] { m1.Address, m1.PartMId.ToString() }),
-                Snippet = m1.SmsText
+                ChatTitle = GetAvailableName(new string[] { smsChat.Address, smsChat.PartMId.ToString() }),
+                Snippet = smsChat.SmsText
             };
-            m1.MessageList.ForEach(p =>
+            smsChat.MessageList.ForEach(p =>
             {
                 // Every SMS message from this source is exported as plain text, and attachments
                 // are not queued.
