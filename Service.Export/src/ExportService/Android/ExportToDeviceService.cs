@@ -840,7 +840,7 @@ namespace Service.Export.ExportService.Android
             }
         }
 
-        private void DownloadFromApple(string cp, List<UploadFileModel> files, bool isCreateRootFolder = true)
+        private void DownloadFromApple(string folder, List<UploadFileModel> files, bool isCreateRootFolder = true)
         {
             List<UploadFileModel> uploadFileModels = new List<UploadFileModel>();
             uploadFileModels.AddRange(files);
@@ -867,12 +867,12 @@ namespace Service.Export.ExportService.Android
                 }
                 else
                 {
-                    string savePath = cp;
+                    string savePath = folder;
                     if (isCreateRootFolder)
                     {
                         // Only the top level gets a category folder. Recursive album calls pass
                         // false, so albums nest inside the category folder.
-                        savePath = Path.Combine(cp, GetCategoryName(child.Category));
+                        savePath = Path.Combine(folder, GetCategoryName(child.Category));
                     }
                     Directory.CreateDirectory(savePath);
                     if (child.IsAlbum)
@@ -979,7 +979,7 @@ namespace Service.Export.ExportService.Android
             OnExportProgressChangedEvent(progress);
         }
 
-        private void DownloadFromAndroid(string cp, List<UploadFileModel> files, bool isCreateRootFolder = true)
+        private void DownloadFromAndroid(string folder, List<UploadFileModel> files, bool isCreateRootFolder = true)
         {
             List<UploadFileModel> uploadFileModels = new List<UploadFileModel>();
             uploadFileModels.AddRange(files);
@@ -1026,10 +1026,10 @@ namespace Service.Export.ExportService.Android
                 }
                 else
                 {
-                    string savePath = cp;
+                    string savePath = folder;
                     if (isCreateRootFolder)
                     {
-                        savePath = Path.Combine(cp, GetCategoryName(child.Category));
+                        savePath = Path.Combine(folder, GetCategoryName(child.Category));
                     }
                     Directory.CreateDirectory(savePath);
                     if (child.IsAlbum)
