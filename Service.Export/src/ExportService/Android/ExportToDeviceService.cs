@@ -284,10 +284,10 @@ namespace Service.Export.ExportService.Android
                     uploadFileModel.FileSize = new FileInfo(sPath).Length;
                     uploadFileModel.SavePath = sPath;
                 }
-                else if (data is IMBSMSChat smsChatPath)
+                else if (data is IMBSMSChat imbSmsChat)
                 {
                     uploadFileModel.IsAlbum = true;
-                    foreach (var smsMessage in smsChatPath.SmsMessage)
+                    foreach (var smsMessage in imbSmsChat.SmsMessage)
                     {
                         if (smsMessage.Attachment != null && smsMessage.Attachment.Count > 0)
                         {
