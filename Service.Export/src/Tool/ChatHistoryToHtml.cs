@@ -200,16 +200,16 @@ namespace Service.Export.Tool
                                     if (string.IsNullOrEmpty(fileName) || fileName == "." || fileName == "..")
                                         fileName = Guid.NewGuid().ToString("N");
                                     string path = FileTool.GetAvailableFilePath(dataPath, fileName);
-                                    bool b = false;
+                                    bool downloaded = false;
                                     try
                                     {
-                                        b = downloader.Download(media.MediaUrl, path);
+                                        downloaded = downloader.Download(media.MediaUrl, path);
                                     }
                                     catch (Exception ex)
                                     {
                                         Trace.TraceWarning("download attactment ex: " + ex.Message);
                                     }
-                                    if (b)
+                                    if (downloaded)
                                     {
                                         path = DecryptFile(media, path);
                                         msgModel.url = path;
@@ -443,8 +443,7 @@ namespace Service.Export.Tool
                 if (html != null)
                 {
                     var origHtml = Encoding.UTF8.GetString(html);
-                    string htmlStyln = HtmlStyle.GetHtmlStyle();
-                    origHtml = origHtml.Replace("REPLACE_STYLE", htmlStyln);
+                    origHtml = origHtml.Replace("REPLACE_STYLE", HtmlStyle.GetHtmlStyle());
                     var newList = new List<ChatModel>();
                     foreach (var Msg in chat.MsgList)
                     {
@@ -647,7 +646,7 @@ namespace Service.Export.Tool
                     {
                         var buffer = new byte[1024 * 1024];
                         int len;
-                        while ((len = tempStream.Read(buffer, 0, (int)buffer.Length)) > 0)
+                        while ((len = tempStream.Read(buffer, 0, buffer.Length)) > 0)
                             tempRead.Write(buffer, 0, len);
                         htmlContent = tempRead.ToArray();
                     }
@@ -673,7 +672,7 @@ namespace Service.Export.Tool
                     {
                         var buffer = new byte[1024 * 1024];
                         int len;
-                        while ((len = tempStream.Read(buffer, 0, (int)buffer.Length)) > 0)
+                        while ((len = tempStream.Read(buffer, 0, buffer.Length)) > 0)
                         {
                             tempRead.Write(buffer, 0, len);
                         }

@@ -284,10 +284,10 @@ namespace Service.Export.ExportService.Android
                     uploadFileModel.FileSize = new FileInfo(sPath).Length;
                     uploadFileModel.SavePath = sPath;
                 }
-                else if (data is IMBSMSChat smsChatPath)
+                else if (data is IMBSMSChat imbSmsChat)
                 {
                     uploadFileModel.IsAlbum = true;
-                    foreach (var smsMessage in smsChatPath.SmsMessage)
+                    foreach (var smsMessage in imbSmsChat.SmsMessage)
                     {
                         if (smsMessage.Attachment != null && smsMessage.Attachment.Count > 0)
                         {
@@ -328,8 +328,7 @@ namespace Service.Export.ExportService.Android
                     break;
                 case DataCategory.Chat:
                     {
-                        string savePath = "/storage/emulated/0/Android/data/com.calrivio.droidkit/cache/mms/" + fileName;
-                        return savePath;
+                        return "/storage/emulated/0/Android/data/com.calrivio.droidkit/cache/mms/" + fileName;
                     }
                 default:
                     childFolderName = category.ToString();
@@ -403,7 +402,7 @@ namespace Service.Export.ExportService.Android
                 {
                     return;
                 }
-                int timeOutInSeconds = 60000;
+                int timeoutMs = 60000;
                 IMBDevice imbDevice = new IMBDevice();
                 // Every value in this dictionary comes from ConvertToExportToDeviceModel in
                 // OnStartExport, and it is cast back to a list here. The OfType filters drop any
@@ -463,12 +462,12 @@ namespace Service.Export.ExportService.Android
                 }
                 // The timeout is 60000 for each started block of 100 items. For example, 250 items
                 // gives ceil(2.5) = 3, so 180000. With zero items the multiplier is zero.
-                timeOutInSeconds *= (int)Math.Ceiling(fileCount / 100.0);
+                timeoutMs *= (int)Math.Ceiling(fileCount / 100.0);
                 FileTool.DeleteFile(infoTempPath);
                 // The item list is written as the protobuf encoding of an IMBDevice, and the
                 // upload reads it from cachePath plus infoPath.
                 FileTool.SaveFile(infoTempPath, imbDevice.ToByteArray());
-                if (restore.UploadInfo("", d.Key, cachePath, infoPath, timeOutInSeconds))
+                if (restore.UploadInfo("", d.Key, cachePath, infoPath, timeoutMs))
                 {
                     // The success count is added only when the upload reports success. The temp
                     // file is deleted either way.
@@ -479,11 +478,11 @@ namespace Service.Export.ExportService.Android
             }
         }
 
-        private void Restore_UploadProgressEvent(string arg1, double arg2)
+        private void Restore_UploadProgressEvent(string name, double percent)
         {
             // Example: with 1 of 4 categories done, the current one at 50%, and a 0.2 share, the
             // result is 80 + (1 + 0.5) / 4 * 100 * 0.2 = 87.5.
-            double progress = (1 - otherDataProgressProportion) * 100 + (this.uploaded + arg2 / 100) / total * 100 * otherDataProgressProportion;
+            double progress = (1 - otherDataProgressProportion) * 100 + (this.uploaded + percent / 100) / total * 100 * otherDataProgressProportion;
             OnExportProgressChangedEvent(progress);
         }
 
@@ -580,20 +579,20 @@ namespace Service.Export.ExportService.Android
                     OnExportCategoryEvent(child.Category);
                     if (child.IsAlbum)
                     {
-                        foreach (var child1 in child.Child)
+                        foreach (var albumFile in child.Child)
                         {
-                            OnExportItemNameEvent(child1.FileName);
-                            if (http.UploadFile(child1.PhonePath, ((UploadFileModel)child1).UploadSavePath))
+                            OnExportItemNameEvent(albumFile.FileName);
+                            if (http.UploadFile(albumFile.PhonePath, albumFile.UploadSavePath))
                             {
                                 ResultDataManager.Instance.AddSuccessCount(1);
-                                ResultDataManager.Instance.Record(TransmissionType.CopyFile, EnumTransferResult.Success, child1.Data);
+                                ResultDataManager.Instance.Record(TransmissionType.CopyFile, EnumTransferResult.Success, albumFile.Data);
                             }
                             else
                             {
-                                ResultDataManager.Instance.Record(TransmissionType.CopyFile, EnumTransferResult.Failed, child1.Data);
+                                ResultDataManager.Instance.Record(TransmissionType.CopyFile, EnumTransferResult.Failed, albumFile.Data);
                             }
                             this.exportedCount++;
-                            this.exportedSize += child1.FileSize;
+                            this.exportedSize += albumFile.FileSize;
                             OnExportProgressChangedEvent((1 - otherDataProgressProportion) * this.exportedCount / totalCount * 100);
                         }
                     }
@@ -671,11 +670,11 @@ namespace Service.Export.ExportService.Android
             }
         }
 
-        private void Http_UploadProgressEvent(string arg1, double arg2)
+        private void Http_UploadProgressEvent(string name, double percent)
         {
             // Example: 3 of 10 files done, the current file at 50%, and a 0.2 share gives 0.8
             // * 3.5 / 10 * 100 = 28%.
-            OnExportProgressChangedEvent((1 - otherDataProgressProportion) * (exportedCount + arg2 / 100) / totalCount * 100);
+            OnExportProgressChangedEvent((1 - otherDataProgressProportion) * (exportedCount + percent / 100) / totalCount * 100);
         }
 
         public string ExecuteCmd(string cmd)
@@ -841,7 +840,7 @@ namespace Service.Export.ExportService.Android
             }
         }
 
-        private void DownloadFromApple(string cp, List<UploadFileModel> files, bool isCreateRootFolder = true)
+        private void DownloadFromApple(string folder, List<UploadFileModel> files, bool isCreateRootFolder = true)
         {
             List<UploadFileModel> uploadFileModels = new List<UploadFileModel>();
             uploadFileModels.AddRange(files);
@@ -868,12 +867,12 @@ namespace Service.Export.ExportService.Android
                 }
                 else
                 {
-                    string savePath = cp;
+                    string savePath = folder;
                     if (isCreateRootFolder)
                     {
                         // Only the top level gets a category folder. Recursive album calls pass
                         // false, so albums nest inside the category folder.
-                        savePath = Path.Combine(cp, GetCategoryName(child.Category));
+                        savePath = Path.Combine(folder, GetCategoryName(child.Category));
                     }
                     Directory.CreateDirectory(savePath);
                     if (child.IsAlbum)
@@ -972,15 +971,15 @@ namespace Service.Export.ExportService.Android
             device.ECopySignleFileProgress -= Device_ECopySignleFileProgress;
         }
 
-        private void Device_ECopySignleFileProgress(double obj)
+        private void Device_ECopySignleFileProgress(double percent)
         {
             // Example: 2 of 10 done, the current file at 50%, and a 0.4 share gives (2.5 / 10) *
             // 100 * 0.4 = 10%.
-            double progress = (downloaded + obj / 100.0) / totalCount * 100 * downloadProgressProportion;
+            double progress = (downloaded + percent / 100.0) / totalCount * 100 * downloadProgressProportion;
             OnExportProgressChangedEvent(progress);
         }
 
-        private void DownloadFromAndroid(string cp, List<UploadFileModel> files, bool isCreateRootFolder = true)
+        private void DownloadFromAndroid(string folder, List<UploadFileModel> files, bool isCreateRootFolder = true)
         {
             List<UploadFileModel> uploadFileModels = new List<UploadFileModel>();
             uploadFileModels.AddRange(files);
@@ -1027,28 +1026,28 @@ namespace Service.Export.ExportService.Android
                 }
                 else
                 {
-                    string savePath = cp;
+                    string savePath = folder;
                     if (isCreateRootFolder)
                     {
-                        savePath = Path.Combine(cp, GetCategoryName(child.Category));
+                        savePath = Path.Combine(folder, GetCategoryName(child.Category));
                     }
                     Directory.CreateDirectory(savePath);
                     if (child.IsAlbum)
                     {
                         if (child.Child.Count != 0)
                         {
-                            string savePath1 = "";
+                            string albumSavePath = "";
                             if (child.Category == DataCategory.Chat)
                             {
                                 // Chat attachments are saved flat into the category folder, not
                                 // into a per-album folder.
-                                savePath1 = savePath;
+                                albumSavePath = savePath;
                             }
                             else
                             {
-                                savePath1 = Path.Combine(savePath, child.AlbumName);
+                                albumSavePath = Path.Combine(savePath, child.AlbumName);
                             }
-                            DownloadFromAndroid(savePath1, child.Child.OfType<UploadFileModel>().ToList(), false);
+                            DownloadFromAndroid(albumSavePath, child.Child.OfType<UploadFileModel>().ToList(), false);
                         }
                     }
                     else if (string.IsNullOrEmpty(child.FileName))

@@ -73,14 +73,14 @@ namespace Service.Export.ExportService.Android.DataConvert
             var chat = new Project.DB.WhatsApp.Model.WAChat { ChatName = model.ContactNames};
             model.MsgModelList?.ForEach(p =>
             {
-                var iMBSMS = new WAMessage
+                var message = new WAMessage
                 {
                     FromMe = p.IsFromMe == 0,
                     Text = p.MsgText,
                     MessageDate = p.MsgDate.ConvertDateTimeAuto(1970),
-                    MessageType = MatchWAType( p.MessageType.GetHashCode())
+                    MessageType = MatchWAType( p.MessageType)
                 };
-                chat.Messages.Add(iMBSMS);
+                chat.Messages.Add(message);
             });
             return chat;
         }
@@ -145,7 +145,7 @@ namespace Service.Export.ExportService.Android.DataConvert
         /// </summary>
         private IMBSMSChat CreateMessageModel(SqliteDAO.Model.SMSChatModel model,ref long index)
         {
-            long aindex = index;
+            long nextPartId = index;
             var msg = new IMBSMSChat
             {
                 CDate = model.LastMsgDate,
@@ -213,8 +213,8 @@ namespace Service.Export.ExportService.Android.DataConvert
                     {
                         // The part id is also written back onto the source attachment, so the URL
                         // and later downloads use the same number.
-                        att.APartId = aindex++;
-                        var patt = new IMBSMSChat.Types.Message.Types.Attachment
+                        att.APartId = nextPartId++;
+                        var attachment = new IMBSMSChat.Types.Message.Types.Attachment
                         {
                             ACt = string.IsNullOrEmpty(att.MimeType) ? "" : att.MimeType,
                             ACid = Path.GetFileName(att.FileName) ?? "",
@@ -223,21 +223,21 @@ namespace Service.Export.ExportService.Android.DataConvert
                             StateValue = IMBSMSChat.Types.Message.Types.Attachment.Types.Control.UnDownloaded,
                         };
 
-                        patt.AUrl = $"/getMessageAttachment?partId={patt.APartId}";
+                        attachment.AUrl = $"/getMessageAttachment?partId={attachment.APartId}";
                         // vCard parts are relabelled text/x-vcard and given a .vcf name so the
                         // receiving side reads them as contact cards.
-                        if (patt.ACt == "text/vcard")
+                        if (attachment.ACt == "text/vcard")
                         {
-                            patt.ACt = "text/x-vcard";
-                            patt.ACid = $"{patt.ACid}.vcf";
-                            patt.ACharset = 106;
+                            attachment.ACt = "text/x-vcard";
+                            attachment.ACid = $"{attachment.ACid}.vcf";
+                            attachment.ACharset = 106;
                         }
-                        iMBSMS.Attachment.Add(patt);
+                        iMBSMS.Attachment.Add(attachment);
                     });
                 }
                 msg.SmsMessage.Add(iMBSMS);
             });
-            index = aindex;
+            index = nextPartId;
             return msg;
         }
 
@@ -305,17 +305,17 @@ namespace Service.Export.ExportService.Android.DataConvert
             return models.OfType<object>().ToList();
         }
 
-        private SocialChatModel CreateChat(IMBSMSChat m1, string sp)
+        private SocialChatModel CreateChat(IMBSMSChat smsChat, string sp)
         {
             var chat = new SocialChatModel
             {
-                ChatTitle = m1.CName,
-                IsGroup = m1.CType == 1,
-                Snippet = m1.CLastName
+                ChatTitle = smsChat.CName,
+                IsGroup = smsChat.CType == 1,
+                Snippet = smsChat.CLastName
             };
             // Starting from MinValue ensures the first message always shows its date.
             var lastTime = DateTime.MinValue;
-            m1.SmsMessage.ToList().ForEach(p =>
+            smsChat.SmsMessage.ToList().ForEach(p =>
             {
                 var msg = new SocialMsgModel
                 {
@@ -335,22 +335,21 @@ namespace Service.Export.ExportService.Android.DataConvert
                 }
                 else
                 {
-                    var attFile = "";
+                    var defaultExtension = "";
                     msg.MesChild = new List<SocialMsgModel>();
-                    p.Attachment.ToList().ForEach(i =>
+                    p.Attachment.ToList().ForEach(att =>
                     {
-                        var att = i;
                         if (att != null)
                         {
-                            var da = new DownloadModel();
-                            attFile = "";
+                            var download = new DownloadModel();
+                            defaultExtension = "";
                             // Matching is by substring, so "image/gif" takes the image branch and
                             // is then changed to Gif further down.
                             if (att.ACt.Contains("image/"))
                             {
                                 msg.MesChild.Add(new SocialMsgModel
                                 {
-                                    DownloadedAttachment = da,
+                                    DownloadedAttachment = download,
                                     AttachThumbUri = sp,
                                     AttachFileName = att.APartName,
                                     MsgType = MsgTypeEnum.Image,
@@ -358,13 +357,13 @@ namespace Service.Export.ExportService.Android.DataConvert
                                     AttachUri = att.AUrl
                                 });
                                 msg.MsgType = MsgTypeEnum.Image;
-                                attFile = ".png";
+                                defaultExtension = ".png";
                             }
                             else if (att.ACt.Contains("audio/"))
                             {
                                 msg.MesChild.Add(new SocialMsgModel
                                 {
-                                    DownloadedAttachment = da,
+                                    DownloadedAttachment = download,
                                     AttachThumbUri = sp,
                                     AttachFileName = att.APartName,
                                     MsgDateStr = msg.MsgDateStr,
@@ -372,30 +371,30 @@ namespace Service.Export.ExportService.Android.DataConvert
                                     AttachUri = att.AUrl
                                 });
                                 msg.MsgType = MsgTypeEnum.Audio;
-                                attFile = ".mp3";
+                                defaultExtension = ".mp3";
                             }
                             else if (att.ACt.Contains("video/"))
                             {
                                 msg.MesChild.Add(new SocialMsgModel
                                 {
-                                    DownloadedAttachment = da,
+                                    DownloadedAttachment = download,
                                     AttachThumbUri = sp,
                                     MsgDateStr = msg.MsgDateStr,
                                     MsgType = MsgTypeEnum.Video,
                                     AttachUri = att.AUrl
                                 });
                                 msg.MsgType = MsgTypeEnum.Video;
-                                attFile = ".mp4";
+                                defaultExtension = ".mp4";
                             }
                             else if (!att.ACt.Contains("application/"))
                             {
                                 msg.MesChild.Add(new SocialMsgModel
                                 {
-                                    DownloadedAttachment = da,
+                                    DownloadedAttachment = download,
                                     AttachThumbUri = sp,
                                     MsgDateStr = msg.MsgDateStr,
                                     MsgType = MsgTypeEnum.Text,
-                                    MsgText = i.AText
+                                    MsgText = att.AText
                                 });
                                 msg.MsgType = MsgTypeEnum.File;
                             }
@@ -406,7 +405,7 @@ namespace Service.Export.ExportService.Android.DataConvert
                             if (att.ACt.Contains("/gif"))
                             {
                                 msg.MsgType = MsgTypeEnum.Gif;
-                                attFile = ".gif";
+                                defaultExtension = ".gif";
                                 // The GIF path comes from this attachment's ACl.
                                 savePath = Path.Combine(sp, att.ACl.GetAvailableFileName());
                             }
@@ -417,14 +416,14 @@ namespace Service.Export.ExportService.Android.DataConvert
                             // application types have none.
                             if (string.IsNullOrEmpty(Path.GetExtension(savePath)))
                             {
-                                savePath += attFile;
+                                savePath += defaultExtension;
                             }
-                            da.Category = DataCategory.Messages;
-                            da.DownloadUrl = att.AUrl;
-                            da.FileName = filename;
-                            da.Data = att;
-                            da.SavePath = savePath;
-                            Attachments.Add(da);
+                            download.Category = DataCategory.Messages;
+                            download.DownloadUrl = att.AUrl;
+                            download.FileName = filename;
+                            download.Data = att;
+                            download.SavePath = savePath;
+                            Attachments.Add(download);
                             // With several attachments, the parent keeps only the last one's path
                             // and type.
                             msg.AttachUri = savePath;
@@ -440,14 +439,14 @@ namespace Service.Export.ExportService.Android.DataConvert
         /// Line messages keep their date string as it is, so no send time or date header is set.
         /// Unknown type codes become File.
         /// </summary>
-        private SocialChatModel CreateChat(DB.AndroidDataBase.Model.InfomationModel.LineChatDALModel m1, string sp)
+        private SocialChatModel CreateChat(DB.AndroidDataBase.Model.InfomationModel.LineChatDALModel lineChat, string sp)
         {
             var chat = new SocialChatModel
             {
-                ChatTitle = m1.ContactNames,
-                Snippet = m1.LastMsgText
+                ChatTitle = lineChat.ContactNames,
+                Snippet = lineChat.LastMsgText
             };
-            m1.MsgModelList?.ForEach(p =>
+            lineChat.MsgModelList?.ForEach(p =>
             {
                 var msg = new SocialMsgModel
                 {
@@ -476,15 +475,15 @@ namespace Service.Export.ExportService.Android.DataConvert
             return chat;
         }
 
-        private SocialChatModel CreateChat(DB.AndroidDataBase.Model.InfomationModel.WAChatDALModel m1, string sp)
+        private SocialChatModel CreateChat(DB.AndroidDataBase.Model.InfomationModel.WAChatDALModel waChat, string sp)
         {
             var chat = new SocialChatModel
             {
-                ChatTitle = m1.ContactNames,
-                Snippet = m1.LastMsgText
+                ChatTitle = waChat.ContactNames,
+                Snippet = waChat.LastMsgText
             };
             // Throws if MsgModelList is null, unlike the Line handler.
-            m1.MsgModelList.ForEach(p =>
+            waChat.MsgModelList.ForEach(p =>
             {
                 var msg = new SocialMsgModel
                 {
@@ -525,14 +524,14 @@ namespace Service.Export.ExportService.Android.DataConvert
             return chat;
         }
 
-        private SocialChatModel CreateChat(SMSChatDALModel m1, string sp)
+        private SocialChatModel CreateChat(SMSChatDALModel smsChat, string sp)
         {
             var chat = new SocialChatModel
             {
-                ChatTitle = GetAvailableName(new string[] { m1.Address, m1.PartMId.ToString() }),
-                Snippet = m1.SmsText
+                ChatTitle = GetAvailableName(new string[] { smsChat.Address, smsChat.PartMId.ToString() }),
+                Snippet = smsChat.SmsText
             };
-            m1.MessageList.ForEach(p =>
+            smsChat.MessageList.ForEach(p =>
             {
                 // Every SMS message from this source is exported as plain text, and attachments
                 // are not queued.
