@@ -281,9 +281,9 @@ namespace calriVio.Service.WhatsApp.Merge
 
             // First throws when the chat's jid is not in dbJids; GetWAChats calls this with no
             // try/catch.
-            var gids = dbJids.First(jid => jid.raw_string == chat.ChatAccount)._id;
-            var x = _whatsAppDb.GetGroup_Participant_Users(gids);
-            x.ForEach(p =>
+            var groupJidRowId = dbJids.First(jid => jid.raw_string == chat.ChatAccount)._id;
+            var participants = _whatsAppDb.GetGroup_Participant_Users(groupJidRowId);
+            participants.ForEach(p =>
             {
                 var member = new WAGroupMember();
                 member.IsActive = chat.Archived;
@@ -739,15 +739,15 @@ namespace calriVio.Service.WhatsApp.Merge
             waMedia.MediaHash = media.file_hash;
             var mediaRoot = CreateFolder(_backupPath, "Media");
             // Substring throws when media_job_uuid has fewer than two characters or is null.
-            var scamdir = System.IO.Path.Combine(mediaRoot, ms.key_remote_jid, media.media_job_uuid.Substring(0, 1), media.media_job_uuid.Substring(1, 1));
+            var targetFolder = System.IO.Path.Combine(mediaRoot, ms.key_remote_jid, media.media_job_uuid.Substring(0, 1), media.media_job_uuid.Substring(1, 1));
             var fileName = media.media_job_uuid + TryGetExtension(media.file_path);
-            var target = System.IO.Path.Combine(scamdir, fileName);
+            var target = System.IO.Path.Combine(targetFolder, fileName);
 
             // Both the folder and the file must stay under the Media root, because jid and uuid
             // come from the database and could contain path segments.
-            if (IsPathInsideFolder(mediaRoot, scamdir) && IsPathInsideFolder(mediaRoot, target))
+            if (IsPathInsideFolder(mediaRoot, targetFolder) && IsPathInsideFolder(mediaRoot, target))
             {
-                CreateFolder(scamdir, "");
+                CreateFolder(targetFolder, "");
 
                 if (media.file_path != null)
                 {
@@ -959,10 +959,10 @@ namespace calriVio.Service.WhatsApp.Merge
                 {
                     if (ms.text_data == null && waMessageVCard.First(vcard => vcard.message_row_id == ms._id).vcard != null)
                     {
-                        var v = waMessageVCard.First(vcard => vcard.message_row_id == ms._id).vcard;
+                        var cardText = waMessageVCard.First(vcard => vcard.message_row_id == ms._id).vcard;
                         // Writes the recovered name back into the message row, so later reads of
                         // text_data see it too.
-                        ms.text_data = v.Split('\n').FirstOrDefault(v1 => v1.StartsWith("FN:"));
+                        ms.text_data = cardText.Split('\n').FirstOrDefault(line => line.StartsWith("FN:"));
                         if (ms.text_data != null)
                         {
                             ms.text_data = ms.text_data.Substring(3);
@@ -972,26 +972,26 @@ namespace calriVio.Service.WhatsApp.Merge
 
                     return new string[] { ms.text_data, waMessageVCard.First(vcard => vcard.message_row_id == ms._id).vcard };
                 }
-                var split1 = "_$!<VCard-Separator>!$_";
-                var split2 = "_$!<Name-Separator>!$_";
+                var cardSeparator = "_$!<VCard-Separator>!$_";
+                var nameSeparator = "_$!<Name-Separator>!$_";
                 var cards = waMessageVCard.FindAll(vcard => vcard.message_row_id == ms._id);
-                var s = ms.text_data;
-                if (s == null)
+                var names = ms.text_data;
+                if (names == null)
                 {
-                    s = "";
+                    names = "";
                 }
                 string vcard = null;
                 foreach (var card in cards)
                 {
                     // A row with a null vcard makes the StringReader constructor throw.
-                    var a = new vCard(new StringReader(card.vcard));
-                    if (!string.IsNullOrEmpty(a.FormattedName))
+                    var parsedCard = new vCard(new StringReader(card.vcard));
+                    if (!string.IsNullOrEmpty(parsedCard.FormattedName))
                     {
-                        s += (split2 + a.FormattedName);
+                        names += (nameSeparator + parsedCard.FormattedName);
                     }
                     if (!string.IsNullOrEmpty(vcard))
                     {
-                        vcard = vcard + split1 + card.vcard;
+                        vcard = vcard + cardSeparator + card.vcard;
                     }
                     else
                     {
@@ -999,7 +999,7 @@ namespace calriVio.Service.WhatsApp.Merge
                     }
                 }
 
-                return new string[] { s, vcard };
+                return new string[] { names, vcard };
             }
 
             return null;
@@ -1017,21 +1017,21 @@ namespace calriVio.Service.WhatsApp.Merge
                 {
                     return new string[] { ms.media_name, ms.data };
                 }
-                var split1 = "_$!<VCard-Separator>!$_";
-                var split2 = "_$!<Name-Separator>!$_";
+                var cardSeparator = "_$!<VCard-Separator>!$_";
+                var nameSeparator = "_$!<Name-Separator>!$_";
                 var cards = GetContactList(ms.thumb_image);
-                var s = ms.media_name;
+                var names = ms.media_name;
                 string vcard = null;
                 foreach (var card in cards)
                 {
-                    var a = new vCard(new StringReader(card));
-                    if (!string.IsNullOrEmpty(a.FormattedName))
+                    var parsedCard = new vCard(new StringReader(card));
+                    if (!string.IsNullOrEmpty(parsedCard.FormattedName))
                     {
-                        s += (split2 + a.FormattedName);
+                        names += (nameSeparator + parsedCard.FormattedName);
                     }
                     if (!string.IsNullOrEmpty(vcard))
                     {
-                        vcard = vcard + split1 + card;
+                        vcard = vcard + cardSeparator + card;
                     }
                     else
                     {
@@ -1040,7 +1040,7 @@ namespace calriVio.Service.WhatsApp.Merge
 
                 }
 
-                return new string[] { s, vcard };
+                return new string[] { names, vcard };
             }
             return null;
         }
@@ -1059,9 +1059,9 @@ namespace calriVio.Service.WhatsApp.Merge
                 }
 
                 WAGroupInfo groupInfo = null;
-                var gids = dbJids.First(jid => jid.raw_string == chat.ChatAccount)._id;
-                var x = _whatsAppDb.GetGroup_Participant_Users(gids);
-                x.ForEach(p =>
+                var groupJidRowId = dbJids.First(jid => jid.raw_string == chat.ChatAccount)._id;
+                var participants = _whatsAppDb.GetGroup_Participant_Users(groupJidRowId);
+                participants.ForEach(p =>
                 {
                     if (p.rank != 2)
                     {
@@ -1373,14 +1373,14 @@ namespace calriVio.Service.WhatsApp.Merge
             // analysis.
             outputDeletePath = Path.Combine(ApplicationTool.GetApplicationCachePath(), Guid.NewGuid().ToString());
             Directory.CreateDirectory(outputDeletePath);
-            string backupPath = WhatsAppBackupNameConfig.GetDataBaseFullPath(this._backupPath, WhatsAppDataBaseType.Message);
+            string databasePath = WhatsAppBackupNameConfig.GetDataBaseFullPath(this._backupPath, WhatsAppDataBaseType.Message);
             var outputPath = Path.Combine(cachePath, Guid.NewGuid().ToString());
-            var x = CopyFile(backupPath, outputPath);
+            var databaseCopy = CopyFile(databasePath, outputPath);
             // The WAL and SHM files must sit next to the copied .db under the same base name;
             // otherwise SQLite ignores rows that were not yet checkpointed. Replace(".db", ...)
             // changes every ".db" in the full path, not just the extension.
-            CopyFile(backupPath.Replace(".db", ".db-wal"), outputPath);
-            CopyFile(backupPath.Replace(".db", ".db-shm"), outputPath);
+            CopyFile(databasePath.Replace(".db", ".db-wal"), outputPath);
+            CopyFile(databasePath.Replace(".db", ".db-shm"), outputPath);
             if (_isAnalysisDeleteData)
             {
                 Trace.TraceInformation("analysis delete data: " + this._backupPath);
@@ -1404,7 +1404,7 @@ namespace calriVio.Service.WhatsApp.Merge
                         // Argument order is the jar, then the copied database, then the output
                         // folder, each in quotes so paths with spaces pass as single arguments.
                         var commandStr = @"-jar """ + fqjarPath +
-                                         @""" """ + x + @""" """ + outputDeletePath + "\"";
+                                         @""" """ + databaseCopy + @""" """ + outputDeletePath + "\"";
 
                         try
                         {
@@ -1430,7 +1430,7 @@ namespace calriVio.Service.WhatsApp.Merge
 
             // Opens the copy path returned by CopyFile, which is "" when the message database is
             // missing.
-            _whatsAppDb = new AndroidWhatsApp2022Db(x);
+            _whatsAppDb = new AndroidWhatsApp2022Db(databaseCopy);
         }
 
         string CopyFile(string source, string targetDirectory)
