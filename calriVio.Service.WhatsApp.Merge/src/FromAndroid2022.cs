@@ -1340,10 +1340,7 @@ namespace calriVio.Service.WhatsApp.Merge
                 return null;
             }
 
-            var pj = new calriVio.Service.WhatsApp.JavaBeanParse.ParseJavaBean(thumb_image);
-            var pjr = pj.execute();
-
-            return pjr.data as byte[];
+            return new calriVio.Service.WhatsApp.JavaBeanParse.ParseJavaBean(thumb_image).execute().data as byte[];
         }
 
         protected List<string> GetContactList(byte[] thumb_image)
@@ -1353,10 +1350,7 @@ namespace calriVio.Service.WhatsApp.Merge
                 return null;
             }
 
-            var pj = new calriVio.Service.WhatsApp.JavaBeanParse.ParseJavaBean(thumb_image);
-            var pjr = pj.execute();
-
-            return pjr.data as List<string>;
+            return new calriVio.Service.WhatsApp.JavaBeanParse.ParseJavaBean(thumb_image).execute().data as List<string>;
         }
 
         string outputDeletePath;
@@ -1664,7 +1658,7 @@ namespace calriVio.Service.WhatsApp.Merge
                 }
                 var call = new WACall()
                 {
-                    BytesReceived = (double)item.bytes_transferred.GetValueOrDefault(),
+                    BytesReceived = item.bytes_transferred.GetValueOrDefault(),
                     CallDate = SqlFunc.ToDouble(item.timestamp.GetValueOrDefault()),
                     Duration = SqlFunc.ToDouble(item.duration.GetValueOrDefault()),
                     CallResult = item.call_result.GetValueOrDefault(),
