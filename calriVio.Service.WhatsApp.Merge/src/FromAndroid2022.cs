@@ -1683,7 +1683,7 @@ namespace calriVio.Service.WhatsApp.Merge
         /// </summary>
         List<T> CreateObject<T>() where T : class
         {
-            List<T> obj = new List<T>();
+            List<T> objects = new List<T>();
             var type = typeof(T);
 
             var sourecs = AnalysisText(type.Name + ".csv", 5);
@@ -1707,60 +1707,60 @@ namespace calriVio.Service.WhatsApp.Merge
 
             if (sourecs.Count == 0)
             {
-                return obj;
+                return objects;
             }
 
             try
             {
                 var properties = type.GetProperties();
                 // The row count comes from the first column's list alone. If another column list
-                // is shorter, v[i] throws, the catch below ends the loop, and only the objects
+                // is shorter, column[i] throws, the catch below ends the loop, and only the objects
                 // built so far are returned.
                 for (int i = 0; i < sourecs.First().Value.Count; i++)
                 {
-                    var t = type.Assembly.CreateInstance(type.FullName);
+                    var instance = type.Assembly.CreateInstance(type.FullName);
                     foreach (var item in properties)
                     {
-                        if (sourecs.TryGetValue(item.Name, out var v))
+                        if (sourecs.TryGetValue(item.Name, out var column))
                         {
-                            var s = v[i]?.ToString();
+                            var text = column[i]?.ToString();
                             // Empty cells and the literal text "null" leave the property at its
                             // default, so a nullable property stays null and an int stays 0.
-                            if (!string.IsNullOrEmpty(s) && s != "null")
+                            if (!string.IsNullOrEmpty(text) && text != "null")
                             {
-                                var pt = item.PropertyType;
+                                var propertyType = item.PropertyType;
                                 // Nullable properties are converted to their underlying type,
                                 // because Convert.ChangeType cannot target Nullable<T> directly.
                                 if (item.PropertyType.Name.Equals("Nullable`1"))
                                 {
-                                    pt = item.PropertyType.GenericTypeArguments[0];
+                                    propertyType = item.PropertyType.GenericTypeArguments[0];
                                 }
-                                if (pt == typeof(byte[]))
+                                if (propertyType == typeof(byte[]))
                                 {
                                     // Binary columns are only set when written as "blob:" followed
                                     // by Base64; any other text leaves the byte array null.
-                                    if (s.StartsWith("blob:"))
+                                    if (text.StartsWith("blob:"))
                                     {
-                                        var b = Convert.FromBase64String(s.Replace("blob:", ""));
-                                        item.SetValue(t, b);
+                                        var bytes = Convert.FromBase64String(text.Replace("blob:", ""));
+                                        item.SetValue(instance, bytes);
                                     }
 
                                 }
-                                else if (pt == typeof(bool))
+                                else if (propertyType == typeof(bool))
                                 {
                                     // SQLite keeps booleans as 0 and 1.
-                                    bool b;
-                                    if (bool.TryParse(s, out b) || s == "0" || s == "1")
+                                    bool boolValue;
+                                    if (bool.TryParse(text, out boolValue) || text == "0" || text == "1")
                                     {
-                                        item.SetValue(t, b || s == "1");
+                                        item.SetValue(instance, boolValue || text == "1");
                                     }
                                 }
-                                else if (pt == typeof(int))
+                                else if (propertyType == typeof(int))
                                 {
-                                    int b;
-                                    if (int.TryParse(s, out b))
+                                    int intValue;
+                                    if (int.TryParse(text, out intValue))
                                     {
-                                        item.SetValue(t, b);
+                                        item.SetValue(instance, intValue);
                                     }
                                 }
                                 else
@@ -1768,12 +1768,12 @@ namespace calriVio.Service.WhatsApp.Merge
                                     // Other types go through Convert.ChangeType with the current
                                     // culture, so a value that does not parse throws and stops the
                                     // whole import for this type at the current row.
-                                    item.SetValue(t, Convert.ChangeType(s, pt));
+                                    item.SetValue(instance, Convert.ChangeType(text, propertyType));
                                 }
                             }
                         }
                     }
-                    obj.Add((T)t);
+                    objects.Add((T)instance);
                 }
             }
             catch (Exception ex)
@@ -1781,8 +1781,8 @@ namespace calriVio.Service.WhatsApp.Merge
                 Trace.TraceWarning($"create instance \"{type.Name}\" ex:" + ex.Message);
             }
 
-            Trace.TraceInformation($"create delete <{type.Name}> count: {obj.Count}");
-            return obj;
+            Trace.TraceInformation($"create delete <{type.Name}> count: {objects.Count}");
+            return objects;
         }
 
         /// <summary>
