@@ -274,11 +274,11 @@ namespace Service.Android.Connection
                     {
                         // USB entries without a resolved brand are skipped, so this returns the
                         // first branded entry rather than simply the first entry.
-                        var k = DeviceConnection._usbDevice.Where(i => !string.IsNullOrEmpty(i.Value.Brand)).ToList();
-                        if (k.Count() > 0)
+                        var brandedDevices = DeviceConnection._usbDevice.Where(i => !string.IsNullOrEmpty(i.Value.Brand)).ToList();
+                        if (brandedDevices.Count() > 0)
                         {
-                            var h = k.First();
-                            return h.Value.Brand;
+                            var first = brandedDevices.First();
+                            return first.Value.Brand;
                         }
                         return null;
                     }
@@ -705,50 +705,50 @@ namespace Service.Android.Connection
             return this.CloseSecureFolderEvent?.Invoke(device) ?? false;
         }
 
-        private void Connection_UsbDeviceDisconnectedEvent(UsbDevice obj)
+        private void Connection_UsbDeviceDisconnectedEvent(UsbDevice device)
         {
-            this.UsbDeviceDisconnectedEvent?.Invoke(obj);
+            this.UsbDeviceDisconnectedEvent?.Invoke(device);
         }
 
-        private void Connection_USBDeviceConnectingEvent(UsbDevice obj)
+        private void Connection_USBDeviceConnectingEvent(UsbDevice device)
         {
-            this.USBDeviceConnectingEvent?.Invoke(obj);
+            this.USBDeviceConnectingEvent?.Invoke(device);
         }
 
-        private bool Connection_MonitorErrorEvent(MonitorErrorType arg)
+        private bool Connection_MonitorErrorEvent(MonitorErrorType errorType)
         {
             // With no subscriber the monitor is told the error was handled, which lets monitoring
             // continue.
-            return this.MonitorErrorEvent == null ? true : this.MonitorErrorEvent(arg);
+            return this.MonitorErrorEvent == null ? true : this.MonitorErrorEvent(errorType);
         }
 
-        private bool Connection_DeviceConnectingEvent(AdbDevice arg)
+        private bool Connection_DeviceConnectingEvent(AdbDevice device)
         {
             // With no subscriber every connecting device is accepted. A subscriber returning false
             // can veto the connection.
-            return this.DeviceConnectingEvent == null ? true : this.DeviceConnectingEvent(arg);
+            return this.DeviceConnectingEvent == null ? true : this.DeviceConnectingEvent(device);
         }
 
-        private void Connection_DeviceConnectingMessageEvent(ConnectMessageType arg1, AdbDevice arg2)
+        private void Connection_DeviceConnectingMessageEvent(ConnectMessageType messageType, AdbDevice device)
         {
-            DeviceConnectingMessageEvent?.Invoke(arg1, arg2);
+            DeviceConnectingMessageEvent?.Invoke(messageType, device);
         }
 
-        private bool Connection_DeviceConnectFailedEvent(ConnectErrorModel arg)
+        private bool Connection_DeviceConnectFailedEvent(ConnectErrorModel error)
         {
             // With no subscriber a failure is reported as not handled. This default is the
             // opposite of the two handlers above, so keep it in mind if you change any of them.
-            return this.DeviceConnectFailedEvent == null ? false : this.DeviceConnectFailedEvent(arg);
+            return this.DeviceConnectFailedEvent == null ? false : this.DeviceConnectFailedEvent(error);
         }
 
-        private void Connection_DeviceConnectedEvent(AdbDevice obj)
+        private void Connection_DeviceConnectedEvent(AdbDevice device)
         {
-            this.DeviceConnectedEvent?.Invoke(obj);
+            this.DeviceConnectedEvent?.Invoke(device);
         }
 
-        private void Connection_DeviceMessageEvent(AdWifiConnStatusCode obj)
+        private void Connection_DeviceMessageEvent(AdWifiConnStatusCode statusCode)
         {
-            this.DeviceMessageEvent?.Invoke(obj);
+            this.DeviceMessageEvent?.Invoke(statusCode);
         }
 
         private void Connection_DeviceDisconnectedEvent(AdbDevice device)
