@@ -47,20 +47,20 @@ namespace calriVio.HttpLib
         {
             // Only Url and TaskId of the request are used; ChunkSize, Headers and CancelToken are
             // not read here.
-            string DownloadUrl = downloadReqEntity.Url;
+            string downloadUrl = downloadReqEntity.Url;
             try
             {
                 string saveFile = Path.Combine(saveDir, fileName);
                 downloader = new Downloader();                
-                downloader.DownloadingCallback += (s1, s2) =>
+                downloader.DownloadingCallback += (sender, e) =>
                 {
                     // The progress action receives percent, size in KiB, speed in KiB/s and the
                     // task id, in that order.
-                    progress?.Invoke(s2.CurrentProgressInPercent, s2.CurrentSizeInKiB, s2.CurrentSpeedInKiBPerSecond, downloadReqEntity.TaskId);
+                    progress?.Invoke(e.CurrentProgressInPercent, e.CurrentSizeInKiB, e.CurrentSpeedInKiBPerSecond, downloadReqEntity.TaskId);
                 };
                 // Blocks until the download finishes or is stopped; any exception is swallowed and
                 // reported as false.
-                return downloader.Download(DownloadUrl, saveFile);               
+                return downloader.Download(downloadUrl, saveFile);               
             }
             catch (Exception)
             {
