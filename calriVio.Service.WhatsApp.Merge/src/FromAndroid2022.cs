@@ -68,16 +68,16 @@ namespace calriVio.Service.WhatsApp.Merge
 
             _WADb = new AndroidWADb(WhatsAppBackupNameConfig.GetDataBaseFullPath(_backupPath, WhatsAppDataBaseType.Contact));
 
-            var nametxt = WhatsAppBackupNameConfig.GetDataBaseFullPath(_backupPath, WhatsAppDataBaseType.Account);
-            var txt = "";
-            if (new FileInfo(nametxt).Exists)
+            var accountPath = WhatsAppBackupNameConfig.GetDataBaseFullPath(_backupPath, WhatsAppDataBaseType.Account);
+            var accountXml = "";
+            if (new FileInfo(accountPath).Exists)
             {
-                txt = File.ReadAllText(nametxt);
+                accountXml = File.ReadAllText(accountPath);
             }
             // Reads the own number from the account preferences XML by regex. If the file is
             // missing or the tag is absent, a fixed placeholder account is used so From/To fields
             // are never null for own messages.
-            var match = Regex.Match(txt, "<string name=\"registration_jid\">(.*?)</string>");
+            var match = Regex.Match(accountXml, "<string name=\"registration_jid\">(.*?)</string>");
             if (match.Success)
             {
                 myAccount = match.Groups[1].Value + "@s.whatsapp.net";
@@ -100,12 +100,12 @@ namespace calriVio.Service.WhatsApp.Merge
             }
 
             var deleteCalllogs = AnalysisDeleteCallLog();
-            var keyValuePairs = calls.ToDictionary(p => p.call_id);
-            foreach (var hideCalllog in deleteCalllogs)
+            var liveCallsById = calls.ToDictionary(p => p.call_id);
+            foreach (var deletedCall in deleteCalllogs)
             {
-                if (!keyValuePairs.ContainsKey(hideCalllog.call_id))
+                if (!liveCallsById.ContainsKey(deletedCall.call_id))
                 {
-                    calls.Add(hideCalllog);
+                    calls.Add(deletedCall);
                 }
             }
 
@@ -1793,10 +1793,10 @@ namespace calriVio.Service.WhatsApp.Merge
             var dict = new Dictionary<string, List<string>>();
             try
             {
-                var wal = Path.Combine(outputDeletePath, fileName);
-                if (File.Exists(wal))
+                var csvPath = Path.Combine(outputDeletePath, fileName);
+                if (File.Exists(csvPath))
                 {
-                    var lines = File.ReadAllLines(wal);
+                    var lines = File.ReadAllLines(csvPath);
                     if (lines.Length > 1)
                     {
                         // Plain comma split with no quoting rules; this works because every value
