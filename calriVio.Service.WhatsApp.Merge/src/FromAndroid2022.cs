@@ -673,17 +673,17 @@ namespace calriVio.Service.WhatsApp.Merge
                     }
                     else if (ms.message_type == 5 || ms.message_type == 16)
                     {
-                        var media2 = new WAMedia();
-                        media2.IsDeleted = ms.IsDeleteData;
+                        var locationMedia = new WAMedia();
+                        locationMedia.IsDeleted = ms.IsDeleteData;
                         var location = waMessageLocation.FirstOrDefault(location => location.message_row_id == ms._id);
                         if (location != null)
                         {
                             message.AndroidLocationData = location;
-                            media2.Latitude = location.latitude.GetValueOrDefault();
-                            media2.Longitude = location.longitude.GetValueOrDefault();
+                            locationMedia.Latitude = location.latitude.GetValueOrDefault();
+                            locationMedia.Longitude = location.longitude.GetValueOrDefault();
                         }
 
-                        message.Media = media2;
+                        message.Media = locationMedia;
                         message.Text = ms.text_data;
                     }
                     else
@@ -1145,11 +1145,11 @@ namespace calriVio.Service.WhatsApp.Merge
         {
             try
             {
-                // d1 has unspecified kind and the input is UtcNow, so the difference is true epoch
-                // milliseconds.
-                DateTime d1 = new DateTime(1970, 1, 1, 0, 0, 0);
-                System.TimeSpan tsp = createTime - d1;
-                return (long)tsp.TotalMilliseconds;
+                // epoch has unspecified kind and the input is UtcNow, so the difference is true
+                // epoch milliseconds.
+                DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0);
+                System.TimeSpan elapsed = createTime - epoch;
+                return (long)elapsed.TotalMilliseconds;
             }
             catch (Exception ex)
             {
