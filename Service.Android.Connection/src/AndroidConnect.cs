@@ -95,7 +95,7 @@ namespace Service.Android.Connection
                     if (DeviceConnection._adbDevices.Any())
                     {
                         var info = DeviceConnection._adbDevices.First();
-                        return info.Value.DeviceInfo != null ? true : false;
+                        return info.Value.DeviceInfo != null;
                     }
                     return false;
                 }
