@@ -328,7 +328,7 @@ namespace calriVio.Service.WhatsApp.Merge
                     message.IsDeleted = ms.IsDeleteData;
                     // Value throws on a null status or receipt_server_timestamp on this path;
                     // GetValueOrDefault is only used for the timestamps.
-                    message.Status = (int)ms.status.Value;
+                    message.Status = ms.status.Value;
                     message.FromMe = ms.key_from_me;
                     message.StanzaID = ms.key_id;
                     message.Sort = sort;
