@@ -665,14 +665,14 @@ namespace Service.Android.Connection
         public void MonitorConnection()
         {
             RegistEvent();
-            Action funcOriginal = delegate ()
+            Action startMonitor = delegate ()
             {
                 // StartMonitor runs on a separate thread. Every event below is therefore raised
                 // off the UI thread, and Windows Forms subscribers must marshal back to it
                 // themselves.
                 DeviceConnection.Instance.StartMonitor();
             };
-            FunctionInvoke.InvokeByThread(funcOriginal, "MonitorConnection");
+            FunctionInvoke.InvokeByThread(startMonitor, "MonitorConnection");
         }
 
         public void RefreshStorage(string serialNumber) {
