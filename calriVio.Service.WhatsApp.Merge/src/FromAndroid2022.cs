@@ -68,16 +68,16 @@ namespace calriVio.Service.WhatsApp.Merge
 
             _WADb = new AndroidWADb(WhatsAppBackupNameConfig.GetDataBaseFullPath(_backupPath, WhatsAppDataBaseType.Contact));
 
-            var nametxt = WhatsAppBackupNameConfig.GetDataBaseFullPath(_backupPath, WhatsAppDataBaseType.Account);
-            var txt = "";
-            if (new FileInfo(nametxt).Exists)
+            var accountPath = WhatsAppBackupNameConfig.GetDataBaseFullPath(_backupPath, WhatsAppDataBaseType.Account);
+            var accountXml = "";
+            if (new FileInfo(accountPath).Exists)
             {
-                txt = File.ReadAllText(nametxt);
+                accountXml = File.ReadAllText(accountPath);
             }
             // Reads the own number from the account preferences XML by regex. If the file is
             // missing or the tag is absent, a fixed placeholder account is used so From/To fields
             // are never null for own messages.
-            var match = Regex.Match(txt, "<string name=\"registration_jid\">(.*?)</string>");
+            var match = Regex.Match(accountXml, "<string name=\"registration_jid\">(.*?)</string>");
             if (match.Success)
             {
                 myAccount = match.Groups[1].Value + "@s.whatsapp.net";
@@ -100,12 +100,12 @@ namespace calriVio.Service.WhatsApp.Merge
             }
 
             var deleteCalllogs = AnalysisDeleteCallLog();
-            var keyValuePairs = calls.ToDictionary(p => p.call_id);
-            foreach (var hideCalllog in deleteCalllogs)
+            var liveCallsById = calls.ToDictionary(p => p.call_id);
+            foreach (var deletedCall in deleteCalllogs)
             {
-                if (!keyValuePairs.ContainsKey(hideCalllog.call_id))
+                if (!liveCallsById.ContainsKey(deletedCall.call_id))
                 {
-                    calls.Add(hideCalllog);
+                    calls.Add(deletedCall);
                 }
             }
 
@@ -281,9 +281,9 @@ namespace calriVio.Service.WhatsApp.Merge
 
             // First throws when the chat's jid is not in dbJids; GetWAChats calls this with no
             // try/catch.
-            var gids = dbJids.First(jid => jid.raw_string == chat.ChatAccount)._id;
-            var x = _whatsAppDb.GetGroup_Participant_Users(gids);
-            x.ForEach(p =>
+            var groupJidRowId = dbJids.First(jid => jid.raw_string == chat.ChatAccount)._id;
+            var participants = _whatsAppDb.GetGroup_Participant_Users(groupJidRowId);
+            participants.ForEach(p =>
             {
                 var member = new WAGroupMember();
                 member.IsActive = chat.Archived;
@@ -328,7 +328,7 @@ namespace calriVio.Service.WhatsApp.Merge
                     message.IsDeleted = ms.IsDeleteData;
                     // Value throws on a null status or receipt_server_timestamp on this path;
                     // GetValueOrDefault is only used for the timestamps.
-                    message.Status = (int)ms.status.Value;
+                    message.Status = ms.status.Value;
                     message.FromMe = ms.key_from_me;
                     message.StanzaID = ms.key_id;
                     message.Sort = sort;
@@ -673,17 +673,17 @@ namespace calriVio.Service.WhatsApp.Merge
                     }
                     else if (ms.message_type == 5 || ms.message_type == 16)
                     {
-                        var media2 = new WAMedia();
-                        media2.IsDeleted = ms.IsDeleteData;
+                        var locationMedia = new WAMedia();
+                        locationMedia.IsDeleted = ms.IsDeleteData;
                         var location = waMessageLocation.FirstOrDefault(location => location.message_row_id == ms._id);
                         if (location != null)
                         {
                             message.AndroidLocationData = location;
-                            media2.Latitude = location.latitude.GetValueOrDefault();
-                            media2.Longitude = location.longitude.GetValueOrDefault();
+                            locationMedia.Latitude = location.latitude.GetValueOrDefault();
+                            locationMedia.Longitude = location.longitude.GetValueOrDefault();
                         }
 
-                        message.Media = media2;
+                        message.Media = locationMedia;
                         message.Text = ms.text_data;
                     }
                     else
@@ -739,15 +739,15 @@ namespace calriVio.Service.WhatsApp.Merge
             waMedia.MediaHash = media.file_hash;
             var mediaRoot = CreateFolder(_backupPath, "Media");
             // Substring throws when media_job_uuid has fewer than two characters or is null.
-            var scamdir = System.IO.Path.Combine(mediaRoot, ms.key_remote_jid, media.media_job_uuid.Substring(0, 1), media.media_job_uuid.Substring(1, 1));
+            var targetFolder = System.IO.Path.Combine(mediaRoot, ms.key_remote_jid, media.media_job_uuid.Substring(0, 1), media.media_job_uuid.Substring(1, 1));
             var fileName = media.media_job_uuid + TryGetExtension(media.file_path);
-            var target = System.IO.Path.Combine(scamdir, fileName);
+            var target = System.IO.Path.Combine(targetFolder, fileName);
 
             // Both the folder and the file must stay under the Media root, because jid and uuid
             // come from the database and could contain path segments.
-            if (IsPathInsideFolder(mediaRoot, scamdir) && IsPathInsideFolder(mediaRoot, target))
+            if (IsPathInsideFolder(mediaRoot, targetFolder) && IsPathInsideFolder(mediaRoot, target))
             {
-                CreateFolder(scamdir, "");
+                CreateFolder(targetFolder, "");
 
                 if (media.file_path != null)
                 {
@@ -959,10 +959,10 @@ namespace calriVio.Service.WhatsApp.Merge
                 {
                     if (ms.text_data == null && waMessageVCard.First(vcard => vcard.message_row_id == ms._id).vcard != null)
                     {
-                        var v = waMessageVCard.First(vcard => vcard.message_row_id == ms._id).vcard;
+                        var cardText = waMessageVCard.First(vcard => vcard.message_row_id == ms._id).vcard;
                         // Writes the recovered name back into the message row, so later reads of
                         // text_data see it too.
-                        ms.text_data = v.Split('\n').FirstOrDefault(v1 => v1.StartsWith("FN:"));
+                        ms.text_data = cardText.Split('\n').FirstOrDefault(line => line.StartsWith("FN:"));
                         if (ms.text_data != null)
                         {
                             ms.text_data = ms.text_data.Substring(3);
@@ -972,26 +972,26 @@ namespace calriVio.Service.WhatsApp.Merge
 
                     return new string[] { ms.text_data, waMessageVCard.First(vcard => vcard.message_row_id == ms._id).vcard };
                 }
-                var split1 = "_$!<VCard-Separator>!$_";
-                var split2 = "_$!<Name-Separator>!$_";
+                var cardSeparator = "_$!<VCard-Separator>!$_";
+                var nameSeparator = "_$!<Name-Separator>!$_";
                 var cards = waMessageVCard.FindAll(vcard => vcard.message_row_id == ms._id);
-                var s = ms.text_data;
-                if (s == null)
+                var names = ms.text_data;
+                if (names == null)
                 {
-                    s = "";
+                    names = "";
                 }
                 string vcard = null;
                 foreach (var card in cards)
                 {
                     // A row with a null vcard makes the StringReader constructor throw.
-                    var a = new vCard(new StringReader(card.vcard));
-                    if (!string.IsNullOrEmpty(a.FormattedName))
+                    var parsedCard = new vCard(new StringReader(card.vcard));
+                    if (!string.IsNullOrEmpty(parsedCard.FormattedName))
                     {
-                        s += (split2 + a.FormattedName);
+                        names += (nameSeparator + parsedCard.FormattedName);
                     }
                     if (!string.IsNullOrEmpty(vcard))
                     {
-                        vcard = vcard + split1 + card.vcard;
+                        vcard = vcard + cardSeparator + card.vcard;
                     }
                     else
                     {
@@ -999,7 +999,7 @@ namespace calriVio.Service.WhatsApp.Merge
                     }
                 }
 
-                return new string[] { s, vcard };
+                return new string[] { names, vcard };
             }
 
             return null;
@@ -1017,21 +1017,21 @@ namespace calriVio.Service.WhatsApp.Merge
                 {
                     return new string[] { ms.media_name, ms.data };
                 }
-                var split1 = "_$!<VCard-Separator>!$_";
-                var split2 = "_$!<Name-Separator>!$_";
+                var cardSeparator = "_$!<VCard-Separator>!$_";
+                var nameSeparator = "_$!<Name-Separator>!$_";
                 var cards = GetContactList(ms.thumb_image);
-                var s = ms.media_name;
+                var names = ms.media_name;
                 string vcard = null;
                 foreach (var card in cards)
                 {
-                    var a = new vCard(new StringReader(card));
-                    if (!string.IsNullOrEmpty(a.FormattedName))
+                    var parsedCard = new vCard(new StringReader(card));
+                    if (!string.IsNullOrEmpty(parsedCard.FormattedName))
                     {
-                        s += (split2 + a.FormattedName);
+                        names += (nameSeparator + parsedCard.FormattedName);
                     }
                     if (!string.IsNullOrEmpty(vcard))
                     {
-                        vcard = vcard + split1 + card;
+                        vcard = vcard + cardSeparator + card;
                     }
                     else
                     {
@@ -1040,7 +1040,7 @@ namespace calriVio.Service.WhatsApp.Merge
 
                 }
 
-                return new string[] { s, vcard };
+                return new string[] { names, vcard };
             }
             return null;
         }
@@ -1059,9 +1059,9 @@ namespace calriVio.Service.WhatsApp.Merge
                 }
 
                 WAGroupInfo groupInfo = null;
-                var gids = dbJids.First(jid => jid.raw_string == chat.ChatAccount)._id;
-                var x = _whatsAppDb.GetGroup_Participant_Users(gids);
-                x.ForEach(p =>
+                var groupJidRowId = dbJids.First(jid => jid.raw_string == chat.ChatAccount)._id;
+                var participants = _whatsAppDb.GetGroup_Participant_Users(groupJidRowId);
+                participants.ForEach(p =>
                 {
                     if (p.rank != 2)
                     {
@@ -1145,11 +1145,11 @@ namespace calriVio.Service.WhatsApp.Merge
         {
             try
             {
-                // d1 has unspecified kind and the input is UtcNow, so the difference is true epoch
-                // milliseconds.
-                DateTime d1 = new DateTime(1970, 1, 1, 0, 0, 0);
-                System.TimeSpan tsp = createTime - d1;
-                return (long)tsp.TotalMilliseconds;
+                // epoch has unspecified kind and the input is UtcNow, so the difference is true
+                // epoch milliseconds.
+                DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0);
+                System.TimeSpan elapsed = createTime - epoch;
+                return (long)elapsed.TotalMilliseconds;
             }
             catch (Exception ex)
             {
@@ -1340,10 +1340,7 @@ namespace calriVio.Service.WhatsApp.Merge
                 return null;
             }
 
-            var pj = new calriVio.Service.WhatsApp.JavaBeanParse.ParseJavaBean(thumb_image);
-            var pjr = pj.execute();
-
-            return pjr.data as byte[];
+            return new calriVio.Service.WhatsApp.JavaBeanParse.ParseJavaBean(thumb_image).execute().data as byte[];
         }
 
         protected List<string> GetContactList(byte[] thumb_image)
@@ -1353,10 +1350,7 @@ namespace calriVio.Service.WhatsApp.Merge
                 return null;
             }
 
-            var pj = new calriVio.Service.WhatsApp.JavaBeanParse.ParseJavaBean(thumb_image);
-            var pjr = pj.execute();
-
-            return pjr.data as List<string>;
+            return new calriVio.Service.WhatsApp.JavaBeanParse.ParseJavaBean(thumb_image).execute().data as List<string>;
         }
 
         string outputDeletePath;
@@ -1373,14 +1367,14 @@ namespace calriVio.Service.WhatsApp.Merge
             // analysis.
             outputDeletePath = Path.Combine(ApplicationTool.GetApplicationCachePath(), Guid.NewGuid().ToString());
             Directory.CreateDirectory(outputDeletePath);
-            string backupPath = WhatsAppBackupNameConfig.GetDataBaseFullPath(this._backupPath, WhatsAppDataBaseType.Message);
+            string databasePath = WhatsAppBackupNameConfig.GetDataBaseFullPath(this._backupPath, WhatsAppDataBaseType.Message);
             var outputPath = Path.Combine(cachePath, Guid.NewGuid().ToString());
-            var x = CopyFile(backupPath, outputPath);
+            var databaseCopy = CopyFile(databasePath, outputPath);
             // The WAL and SHM files must sit next to the copied .db under the same base name;
             // otherwise SQLite ignores rows that were not yet checkpointed. Replace(".db", ...)
             // changes every ".db" in the full path, not just the extension.
-            CopyFile(backupPath.Replace(".db", ".db-wal"), outputPath);
-            CopyFile(backupPath.Replace(".db", ".db-shm"), outputPath);
+            CopyFile(databasePath.Replace(".db", ".db-wal"), outputPath);
+            CopyFile(databasePath.Replace(".db", ".db-shm"), outputPath);
             if (_isAnalysisDeleteData)
             {
                 Trace.TraceInformation("analysis delete data: " + this._backupPath);
@@ -1404,7 +1398,7 @@ namespace calriVio.Service.WhatsApp.Merge
                         // Argument order is the jar, then the copied database, then the output
                         // folder, each in quotes so paths with spaces pass as single arguments.
                         var commandStr = @"-jar """ + fqjarPath +
-                                         @""" """ + x + @""" """ + outputDeletePath + "\"";
+                                         @""" """ + databaseCopy + @""" """ + outputDeletePath + "\"";
 
                         try
                         {
@@ -1430,7 +1424,7 @@ namespace calriVio.Service.WhatsApp.Merge
 
             // Opens the copy path returned by CopyFile, which is "" when the message database is
             // missing.
-            _whatsAppDb = new AndroidWhatsApp2022Db(x);
+            _whatsAppDb = new AndroidWhatsApp2022Db(databaseCopy);
         }
 
         string CopyFile(string source, string targetDirectory)
@@ -1664,7 +1658,7 @@ namespace calriVio.Service.WhatsApp.Merge
                 }
                 var call = new WACall()
                 {
-                    BytesReceived = (double)item.bytes_transferred.GetValueOrDefault(),
+                    BytesReceived = item.bytes_transferred.GetValueOrDefault(),
                     CallDate = SqlFunc.ToDouble(item.timestamp.GetValueOrDefault()),
                     Duration = SqlFunc.ToDouble(item.duration.GetValueOrDefault()),
                     CallResult = item.call_result.GetValueOrDefault(),
@@ -1689,7 +1683,7 @@ namespace calriVio.Service.WhatsApp.Merge
         /// </summary>
         List<T> CreateObject<T>() where T : class
         {
-            List<T> obj = new List<T>();
+            List<T> objects = new List<T>();
             var type = typeof(T);
 
             var sourecs = AnalysisText(type.Name + ".csv", 5);
@@ -1713,60 +1707,60 @@ namespace calriVio.Service.WhatsApp.Merge
 
             if (sourecs.Count == 0)
             {
-                return obj;
+                return objects;
             }
 
             try
             {
                 var properties = type.GetProperties();
                 // The row count comes from the first column's list alone. If another column list
-                // is shorter, v[i] throws, the catch below ends the loop, and only the objects
+                // is shorter, column[i] throws, the catch below ends the loop, and only the objects
                 // built so far are returned.
                 for (int i = 0; i < sourecs.First().Value.Count; i++)
                 {
-                    var t = type.Assembly.CreateInstance(type.FullName);
+                    var instance = type.Assembly.CreateInstance(type.FullName);
                     foreach (var item in properties)
                     {
-                        if (sourecs.TryGetValue(item.Name, out var v))
+                        if (sourecs.TryGetValue(item.Name, out var column))
                         {
-                            var s = v[i]?.ToString();
+                            var text = column[i]?.ToString();
                             // Empty cells and the literal text "null" leave the property at its
                             // default, so a nullable property stays null and an int stays 0.
-                            if (!string.IsNullOrEmpty(s) && s != "null")
+                            if (!string.IsNullOrEmpty(text) && text != "null")
                             {
-                                var pt = item.PropertyType;
+                                var propertyType = item.PropertyType;
                                 // Nullable properties are converted to their underlying type,
                                 // because Convert.ChangeType cannot target Nullable<T> directly.
                                 if (item.PropertyType.Name.Equals("Nullable`1"))
                                 {
-                                    pt = item.PropertyType.GenericTypeArguments[0];
+                                    propertyType = item.PropertyType.GenericTypeArguments[0];
                                 }
-                                if (pt == typeof(byte[]))
+                                if (propertyType == typeof(byte[]))
                                 {
                                     // Binary columns are only set when written as "blob:" followed
                                     // by Base64; any other text leaves the byte array null.
-                                    if (s.StartsWith("blob:"))
+                                    if (text.StartsWith("blob:"))
                                     {
-                                        var b = Convert.FromBase64String(s.Replace("blob:", ""));
-                                        item.SetValue(t, b);
+                                        var bytes = Convert.FromBase64String(text.Replace("blob:", ""));
+                                        item.SetValue(instance, bytes);
                                     }
 
                                 }
-                                else if (pt == typeof(bool))
+                                else if (propertyType == typeof(bool))
                                 {
                                     // SQLite keeps booleans as 0 and 1.
-                                    bool b;
-                                    if (bool.TryParse(s, out b) || s == "0" || s == "1")
+                                    bool boolValue;
+                                    if (bool.TryParse(text, out boolValue) || text == "0" || text == "1")
                                     {
-                                        item.SetValue(t, b || s == "1");
+                                        item.SetValue(instance, boolValue || text == "1");
                                     }
                                 }
-                                else if (pt == typeof(int))
+                                else if (propertyType == typeof(int))
                                 {
-                                    int b;
-                                    if (int.TryParse(s, out b))
+                                    int intValue;
+                                    if (int.TryParse(text, out intValue))
                                     {
-                                        item.SetValue(t, b);
+                                        item.SetValue(instance, intValue);
                                     }
                                 }
                                 else
@@ -1774,12 +1768,12 @@ namespace calriVio.Service.WhatsApp.Merge
                                     // Other types go through Convert.ChangeType with the current
                                     // culture, so a value that does not parse throws and stops the
                                     // whole import for this type at the current row.
-                                    item.SetValue(t, Convert.ChangeType(s, pt));
+                                    item.SetValue(instance, Convert.ChangeType(text, propertyType));
                                 }
                             }
                         }
                     }
-                    obj.Add((T)t);
+                    objects.Add((T)instance);
                 }
             }
             catch (Exception ex)
@@ -1787,8 +1781,8 @@ namespace calriVio.Service.WhatsApp.Merge
                 Trace.TraceWarning($"create instance \"{type.Name}\" ex:" + ex.Message);
             }
 
-            Trace.TraceInformation($"create delete <{type.Name}> count: {obj.Count}");
-            return obj;
+            Trace.TraceInformation($"create delete <{type.Name}> count: {objects.Count}");
+            return objects;
         }
 
         /// <summary>
@@ -1799,10 +1793,10 @@ namespace calriVio.Service.WhatsApp.Merge
             var dict = new Dictionary<string, List<string>>();
             try
             {
-                var wal = Path.Combine(outputDeletePath, fileName);
-                if (File.Exists(wal))
+                var csvPath = Path.Combine(outputDeletePath, fileName);
+                if (File.Exists(csvPath))
                 {
-                    var lines = File.ReadAllLines(wal);
+                    var lines = File.ReadAllLines(csvPath);
                     if (lines.Length > 1)
                     {
                         // Plain comma split with no quoting rules; this works because every value
