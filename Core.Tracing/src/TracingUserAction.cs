@@ -51,7 +51,7 @@ namespace Core.Tracing
 
         public void SubmitAction(EventCategory category, string action, string label)
         {
-            string query = "ec=" + Uri.EscapeDataString(category.ToString()) + "&ea=" + Uri.EscapeDataString(action.ToString()) + "&el=" + Uri.EscapeDataString(label ?? string.Empty);
+            string query = "ec=" + Uri.EscapeDataString(category.ToString()) + "&ea=" + Uri.EscapeDataString(action) + "&el=" + Uri.EscapeDataString(label ?? string.Empty);
             string text = DateTime.Now.ToString("HH:mm:ss") + " Category:" + category + " Action:" + action + " Label:" + label + "\r\n";
             SubmitEvent?.Invoke(text);
             TestAction?.Invoke(query);
