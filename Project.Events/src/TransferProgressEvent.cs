@@ -19,14 +19,14 @@ namespace Project.Events
         /// </summary>
         public delegate void TransferProgressValueHandle(string msg, double progress);
 
-        public delegate void TransferCompleteHandle(bool msg);
+        public delegate void TransferCompleteHandle(bool isSuccess);
 
         /// <summary>
         /// The bool reports success; the service object comes with the result.
         /// </summary>
-        public delegate void LoginGoogleAndroidResultHandle(bool msg, GoogleMobileService googleMobileService);
+        public delegate void LoginGoogleAndroidResultHandle(bool isSuccess, GoogleMobileService googleMobileService);
 
-        public delegate void LoginGoogleResultHandle(bool msg, CloudLoginInfoModel cloudLoginInfoModel);
+        public delegate void LoginGoogleResultHandle(bool isSuccess, CloudLoginInfoModel cloudLoginInfoModel);
 
         /// <summary>
         /// Passes a URL for the user to finish two-step sign-in.
