@@ -145,11 +145,11 @@ namespace Project.Shell.ViewModel.Window
             }, "Install", e => { DownloadFailed(); });
         }
 
-        private void DownloadProgress(double arg1, long arg2, double arg3, string arg4)
+        private void DownloadProgress(double percent, long sizeInKiB, double speedInKiBPerSecond, string taskId)
         {
-            arg1 = Math.Round(arg1, 2);
-            UpdateProgress = arg1;
-            DownloadText = string.Format(ResourceManager.GetResourceValue("MSG_App_Downloading"), arg1.ToString("0.00"));
+            percent = Math.Round(percent, 2);
+            UpdateProgress = percent;
+            DownloadText = string.Format(ResourceManager.GetResourceValue("MSG_App_Downloading"), percent.ToString("0.00"));
         }
 
         private void _downloder_DownloadingCallback(object sender, DownloadingInfoEventArgs e)
