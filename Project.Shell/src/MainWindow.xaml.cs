@@ -48,9 +48,9 @@ namespace Project.Shell
 
         #region Methods
 
-        private void OnGetSupportPosition(Action<Func<Rect>> obj)
+        private void OnGetSupportPosition(Action<Func<Rect>> callback)
         {
-            obj.Invoke(() =>
+            callback.Invoke(() =>
             {
                 var pos = SupportPanel.TranslatePoint(new Point(), this);
                 if (this.FlowDirection == FlowDirection.LeftToRight)

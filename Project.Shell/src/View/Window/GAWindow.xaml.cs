@@ -25,12 +25,12 @@ namespace Project.Shell.View.Window
             TracingUserAction.Instance.SubmitEvent += Instance_SubmitEvent;
         }
 
-        private void Instance_SubmitEvent(string obj)
+        private void Instance_SubmitEvent(string text)
         {
             FunctionInvoke.InvokeByMainThread(() =>
             {
                 sb.Clear();
-                sb.Append(obj);
+                sb.Append(text);
                 sb.Append(GA.Text);
                 GA.Text = sb.ToString();
             });

@@ -254,7 +254,7 @@ namespace Project.Shell.ViewModel.AndroidGuide
             base.DialogClosed();
         }
 
-        private void Instance_DeviceDisconnectedEvent(AdbDevice obj)
+        private void Instance_DeviceDisconnectedEvent(AdbDevice device)
         {
             CloseDialog(false);
         }
@@ -340,16 +340,16 @@ namespace Project.Shell.ViewModel.AndroidGuide
             return product;
         }
 
-        private void Product_CheckChangedEvent(Module.Base.Model.SelectionChagedArg obj)
+        private void Product_CheckChangedEvent(Module.Base.Model.SelectionChagedArg args)
         {
-            if (obj.Data.IsChecked == true)
+            if (args.Data.IsChecked == true)
             {
-                SelectedProduct = (DeviceProduct)obj.Data;
+                SelectedProduct = (DeviceProduct)args.Data;
                 IsOnlyOneItem = SelectedProduct.GuideSteps.Count <= 4;
             }
         }
 
-        private void OnClickBrand(object obj)
+        private void OnClickBrand(object brand)
         {
             SelectedBrand?.BrandTypes.ForEach(p =>
             {
@@ -357,7 +357,7 @@ namespace Project.Shell.ViewModel.AndroidGuide
             });
 
             IsSelectedBrand = true;
-            SelectedBrand = obj as DeviceBrand;
+            SelectedBrand = brand as DeviceBrand;
             if (SelectedBrand != null)
             {
                 IsShowSelectionLine = SelectedBrand.BrandTypes.Count > 1;

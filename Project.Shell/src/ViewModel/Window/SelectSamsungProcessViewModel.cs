@@ -12,9 +12,9 @@ namespace Project.Shell.ViewModel.Window
             CommandClick = new DelegateCommand<object>(OnClick);
         }
 
-        private void OnClick(object obj)
+        private void OnClick(object parameter)
         {
-            base.CloseDialog(true, obj.ToString() == "true");
+            base.CloseDialog(true, parameter.ToString() == "true");
         }
     }
 }
