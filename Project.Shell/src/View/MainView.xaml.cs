@@ -192,9 +192,9 @@ namespace Project.Shell.View
             }
             if (float_Icon != null)
             {
-                SolidColorBrush brush = ResourceManager.GetBrushValue("Brush_Background_ModuleEntry_Hover") as SolidColorBrush;
-                SolidColorBrush _brush = ResourceManager.GetBrushValue("Brush_Background_New_Label") as SolidColorBrush;
-                CreateColorAnimation(float_Icon, brush.Color, _brush.Color);
+                SolidColorBrush hoverBrush = ResourceManager.GetBrushValue("Brush_Background_ModuleEntry_Hover") as SolidColorBrush;
+                SolidColorBrush labelBrush = ResourceManager.GetBrushValue("Brush_Background_New_Label") as SolidColorBrush;
+                CreateColorAnimation(float_Icon, hoverBrush.Color, labelBrush.Color);
                 LabelAnimation(float_Icon, 1);
             }
         }
@@ -221,9 +221,9 @@ namespace Project.Shell.View
             }
             if (float_Icon != null)
             {
-                SolidColorBrush _brush = ResourceManager.GetBrushValue("Brush_Foreground_White") as SolidColorBrush;
-                SolidColorBrush brush = ResourceManager.GetBrushValue("Brush_Background_ModuleEntry_Hover") as SolidColorBrush;
-                CreateColorAnimation(float_Icon, _brush.Color, brush.Color);
+                SolidColorBrush whiteBrush = ResourceManager.GetBrushValue("Brush_Foreground_White") as SolidColorBrush;
+                SolidColorBrush hoverBrush = ResourceManager.GetBrushValue("Brush_Background_ModuleEntry_Hover") as SolidColorBrush;
+                CreateColorAnimation(float_Icon, whiteBrush.Color, hoverBrush.Color);
                 if (toStatus == ButtonStatus.NarrowHeight)
                     LabelAnimation(float_Icon, 0.82);
                 else

@@ -39,11 +39,11 @@ namespace Project.Shell.ViewModel.Window
             LanguageSwitchTool.Instance.languageList.OrderBy(p => p.LIndex).ToList().ForEach(p => DataList.Add(new Language(p)));
             var languageKey = ConfigTool.Instance.GetValueOfSecondNode<string>
                 (CRootKey.SystemConfig_CommonSetting, CSecondNodeKey.LanguageSetting_default);
-            var temp = DataList.FirstOrDefault(p => p.languageModel.LKey == languageKey);
-            SelectLanguage = temp;
-            if (temp != null)
+            var savedLanguage = DataList.FirstOrDefault(p => p.languageModel.LKey == languageKey);
+            SelectLanguage = savedLanguage;
+            if (savedLanguage != null)
             {
-                temp.IsSelected = true;
+                savedLanguage.IsSelected = true;
             }
         }
 
