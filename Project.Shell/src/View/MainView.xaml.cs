@@ -284,22 +284,20 @@ namespace Project.Shell.View
 
         private EasingDoubleKeyFrame CreateKeyFarms(double time, double toValue)
         {
-            EasingDoubleKeyFrame _easing = new EasingDoubleKeyFrame()
+            return new EasingDoubleKeyFrame()
             {
                 KeyTime = TimeSpan.FromSeconds(time),
                 Value = toValue,
                 EasingFunction = GetEasingFunction()
             };
-            return _easing;
         }
 
         private EasingFunctionBase GetEasingFunction()
         {
-            SineEase _ease = new SineEase()
+            return new SineEase()
             {
                 EasingMode = EasingMode.EaseInOut
             };
-            return _ease;
         }
 
         #endregion

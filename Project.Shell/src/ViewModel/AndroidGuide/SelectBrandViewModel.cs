@@ -294,8 +294,7 @@ namespace Project.Shell.ViewModel.AndroidGuide
                         var xiaomiMore = CreateProduct(brandType, GetResourceValue("More"), "", true);
                         xiaomiMore.DefaultClickUrl = GetResourceValue("URL_ConnectTip");
                         xiaomiMore.DefaultImage = GetImageSourceValue($"IMG_ConnectionGuide_Xiaomi_More");
-                        var XiaomiTip = GetResourceValue("MIMU_Title");
-                        xiaomiMore.DefaultTip = UITool.CreateClickTextBlock(XiaomiTip, GetBrushValue("Brush_Foreground_Explian"), GetResourceValue("MIMU_Tip"), GetResourceValue("MIMU_Tip"),
+                        xiaomiMore.DefaultTip = UITool.CreateClickTextBlock(GetResourceValue("MIMU_Title"), GetBrushValue("Brush_Foreground_Explian"), GetResourceValue("MIMU_Tip"), GetResourceValue("MIMU_Tip"),
                             new DelegateCommand(() => { WebTool.OpenWebPage(GetResourceValue("URL_ConnectTip")); }), "StyleFontButton");
                         brand.BrandTypes.Add(xiaomiMore);
                         break;
@@ -307,8 +306,7 @@ namespace Project.Shell.ViewModel.AndroidGuide
 
                         var defaultAndroid = CreateProduct(brandType, GetResourceValue("Android_below5"), "", true);
                         defaultAndroid.DefaultImage = GetImageSourceValue($"IMG_ConnectionGuide_Android_More");
-                        var AndroidTip = GetResourceValue("ContactUs_Tip");
-                        defaultAndroid.DefaultTip = UITool.CreateClickTextBlock(AndroidTip, GetBrushValue("Brush_Foreground_Explian"), GetResourceValue("ContactUs_ButtonTip"), GetResourceValue("ContactUs_ButtonTip"),
+                        defaultAndroid.DefaultTip = UITool.CreateClickTextBlock(GetResourceValue("ContactUs_Tip"), GetBrushValue("Brush_Foreground_Explian"), GetResourceValue("ContactUs_ButtonTip"), GetResourceValue("ContactUs_ButtonTip"),
                             new DelegateCommand(() =>
                             {
                                 GetEvent<EventOpenSupportWindow>().Publish(new OpenSupportWindowParameter());
