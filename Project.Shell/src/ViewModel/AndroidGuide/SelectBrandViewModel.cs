@@ -1,5 +1,3 @@
-using Enumerable = System.Linq.Enumerable;
-
 namespace Project.Shell.ViewModel.AndroidGuide
 {
     using Module.Base.ViewModel.DialogWindow;
