@@ -1,5 +1,3 @@
-using Enumerable = System.Linq.Enumerable;
-
 namespace Project.Shell.ViewModel.AndroidGuide
 {
     using Module.Base.ViewModel.DialogWindow;
@@ -254,7 +252,7 @@ namespace Project.Shell.ViewModel.AndroidGuide
             base.DialogClosed();
         }
 
-        private void Instance_DeviceDisconnectedEvent(AdbDevice obj)
+        private void Instance_DeviceDisconnectedEvent(AdbDevice device)
         {
             CloseDialog(false);
         }
@@ -294,8 +292,7 @@ namespace Project.Shell.ViewModel.AndroidGuide
                         var xiaomiMore = CreateProduct(brandType, GetResourceValue("More"), "", true);
                         xiaomiMore.DefaultClickUrl = GetResourceValue("URL_ConnectTip");
                         xiaomiMore.DefaultImage = GetImageSourceValue($"IMG_ConnectionGuide_Xiaomi_More");
-                        var XiaomiTip = GetResourceValue("MIMU_Title");
-                        xiaomiMore.DefaultTip = UITool.CreateClickTextBlock(XiaomiTip, GetBrushValue("Brush_Foreground_Explian"), GetResourceValue("MIMU_Tip"), GetResourceValue("MIMU_Tip"),
+                        xiaomiMore.DefaultTip = UITool.CreateClickTextBlock(GetResourceValue("MIMU_Title"), GetBrushValue("Brush_Foreground_Explian"), GetResourceValue("MIMU_Tip"), GetResourceValue("MIMU_Tip"),
                             new DelegateCommand(() => { WebTool.OpenWebPage(GetResourceValue("URL_ConnectTip")); }), "StyleFontButton");
                         brand.BrandTypes.Add(xiaomiMore);
                         break;
@@ -307,8 +304,7 @@ namespace Project.Shell.ViewModel.AndroidGuide
 
                         var defaultAndroid = CreateProduct(brandType, GetResourceValue("Android_below5"), "", true);
                         defaultAndroid.DefaultImage = GetImageSourceValue($"IMG_ConnectionGuide_Android_More");
-                        var AndroidTip = GetResourceValue("ContactUs_Tip");
-                        defaultAndroid.DefaultTip = UITool.CreateClickTextBlock(AndroidTip, GetBrushValue("Brush_Foreground_Explian"), GetResourceValue("ContactUs_ButtonTip"), GetResourceValue("ContactUs_ButtonTip"),
+                        defaultAndroid.DefaultTip = UITool.CreateClickTextBlock(GetResourceValue("ContactUs_Tip"), GetBrushValue("Brush_Foreground_Explian"), GetResourceValue("ContactUs_ButtonTip"), GetResourceValue("ContactUs_ButtonTip"),
                             new DelegateCommand(() =>
                             {
                                 GetEvent<EventOpenSupportWindow>().Publish(new OpenSupportWindowParameter());
@@ -340,16 +336,16 @@ namespace Project.Shell.ViewModel.AndroidGuide
             return product;
         }
 
-        private void Product_CheckChangedEvent(Module.Base.Model.SelectionChagedArg obj)
+        private void Product_CheckChangedEvent(Module.Base.Model.SelectionChagedArg args)
         {
-            if (obj.Data.IsChecked == true)
+            if (args.Data.IsChecked == true)
             {
-                SelectedProduct = (DeviceProduct)obj.Data;
+                SelectedProduct = (DeviceProduct)args.Data;
                 IsOnlyOneItem = SelectedProduct.GuideSteps.Count <= 4;
             }
         }
 
-        private void OnClickBrand(object obj)
+        private void OnClickBrand(object brand)
         {
             SelectedBrand?.BrandTypes.ForEach(p =>
             {
@@ -357,7 +353,7 @@ namespace Project.Shell.ViewModel.AndroidGuide
             });
 
             IsSelectedBrand = true;
-            SelectedBrand = obj as DeviceBrand;
+            SelectedBrand = brand as DeviceBrand;
             if (SelectedBrand != null)
             {
                 IsShowSelectionLine = SelectedBrand.BrandTypes.Count > 1;
