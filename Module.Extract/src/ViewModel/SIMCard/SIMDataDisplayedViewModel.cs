@@ -72,7 +72,7 @@ namespace Module.Extract.ViewModel.SIMCard
             base.OnNavigatedFrom(navigationContext);
             // Unsubscribes so a page navigated away from does not react to disconnects; paired
             // with the += below.
-            AndroidConnect.Instance.DeviceDisconnectedEvent -= Instance_DeviceConnectedEvent;
+            AndroidConnect.Instance.DeviceDisconnectedEvent -= Instance_DeviceDisconnectedEvent;
         }
 
         public override void OnNavigatedToNew(Prism.Regions.NavigationContext navigationContext)
@@ -96,13 +96,13 @@ namespace Module.Extract.ViewModel.SIMCard
             }
             // Subscribed on every visit and removed in OnNavigatedFrom, so handlers do not
             // accumulate.
-            AndroidConnect.Instance.DeviceDisconnectedEvent += Instance_DeviceConnectedEvent;
+            AndroidConnect.Instance.DeviceDisconnectedEvent += Instance_DeviceDisconnectedEvent;
         }
 
-        private void Instance_DeviceConnectedEvent(AdbDevice obj)
+        private void Instance_DeviceDisconnectedEvent(AdbDevice device)
         {
-            var device = (ModuleParameter as ExtractModuleParameter).sIMParameter.DeviceNumber;
-            if (obj.SerialNumber.Equals(device,StringComparison.CurrentCultureIgnoreCase))
+            var serialNumber = (ModuleParameter as ExtractModuleParameter).sIMParameter.DeviceNumber;
+            if (device.SerialNumber.Equals(serialNumber,StringComparison.CurrentCultureIgnoreCase))
             {
                 RequestNavigate(global::Module.Extract.Model.RegionNames.ExtractSwitchFunction, NavigationName.DisLaunchDevice_Connect_WithOutData);
             }
