@@ -51,19 +51,19 @@ namespace Module.Extract.ViewModel.SIMCard
             _export.StartExport();
         }
 
-        private void _export_ExportItemNameEvent(string obj)
+        private void _export_ExportItemNameEvent(string itemName)
         {
-            TransmissionTip = obj;
+            TransmissionTip = itemName;
         }
 
-        private void _export_ExportProgressChangedEvent(double obj)
+        private void _export_ExportProgressChangedEvent(double progress)
         {
-            TransmissionProgress = obj;
+            TransmissionProgress = progress;
         }
 
-        private void _export_ExportFinishedEvent(bool obj)
+        private void _export_ExportFinishedEvent(bool isSuccess)
         {
-            ModuleParameter.IsTransferSuccess = obj;
+            ModuleParameter.IsTransferSuccess = isSuccess;
             // Passes the whole module parameter, including IsTransferSuccess, to the completion
             // page.
             AddNavigateParameter(NavigationParameter.SimpleExportItemsInfoKey, ModuleParameter);

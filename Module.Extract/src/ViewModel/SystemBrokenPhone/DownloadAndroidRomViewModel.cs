@@ -242,13 +242,13 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             TransmissionProgressTip = GetResourceValue("Repair_Download_Rom_Progress").Format(TransmissionProgress.ToString("0.00"));
         }
 
-        private void _samsungService_ErrorEvent(RomGetError obj)
+        private void _samsungService_ErrorEvent(RomGetError error)
         {
-            Trace.TraceWarning($"Get rom error:{obj}");
+            Trace.TraceWarning($"Get rom error:{error}");
             _romGetError = true;
 
             // Only a network failure shows a dialog; other errors are only logged and marked.
-            if (obj != RomGetError.InternetAccessFailed)
+            if (error != RomGetError.InternetAccessFailed)
             {
                 return;
             }
@@ -256,18 +256,18 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                  ConfirmWindowButtonType.Ok);
         }
 
-        private void _samsungService_ProgressEvent(PrepareRomStep step, long arg1, long arg2)
+        private void _samsungService_ProgressEvent(PrepareRomStep step, long done, long total)
         {
             IsWaittingAnimation = false;
             // Rom info lookup fills 0-90% and the second step fills 90-100%. For example, 50 of
             // 200 in the first step gives 22.5, and 50 of 200 in the second gives 92.5.
             TransmissionProgress = step == PrepareRomStep.GetRomInfo
-                                ? 90.0 * arg1 / arg2
-                                : 90 + 10.0 * arg1 / arg2;
-            string sumFileSize = UnitTool.GetFileSizeString(arg2);
-            // The downloaded size is estimated from the overall percent, not from arg1. For
+                                ? 90.0 * done / total
+                                : 90 + 10.0 * done / total;
+            string sumFileSize = UnitTool.GetFileSizeString(total);
+            // The downloaded size is estimated from the overall percent, not from the bytes done. For
             // example, 22.5% of 200 MB is shown as 45 MB.
-            string currentFileSize = UnitTool.GetFileSizeString((long)(arg2 * TransmissionProgress / 100));
+            string currentFileSize = UnitTool.GetFileSizeString((long)(total * TransmissionProgress / 100));
             TransmissionProgressTip = GetResourceValue("Download_Rom_Progress").Format(currentFileSize, sumFileSize, TransmissionProgress.ToString("0.00"));
         }
 

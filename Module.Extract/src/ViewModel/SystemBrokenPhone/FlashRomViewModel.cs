@@ -36,7 +36,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             this._flashRomService = flashRomService;
         }
 
-        private void Instance_DeviceDisconnectedEvent(AdbDevice obj)
+        private void Instance_DeviceDisconnectedEvent(AdbDevice device)
         {
             this.OpenConfirmationWindow(GetResourceValue("Samsung_Usb_Disconnect_Tip"),
                ConfirmWindowButtonType.Ok);
@@ -102,10 +102,10 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
         #endregion
 
         #region transfer method
-        private void _flashRomService_CompleteEvent(bool obj)
+        private void _flashRomService_CompleteEvent(bool isSuccess)
         {
 
-            ModuleParameter.IsTransferSuccess = obj;
+            ModuleParameter.IsTransferSuccess = isSuccess;
             _flashRomService.Stop();
             RequestNavigate("Extract_SwitchFunction", NavigationName.FlashRomComplete);
             // Set after navigating so that a late disconnect event does not navigate a second
@@ -113,16 +113,16 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             _alreayJump = true;
         }
 
-        private void _flashRomService_ProgressEvent(FlashStep step, double arg2, double arg3)
+        private void _flashRomService_ProgressEvent(FlashStep step, double total, double current)
         {
             switch (step)
             {
                 case FlashStep.Check:
                     // The check step reports nothing until a total is known. The first real value
                     // ends the waiting animation.
-                    if (arg3 > 0)
+                    if (current > 0)
                     {
-                        UpdateProgress(0, 0.2, arg2, arg3);
+                        UpdateProgress(0, 0.2, total, current);
                         IsWaittingAnimation = false;
                         break;
                     }
@@ -132,13 +132,13 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                     }
                 case FlashStep.Verify:
                     // Overall progress: check, verify and send take 20% each, and flash takes 40%.
-                    UpdateProgress(20, 0.2, arg2, arg3);
+                    UpdateProgress(20, 0.2, total, current);
                     break;
                 case FlashStep.SendFiles:
-                    UpdateProgress(40, 0.2, arg2, arg3);
+                    UpdateProgress(40, 0.2, total, current);
                     break;
                 case FlashStep.Flash:
-                    UpdateProgress(60, 0.4, arg2, arg3);
+                    UpdateProgress(60, 0.4, total, current);
                     break;
                 default:
                     break;
@@ -146,16 +146,16 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
         }
 
         /// <summary>
-        /// Maps a step fraction into its range, base + arg3/arg2*100*rate. For example, Flash with
-        /// 50 of 100 gives 60 + 50*0.4 = 80. A zero arg2 is ignored to avoid dividing by zero.
+        /// Maps a step fraction into its range, base + current/total*100*rate. For example, Flash with
+        /// 50 of 100 gives 60 + 50*0.4 = 80. A zero total is ignored to avoid dividing by zero.
         /// </summary>
-        private void UpdateProgress(int step, double rate, double arg2, double arg3)
+        private void UpdateProgress(int step, double rate, double total, double current)
         {
-            if (arg2 == 0)
+            if (total == 0)
             {
                 return;
             }
-            TransmissionProgress = step + arg3 * 100.0 / arg2 * rate;
+            TransmissionProgress = step + current * 100.0 / total * rate;
             TransmissionProgressTip = GetResourceValue("Repair_Flash_Rom_Progress").Format(TransmissionProgress.ToString("0.00"));
         }
 

@@ -131,10 +131,10 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             RequestNavigate("Extract_MainView", NavigationName.ResultView);
         }
 
-        private void Instance_UsbDeviceDisconnectedEvent(Project.AndroidData.Connect.UsbDevice obj)
+        private void Instance_UsbDeviceDisconnectedEvent(Project.AndroidData.Connect.UsbDevice device)
         {
             // Only Samsung unplugs count; the brand compare ignores case.
-            if (!String.IsNullOrEmpty(obj.Brand) && obj.Brand.ToUpper() == "SAMSUNG")
+            if (!String.IsNullOrEmpty(device.Brand) && device.Brand.ToUpper() == "SAMSUNG")
             {
                 if (!jumpBack)
                 {
