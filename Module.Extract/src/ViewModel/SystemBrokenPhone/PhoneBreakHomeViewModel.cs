@@ -85,10 +85,10 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
         {
             // Ignores a second click while the firmware read is still running.
             if (isLoading) return;
-            ExtractModuleParameter tMode = ModuleParameter as ExtractModuleParameter;
+            ExtractModuleParameter extractParameter = ModuleParameter as ExtractModuleParameter;
             // Cleared first so a device from an earlier attempt never carries into this one; only
             // the connected branch sets it again.
-            tMode.adbDevice = null;
+            extractParameter.adbDevice = null;
             #region 引導流程統計
 
             StringBuilder sb = new StringBuilder();
@@ -139,7 +139,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                 // happens.
                 if (!CheckIsConnectedSignleAdbDevice())
                     return;
-                tMode.adbDevice = AndroidConnect.Instance.GetSamsungDevice;
+                extractParameter.adbDevice = AndroidConnect.Instance.GetSamsungDevice;
                 RequestNavigate("Extract_SwitchFunction", NavigationName.ExtractBrokenSelection);
             }
             else if (AndroidConnect.Instance.IsHasUsbSamsungDevice)
@@ -155,11 +155,11 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                 FunctionInvoke.InvokeByThread(delegate
                     {
 
-                        UsbDevice u = AndroidConnect.Instance.GetSamsungUsbDevice;
+                        UsbDevice usbDevice = AndroidConnect.Instance.GetSamsungUsbDevice;
 
                         // The driver is installed before the firmware read because that read goes
                         // through the USB device.
-                        Core.AndroidConnect.New.DeviceConnection.Instance.InstallSamsungDriver(u.VID, u.PID);
+                        Core.AndroidConnect.New.DeviceConnection.Instance.InstallSamsungDriver(usbDevice.VID, usbDevice.PID);
 
                         GetMTPRomInfo samsungRomService = new GetMTPRomInfo();
                         samRomModel = samsungRomService.GetSamsungRomModel(AndroidConnect.Instance.IsFlashMode());
@@ -183,9 +183,9 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                                 if (samRomModel != null)
                                 {
                                     // 获取ROM成功
-                                    tMode.usbDevice = AndroidConnect.Instance.GetSamsungUsbDevice;
-                                    tMode.phoneParameter.SamRomModel = samRomModel;
-                                    tMode.phoneParameter.CategoryRoot = categoryRoot;
+                                    extractParameter.usbDevice = AndroidConnect.Instance.GetSamsungUsbDevice;
+                                    extractParameter.phoneParameter.SamRomModel = samRomModel;
+                                    extractParameter.phoneParameter.CategoryRoot = categoryRoot;
                                     RequestNavigate("Extract_SwitchFunction", NavigationName.ExtractBrokenSelection);
                                 }
                                 else
