@@ -301,14 +301,14 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
         /// <summary>
         /// 只有当类目选定时，才能开始repair
         /// </summary>
-        /// <param name="obj"></param>
-        private void CategoryRoot_CheckChangedEvent(Module.Base.Model.SelectionChagedArg obj)
+        /// <param name="arg"></param>
+        private void CategoryRoot_CheckChangedEvent(Module.Base.Model.SelectionChagedArg arg)
         {
             // A null (partly checked) root counts as a selection, and only false turns Next off.
-            IsNextButtonEnabled = (obj.Data.IsChecked != false);
+            IsNextButtonEnabled = (arg.Data.IsChecked != false);
         }
 
-        private void OnCheckedChanged(Module.Base.Model.DataDisplayed.DataItemBase obj)
+        private void OnCheckedChanged(Module.Base.Model.DataDisplayed.DataItemBase item)
         {
             // Next stays on while at least one child is checked, which keeps the comma trimming in
             // OnCommandNext from failing.
