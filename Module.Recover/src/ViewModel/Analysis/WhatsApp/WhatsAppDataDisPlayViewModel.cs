@@ -145,24 +145,24 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
         /// <summary>
         /// 备份1个安卓的应用 完成事件。
         /// </summary>
-        /// <param name="arg1"></param>
-        /// <param name="arg2"></param>
-        private void BackupAndroidTarget_CompleteEvent(bool arg1, string arg2)
+        /// <param name="isSuccess"></param>
+        /// <param name="backupPath"></param>
+        private void BackupAndroidTarget_CompleteEvent(bool isSuccess, string backupPath)
         {
-            if (arg1)
+            if (isSuccess)
             {
-                SourcrPath = arg2;
+                SourcrPath = backupPath;
                 //加载分析过的数据
                 FunctionInvoke.InvokeByThread(() =>
                 {
                     // Runs on a worker thread. The analysed backup must be in detailModel before
                     // the message and call loaders run, because both return early while it is
                     // null.
-                    detailModel = _goolgeRetore.GetAndroidWhatsAppData(arg2, true);
+                    detailModel = _goolgeRetore.GetAndroidWhatsAppData(backupPath, true);
                     // Media is loaded first because LoadMediaFile clears the media category at
                     // once. Deleted media entries that LoadMessage later adds through
                     // CreateDeletedMedia therefore survive that clear.
-                    LoadMediaFile(arg2);
+                    LoadMediaFile(backupPath);
                     LoadMessage();
                     LoadCallLog();
                     // LoadDataFinished is also passed as the completion callback of the media
