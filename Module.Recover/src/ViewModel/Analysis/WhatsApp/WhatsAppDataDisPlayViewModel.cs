@@ -137,9 +137,8 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
         /// </summary>
         private void LoadData()
         {
-            RecoverModuleParameter recoverModuleParameter = (RecoverModuleParameter)ModuleParameter;
             //加载备份数据
-            BackupAndroidTarget_CompleteEvent(true, recoverModuleParameter.whatsAppRecoveryParameter.BackupPath);
+            BackupAndroidTarget_CompleteEvent(true, ((RecoverModuleParameter)ModuleParameter).whatsAppRecoveryParameter.BackupPath);
         }
 
         /// <summary>
@@ -759,8 +758,7 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
                     DialogParameters parameter = new DialogParameters();
                     parameter.Add(DialogWindowParameter.TransferData.ToString(), dic);
 
-                    DialogWindowName dialogWindowName = DialogWindowName.RecoverSwitch;
-                    DialogWindowResult dialogResult = OpenDialogWindowNew(dialogWindowName, parameter);
+                    DialogWindowResult dialogResult = OpenDialogWindowNew(DialogWindowName.RecoverSwitch, parameter);
                     if (dialogResult.Result)
                     {
                         if (dic.ContainsKey(DataCategory.Message))
@@ -849,8 +847,7 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
                     {
                         DialogParameters parameterDialog = new DialogParameters();
                         parameterDialog.Add(DialogWindowParameter.CurrentDevice.ToString(), recoverModuleParameter.whatsAppRecoveryParameter._currentDevice);
-                        DialogWindowName dialogWindowName = DialogWindowName.RecoverDeviceHint;
-                        DialogWindowResult dialogResult = OpenDialogWindowNew(dialogWindowName, parameterDialog);
+                        DialogWindowResult dialogResult = OpenDialogWindowNew(DialogWindowName.RecoverDeviceHint, parameterDialog);
                         if (dialogResult.Result)
                         {
                             RequestNavigate("Recover_SwitchFunction", NavigationName.Recover_SwitchFunction);
