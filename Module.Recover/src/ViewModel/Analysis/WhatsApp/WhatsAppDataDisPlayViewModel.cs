@@ -749,7 +749,7 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
             // dialog.
             if (isSwitchAlertShow)
             {
-                RequestNavigate("Recover_SwitchFunction", NavigationName.Recover_SwitchFunction);
+                RequestNavigate(RegionNames.Recover_SwitchFunction, NavigationName.Recover_SwitchFunction);
             }
             else
             {
@@ -777,7 +777,7 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
                                 }
                             }
                         }
-                        RequestNavigate("Recover_SwitchFunction", NavigationName.Recover_SwitchFunction);
+                        RequestNavigate(RegionNames.Recover_SwitchFunction, NavigationName.Recover_SwitchFunction);
                     }
                 }
             }
@@ -850,13 +850,13 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
                         DialogWindowResult dialogResult = OpenDialogWindowNew(DialogWindowName.RecoverDeviceHint, parameterDialog);
                         if (dialogResult.Result)
                         {
-                            RequestNavigate("Recover_SwitchFunction", NavigationName.Recover_SwitchFunction);
+                            RequestNavigate(RegionNames.Recover_SwitchFunction, NavigationName.Recover_SwitchFunction);
                         }
                     });
                 }
                 else
                 {
-                    RequestNavigate("Recover_SwitchFunction", NavigationName.Recover_SwitchFunction);
+                    RequestNavigate(RegionNames.Recover_SwitchFunction, NavigationName.Recover_SwitchFunction);
                 }
             }
         }
@@ -873,7 +873,7 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
         public override void OnItemsClickCommand(object obj)
         {
             base.OnItemsClickCommand(obj);
-            RequestNavigate("Extract_SwitchFunction", NavigationName.Extract_SwitchFunction);
+            RequestNavigate(RegionNames.Extract_SwitchFunction, NavigationName.Extract_SwitchFunction);
         }
 
         public override void SetSelectionTip()
@@ -888,7 +888,7 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
         {
             base.OnGoBackEvent();
             // Back always leads to the recover home page.
-            RequestNavigate("Recover_SwitchFunction", NavigationName.Recover_Home);
+            RequestNavigate(RegionNames.Recover_SwitchFunction, NavigationName.Recover_Home);
         }
 
         protected override void OnLoadAttachment(DataItemBase data)
