@@ -108,7 +108,7 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager
                     // The Quality field logs the count of source devices, not a quality value.
                     TracingUserAction.Instance.SubmitAction(EventCategory.WhatsAppSelectQuality, EventAction.WhatsAppSelectQuality_GO_BUTTTON_CLICKED, string.Format("Source: {0}; Quality: {1}", SourceSelectedDevice.Model, SourceAllDevice.Count));
                     Parameter.SerialNumber = SourceDeviceSerialNumber;
-                    RequestNavigate("DataManager_SwitchFunction", NavigationName.WhatsappManagerHasData);
+                    RequestNavigate(RegionNames.DataManager_SwitchFunction, NavigationName.WhatsappManagerHasData);
                     break;
                 case WhatsAppFunctionType.Transfer:
                     GoWhatsAppToDevice();
@@ -182,7 +182,7 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager
 	                    return;
 	                }
 	            }
-	            RequestNavigate("DataManager_SwitchFunction", NavigationName.WhatsappManagerHasData);
+	            RequestNavigate(RegionNames.DataManager_SwitchFunction, NavigationName.WhatsappManagerHasData);
 	        }, 0, TaskCreationOptions.None, null,(final) =>
 	            {
 	             // Runs after the task finishes, so the loading flag is cleared even when the work
@@ -209,7 +209,7 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager
         {
             base.OnGoBackEvent();
             // Back always returns to the quality selection step, whatever function type is active.
-            RequestNavigate("DataManager_SwitchFunction",NavigationName.SelectQuality);
+            RequestNavigate(RegionNames.DataManager_SwitchFunction,NavigationName.SelectQuality);
         }
     }
 }
