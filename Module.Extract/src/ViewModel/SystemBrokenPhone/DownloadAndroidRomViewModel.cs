@@ -73,14 +73,14 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                       ModuleParameter.IsTransferSuccess = !_romGetError;
                       FunctionInvoke.InvokeByMainThread(() =>
                       {
-                          RequestNavigate("Extract_SwitchFunction", NavigationName.PDAListView);
+                          RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.PDAListView);
                       });
                       return;
                   }
 
                   FunctionInvoke.InvokeByMainThread(() =>
                   {
-                      RequestNavigate("Extract_SwitchFunction", NavigationName.ReinstallRomPathConfirm);
+                      RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.ReinstallRomPathConfirm);
                   });
 
               });

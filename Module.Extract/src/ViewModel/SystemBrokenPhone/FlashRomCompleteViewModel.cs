@@ -75,12 +75,12 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                             //加载动画结束之后，跳转view
                             if (AndroidConnect.Instance.IsHasDevice)
                             {
-                                RequestNavigate("Extract_SwitchFunction", NavigationName.ReConnectDevice);
+                                RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.ReConnectDevice);
                             }
                             else
                             {
                                 ModuleParameter.IsHomeToUnConnectView = true;
-                                RequestNavigate("Extract_SwitchFunction", NavigationName.UnconnectView);
+                                RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.UnconnectView);
                             }
                         });
 
@@ -119,7 +119,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
 
         public override void OnGoBackEvent()
         {
-            RequestNavigate("Extract_SwitchFunction", NavigationName.SystemBrokenPhoneView);
+            RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.SystemBrokenPhoneView);
         }
     }
 }

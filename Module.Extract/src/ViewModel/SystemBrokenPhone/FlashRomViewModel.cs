@@ -47,7 +47,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             {
                 ModuleParameter.IsTransferSuccess = false;
                 _flashRomService.Stop();
-                RequestNavigate("Extract_SwitchFunction", NavigationName.ReinstallRomPathConfirm);
+                RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.ReinstallRomPathConfirm);
             }
         }
         private bool _alreayJump;
@@ -78,7 +78,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                 {
                     // A package that cannot be unpacked or flashed ends the step as failed.
                     ModuleParameter.IsTransferSuccess = false;
-                    RequestNavigate("Extract_SwitchFunction", NavigationName.FlashRomComplete);
+                    RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.FlashRomComplete);
                 });
         }
 
@@ -107,7 +107,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
 
             ModuleParameter.IsTransferSuccess = isSuccess;
             _flashRomService.Stop();
-            RequestNavigate("Extract_SwitchFunction", NavigationName.FlashRomComplete);
+            RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.FlashRomComplete);
             // Set after navigating so that a late disconnect event does not navigate a second
             // time.
             _alreayJump = true;

@@ -180,7 +180,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                                 _parameter.phoneParameter.WebSamRomModel.MODEMVersion = _samsungRomModel.MODEMVersion;
                                 _parameter.phoneParameter.WebSamRomModel.Region = _samsungRomModel.Region;
                                 _parameter.phoneParameter.WebSamRomModel.Model = _samsungRomModel.Model;
-                                RequestNavigate("Extract_SwitchFunction", NavigationName.PDAListView);
+                                RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.PDAListView);
                             }
                             else
                             {
@@ -194,7 +194,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                                             _parameter.phoneParameter.WebSamRomModel.MODEMVersion = webExistRomInfo.ModemCP;
                                             _parameter.phoneParameter.WebSamRomModel.Region = webExistRomInfo.Region;
                                             _parameter.phoneParameter.WebSamRomModel.Model = webExistRomInfo.Model;
-                                            RequestNavigate("Extract_SwitchFunction", NavigationName.PDAListView);
+                                            RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.PDAListView);
                                 });
                             }
                         });
@@ -213,7 +213,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                         _parameter.phoneParameter.SamRomModel = _samsungRomModel;
 
                         _parameter.IsFromPDAMatch = true;
-                        RequestNavigate("Extract_SwitchFunction", NavigationName.DownloadAndroidRom);
+                        RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.DownloadAndroidRom);
                     }
                 }
             });

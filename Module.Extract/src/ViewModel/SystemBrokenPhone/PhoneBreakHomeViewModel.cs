@@ -124,7 +124,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             #endregion
             GuideParameter param = new GuideParameter()
             {
-                PreRegionName = "Extract_SwitchFunction",
+                PreRegionName = RegionNames.ExtractSwitchFunction,
                 PreViewName = NavigationName.Extract_FrontPage,
                 BrandEnum = BrandEnum.Not
             };
@@ -140,7 +140,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                 if (!CheckIsConnectedSignleAdbDevice())
                     return;
                 extractParameter.adbDevice = AndroidConnect.Instance.GetSamsungDevice;
-                RequestNavigate("Extract_SwitchFunction", NavigationName.ExtractBrokenSelection);
+                RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.ExtractBrokenSelection);
             }
             else if (AndroidConnect.Instance.IsHasUsbSamsungDevice)
             {
@@ -186,11 +186,11 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                                     extractParameter.usbDevice = AndroidConnect.Instance.GetSamsungUsbDevice;
                                     extractParameter.phoneParameter.SamRomModel = samRomModel;
                                     extractParameter.phoneParameter.CategoryRoot = categoryRoot;
-                                    RequestNavigate("Extract_SwitchFunction", NavigationName.ExtractBrokenSelection);
+                                    RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.ExtractBrokenSelection);
                                 }
                                 else
                                 {
-                                    RequestNavigate("Extract_SwitchFunction", NavigationName.Extract_InputSamCode);
+                                    RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.Extract_InputSamCode);
                                 }
                             });
 
@@ -206,7 +206,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             else
             {
                 AddNavigateParameter(NavigationParameter.EnterRecoveryModule, param);
-                RequestNavigate("Extract_SwitchFunction", NavigationName.Extract_InputSamCode);
+                RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.Extract_InputSamCode);
             }
         }
         #endregion

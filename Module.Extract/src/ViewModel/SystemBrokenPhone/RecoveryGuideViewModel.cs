@@ -32,7 +32,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
         }
         public override void NextPage(OperateEnum operateEnum)
         {
-            RequestNavigate("Extract_SwitchFunction", NavigationName.Extract_BrokenContent);
+            RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.Extract_BrokenContent);
         }
         public override string SetRecoveryGuideStep()
         {

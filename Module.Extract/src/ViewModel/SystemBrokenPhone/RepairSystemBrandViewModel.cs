@@ -86,7 +86,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
         {
             GuideParameter param = new GuideParameter()
             {
-                PreRegionName = "Extract_SwitchFunction",
+                PreRegionName = RegionNames.ExtractSwitchFunction,
                 PreViewName = NavigationName.Extract_FrontPage,
                 BrandEnum = BrandEnum.Not
 
@@ -95,7 +95,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             // Turns back on what OnNavigatedTo turned off before leaving.
             GetEvent<FunctionButtonEnabledChanged<bool>>().Publish(true);
             AddNavigateParameter(NavigationParameter.EnterRecoveryModule, param);
-            RequestNavigate("Extract_SwitchFunction", NavigationName.Extract_InputSamCode);
+            RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.Extract_InputSamCode);
         }
         #endregion
 
@@ -159,7 +159,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                     //未连接网络
                     Trace.TraceInformation("download rom failed,not internet");
                     (ModuleParameter as ExtractModuleParameter).IsTransferSuccess = false;
-                    RequestNavigate("Extract_SwitchFunction", NavigationName.Extract_TryAgainAtLater);
+                    RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.Extract_TryAgainAtLater);
                 });
                 return;
             }
@@ -187,7 +187,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                         // negative.
                         IsLoading = false;
                         (ModuleParameter as ExtractModuleParameter).phoneParameter.WebPhoneModel = "SM-" + AndroidSystemVersion.Substring(0, AndroidSystemVersion.Length - 8);
-                        RequestNavigate("Extract_SwitchFunction", NavigationName.Extract_RomNotFound);
+                        RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.Extract_RomNotFound);
                     }
                     else
                     {
@@ -200,7 +200,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                             (ModuleParameter as ExtractModuleParameter).phoneParameter.WebSamRomModel.Region = webExistRomInfo.Region;
                             (ModuleParameter as ExtractModuleParameter).phoneParameter.WebSamRomModel.Model = webExistRomInfo.Model;
 
-                            RequestNavigate("Extract_SwitchFunction", NavigationName.Extract_ModeSelect);
+                            RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.Extract_ModeSelect);
                         });
                     }
                 }
@@ -220,7 +220,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                 // the worker thread.
                 FunctionInvoke.InvokeByMainThread(delegate
                 {
-                    RequestNavigate("Extract_SwitchFunction", NavigationName.Extract_ModeSelect);
+                    RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.Extract_ModeSelect);
                 });
             }
         }
@@ -230,7 +230,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             //未连接网络
             Trace.TraceInformation("download rom failed,not internet");
             (ModuleParameter as ExtractModuleParameter).IsTransferSuccess = false;
-            RequestNavigate("Extract_SwitchFunction", NavigationName.Extract_TryAgainAtLater);
+            RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.Extract_TryAgainAtLater);
         }
 
        
@@ -239,7 +239,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
         /// </summary>
         private void NavigateModeSelect()
         {
-            RequestNavigate("Extract_SwitchFunction", NavigationName.Extract_ModeSelect);
+            RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.Extract_ModeSelect);
         }
 
         

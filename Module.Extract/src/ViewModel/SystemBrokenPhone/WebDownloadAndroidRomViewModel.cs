@@ -139,9 +139,9 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                                 // download-mode tips.
                                 guideParameter = new Base.Model.Parameter.GuideParameter()
                                 {
-                                    PreRegionName = "Extract_SwitchFunction",
+                                    PreRegionName = RegionNames.ExtractSwitchFunction,
                                     PreViewName = NavigationName.Extract_IntoRecoveryGuide,
-                                    NextRegionName = "Extract_SwitchFunction",
+                                    NextRegionName = RegionNames.ExtractSwitchFunction,
                                     NextViewName = NavigationName.Extract_IntoDownloadMode_tips,
                                     SelectedCategoryString = ((ExtractModuleParameter)ModuleParameter).SelectedTypeString
                                 };
