@@ -56,7 +56,7 @@ namespace Module.Extract.ViewModel.SIMCard
             _extractParameter.sIMParameter.TransferData.Clear();
             // This lookup result is unused; the data is taken from the first category, which is
             // the SIM-contact category LoadData adds.
-            var buff = CategoryItems.FirstOrDefault(p => p.CategoryType == DataCategory.SIMContact);
+            var simContactCategory = CategoryItems.FirstOrDefault(p => p.CategoryType == DataCategory.SIMContact);
             _extractParameter.sIMParameter.TransferData.Add(DataCategory.SIMContacts, (List<object>)CategoryItems.First().GetSelectedItem());
 
             ModuleParameter.SubmitAction(Core.Tracing.Enum.EventAction.SDCard_Next, TrackingLableType.SDCard_Next_Click, new object[] { "Click" });

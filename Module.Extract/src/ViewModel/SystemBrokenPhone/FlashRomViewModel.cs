@@ -149,13 +149,13 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
         /// Maps a step fraction into its range, base + current/total*100*rate. For example, Flash with
         /// 50 of 100 gives 60 + 50*0.4 = 80. A zero total is ignored to avoid dividing by zero.
         /// </summary>
-        private void UpdateProgress(int step, double rate, double total, double current)
+        private void UpdateProgress(int stepStart, double rate, double total, double current)
         {
             if (total == 0)
             {
                 return;
             }
-            TransmissionProgress = step + current * 100.0 / total * rate;
+            TransmissionProgress = stepStart + current * 100.0 / total * rate;
             TransmissionProgressTip = GetResourceValue("Repair_Flash_Rom_Progress").Format(TransmissionProgress.ToString("0.00"));
         }
 

@@ -246,7 +246,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
         /// <summary>
         /// 网络检查完成
         /// </summary>
-        private void CheckNetComplete(bool r)
+        private void CheckNetComplete(bool result)
         {
             IsLoading = false;
         }
