@@ -572,7 +572,7 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
                     callGroup.Parent = call;
                     call.Child.Add(callGroup);
 
-                    foreach (Service.Export.Model.SocailModel.SocialCallModel callModel in group.CallList)
+                    foreach (SocialCallModel callModel in group.CallList)
                     {
                         DataCallLog callLog = new DataCallLog(callModel.CallType);
                         callLog.PhoneNumber = callModel.PhoneNumber;
