@@ -737,13 +737,13 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
 
             List<DataItemBase> allItems = new List<DataItemBase>();
             allItems.AddRange(GetSelectData(false));
-            Dictionary<DataCategory, List<object>> dic = new Dictionary<DataCategory, List<object>>();
+            Dictionary<DataCategory, List<object>> transferData = new Dictionary<DataCategory, List<object>>();
             // All file kinds (photo, music, video, document) travel under the Photo key.
-            dic.Add(DataCategory.Photo, allItems.Where(j => j.ItemType == DataCategory.Photo || j.ItemType == DataCategory.Music || j.ItemType == DataCategory.Video || j.ItemType == DataCategory.Document).Select(j => j.OriginalData).ToList());
-            dic.Add(DataCategory.Message, allItems.Where(j => j.ItemType == DataCategory.Message).Select(j => j.OriginalData).ToList());
-            dic.Add(DataCategory.Call, allItems.Where(j => j.ItemType == DataCategory.Call).Select(j => j.OriginalData).ToList());
+            transferData.Add(DataCategory.Photo, allItems.Where(j => j.ItemType == DataCategory.Photo || j.ItemType == DataCategory.Music || j.ItemType == DataCategory.Video || j.ItemType == DataCategory.Document).Select(j => j.OriginalData).ToList());
+            transferData.Add(DataCategory.Message, allItems.Where(j => j.ItemType == DataCategory.Message).Select(j => j.OriginalData).ToList());
+            transferData.Add(DataCategory.Call, allItems.Where(j => j.ItemType == DataCategory.Call).Select(j => j.OriginalData).ToList());
 
-            recoverModuleParameter.whatsAppRecoveryParameter.TransferData = dic;
+            recoverModuleParameter.whatsAppRecoveryParameter.TransferData = transferData;
 
             // When the switch alert setting is on, navigation goes straight on without the confirm
             // dialog.
@@ -756,12 +756,12 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
                 if (allItems.Any() || allItems.Any(j => j.Child.Count > 0))
                 {
                     DialogParameters parameter = new DialogParameters();
-                    parameter.Add(DialogWindowParameter.TransferData.ToString(), dic);
+                    parameter.Add(DialogWindowParameter.TransferData.ToString(), transferData);
 
                     DialogWindowResult dialogResult = OpenDialogWindowNew(DialogWindowName.RecoverSwitch, parameter);
                     if (dialogResult.Result)
                     {
-                        if (dic.ContainsKey(DataCategory.Message))
+                        if (transferData.ContainsKey(DataCategory.Message))
                         {
                             string pdfNotShowStr = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.Recover, CSecondNodeKey.WhatsAppPDFTipsShow);
                             // The PDF tip is shown only when the setting mentions "pdf" and Edge
@@ -832,16 +832,16 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
                     OpenConfirmationWindow(GetResourceValue("Not_Connect_Device_Dialog_Title"), ConfirmWindowButtonType.YesAndNo);
                     return;
                 }
-                Dictionary<DataCategory, List<object>> dic = new Dictionary<DataCategory, List<object>>();
-                dic.Add(DataCategory.Photo, allItems.Where(j => j.ItemType == DataCategory.Photo || j.ItemType == DataCategory.Music || j.ItemType == DataCategory.Video || j.ItemType == DataCategory.Document).Select(j => j.OriginalData).ToList());
-                dic.Add(DataCategory.Call, allItems.Where(j => j.ItemType == DataCategory.Call).Select(j => j.OriginalData).ToList());
-                dic.Add(DataCategory.Message, allItems.Where(j => j.ItemType == DataCategory.Message).Select(j => j.OriginalData).ToList());
+                Dictionary<DataCategory, List<object>> transferData = new Dictionary<DataCategory, List<object>>();
+                transferData.Add(DataCategory.Photo, allItems.Where(j => j.ItemType == DataCategory.Photo || j.ItemType == DataCategory.Music || j.ItemType == DataCategory.Video || j.ItemType == DataCategory.Document).Select(j => j.OriginalData).ToList());
+                transferData.Add(DataCategory.Call, allItems.Where(j => j.ItemType == DataCategory.Call).Select(j => j.OriginalData).ToList());
+                transferData.Add(DataCategory.Message, allItems.Where(j => j.ItemType == DataCategory.Message).Select(j => j.OriginalData).ToList());
 
-                recoverModuleParameter.whatsAppRecoveryParameter.TransferData = dic;
+                recoverModuleParameter.whatsAppRecoveryParameter.TransferData = transferData;
 
                 // The extra device hint appears only when chats are selected. Otherwise navigation
                 // goes on directly.
-                if (dic[DataCategory.Message].Any())
+                if (transferData[DataCategory.Message].Any())
                 {
                     FunctionInvoke.InvokeByMainThread(() =>
                     {
