@@ -248,7 +248,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
 
                 "StyleFontButton",
                     new Thickness(0)
-                    );;
+                    );
 
                          
         }
