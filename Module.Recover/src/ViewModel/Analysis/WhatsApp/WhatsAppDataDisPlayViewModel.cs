@@ -137,32 +137,31 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
         /// </summary>
         private void LoadData()
         {
-            RecoverModuleParameter recoverModuleParameter = (RecoverModuleParameter)ModuleParameter;
             //加载备份数据
-            BackupAndroidTarget_CompleteEvent(true, recoverModuleParameter.whatsAppRecoveryParameter.BackupPath);
+            BackupAndroidTarget_CompleteEvent(true, ((RecoverModuleParameter)ModuleParameter).whatsAppRecoveryParameter.BackupPath);
         }
 
         /// <summary>
         /// 备份1个安卓的应用 完成事件。
         /// </summary>
-        /// <param name="arg1"></param>
-        /// <param name="arg2"></param>
-        private void BackupAndroidTarget_CompleteEvent(bool arg1, string arg2)
+        /// <param name="isSuccess"></param>
+        /// <param name="backupPath"></param>
+        private void BackupAndroidTarget_CompleteEvent(bool isSuccess, string backupPath)
         {
-            if (arg1)
+            if (isSuccess)
             {
-                SourcrPath = arg2;
+                SourcrPath = backupPath;
                 //加载分析过的数据
                 FunctionInvoke.InvokeByThread(() =>
                 {
                     // Runs on a worker thread. The analysed backup must be in detailModel before
                     // the message and call loaders run, because both return early while it is
                     // null.
-                    detailModel = _goolgeRetore.GetAndroidWhatsAppData(arg2, true);
+                    detailModel = _goolgeRetore.GetAndroidWhatsAppData(backupPath, true);
                     // Media is loaded first because LoadMediaFile clears the media category at
                     // once. Deleted media entries that LoadMessage later adds through
                     // CreateDeletedMedia therefore survive that clear.
-                    LoadMediaFile(arg2);
+                    LoadMediaFile(backupPath);
                     LoadMessage();
                     LoadCallLog();
                     // LoadDataFinished is also passed as the completion callback of the media
@@ -573,7 +572,7 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
                     callGroup.Parent = call;
                     call.Child.Add(callGroup);
 
-                    foreach (Service.Export.Model.SocailModel.SocialCallModel callModel in group.CallList)
+                    foreach (SocialCallModel callModel in group.CallList)
                     {
                         DataCallLog callLog = new DataCallLog(callModel.CallType);
                         callLog.PhoneNumber = callModel.PhoneNumber;
@@ -738,32 +737,31 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
 
             List<DataItemBase> allItems = new List<DataItemBase>();
             allItems.AddRange(GetSelectData(false));
-            Dictionary<DataCategory, List<object>> dic = new Dictionary<DataCategory, List<object>>();
+            Dictionary<DataCategory, List<object>> transferData = new Dictionary<DataCategory, List<object>>();
             // All file kinds (photo, music, video, document) travel under the Photo key.
-            dic.Add(DataCategory.Photo, allItems.Where(j => j.ItemType == DataCategory.Photo || j.ItemType == DataCategory.Music || j.ItemType == DataCategory.Video || j.ItemType == DataCategory.Document).Select(j => j.OriginalData).ToList());
-            dic.Add(DataCategory.Message, allItems.Where(j => j.ItemType == DataCategory.Message).Select(j => j.OriginalData).ToList());
-            dic.Add(DataCategory.Call, allItems.Where(j => j.ItemType == DataCategory.Call).Select(j => j.OriginalData).ToList());
+            transferData.Add(DataCategory.Photo, allItems.Where(j => j.ItemType == DataCategory.Photo || j.ItemType == DataCategory.Music || j.ItemType == DataCategory.Video || j.ItemType == DataCategory.Document).Select(j => j.OriginalData).ToList());
+            transferData.Add(DataCategory.Message, allItems.Where(j => j.ItemType == DataCategory.Message).Select(j => j.OriginalData).ToList());
+            transferData.Add(DataCategory.Call, allItems.Where(j => j.ItemType == DataCategory.Call).Select(j => j.OriginalData).ToList());
 
-            recoverModuleParameter.whatsAppRecoveryParameter.TransferData = dic;
+            recoverModuleParameter.whatsAppRecoveryParameter.TransferData = transferData;
 
             // When the switch alert setting is on, navigation goes straight on without the confirm
             // dialog.
             if (isSwitchAlertShow)
             {
-                RequestNavigate("Recover_SwitchFunction", NavigationName.Recover_SwitchFunction);
+                RequestNavigate(RegionNames.Recover_SwitchFunction, NavigationName.Recover_SwitchFunction);
             }
             else
             {
                 if (allItems.Any() || allItems.Any(j => j.Child.Count > 0))
                 {
                     DialogParameters parameter = new DialogParameters();
-                    parameter.Add(DialogWindowParameter.TransferData.ToString(), dic);
+                    parameter.Add(DialogWindowParameter.TransferData.ToString(), transferData);
 
-                    DialogWindowName dialogWindowName = DialogWindowName.RecoverSwitch;
-                    DialogWindowResult dialogResult = OpenDialogWindowNew(dialogWindowName, parameter);
+                    DialogWindowResult dialogResult = OpenDialogWindowNew(DialogWindowName.RecoverSwitch, parameter);
                     if (dialogResult.Result)
                     {
-                        if (dic.ContainsKey(DataCategory.Message))
+                        if (transferData.ContainsKey(DataCategory.Message))
                         {
                             string pdfNotShowStr = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.Recover, CSecondNodeKey.WhatsAppPDFTipsShow);
                             // The PDF tip is shown only when the setting mentions "pdf" and Edge
@@ -779,7 +777,7 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
                                 }
                             }
                         }
-                        RequestNavigate("Recover_SwitchFunction", NavigationName.Recover_SwitchFunction);
+                        RequestNavigate(RegionNames.Recover_SwitchFunction, NavigationName.Recover_SwitchFunction);
                     }
                 }
             }
@@ -834,32 +832,31 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
                     OpenConfirmationWindow(GetResourceValue("Not_Connect_Device_Dialog_Title"), ConfirmWindowButtonType.YesAndNo);
                     return;
                 }
-                Dictionary<DataCategory, List<object>> dic = new Dictionary<DataCategory, List<object>>();
-                dic.Add(DataCategory.Photo, allItems.Where(j => j.ItemType == DataCategory.Photo || j.ItemType == DataCategory.Music || j.ItemType == DataCategory.Video || j.ItemType == DataCategory.Document).Select(j => j.OriginalData).ToList());
-                dic.Add(DataCategory.Call, allItems.Where(j => j.ItemType == DataCategory.Call).Select(j => j.OriginalData).ToList());
-                dic.Add(DataCategory.Message, allItems.Where(j => j.ItemType == DataCategory.Message).Select(j => j.OriginalData).ToList());
+                Dictionary<DataCategory, List<object>> transferData = new Dictionary<DataCategory, List<object>>();
+                transferData.Add(DataCategory.Photo, allItems.Where(j => j.ItemType == DataCategory.Photo || j.ItemType == DataCategory.Music || j.ItemType == DataCategory.Video || j.ItemType == DataCategory.Document).Select(j => j.OriginalData).ToList());
+                transferData.Add(DataCategory.Call, allItems.Where(j => j.ItemType == DataCategory.Call).Select(j => j.OriginalData).ToList());
+                transferData.Add(DataCategory.Message, allItems.Where(j => j.ItemType == DataCategory.Message).Select(j => j.OriginalData).ToList());
 
-                recoverModuleParameter.whatsAppRecoveryParameter.TransferData = dic;
+                recoverModuleParameter.whatsAppRecoveryParameter.TransferData = transferData;
 
                 // The extra device hint appears only when chats are selected. Otherwise navigation
                 // goes on directly.
-                if (dic[DataCategory.Message].Any())
+                if (transferData[DataCategory.Message].Any())
                 {
                     FunctionInvoke.InvokeByMainThread(() =>
                     {
                         DialogParameters parameterDialog = new DialogParameters();
                         parameterDialog.Add(DialogWindowParameter.CurrentDevice.ToString(), recoverModuleParameter.whatsAppRecoveryParameter._currentDevice);
-                        DialogWindowName dialogWindowName = DialogWindowName.RecoverDeviceHint;
-                        DialogWindowResult dialogResult = OpenDialogWindowNew(dialogWindowName, parameterDialog);
+                        DialogWindowResult dialogResult = OpenDialogWindowNew(DialogWindowName.RecoverDeviceHint, parameterDialog);
                         if (dialogResult.Result)
                         {
-                            RequestNavigate("Recover_SwitchFunction", NavigationName.Recover_SwitchFunction);
+                            RequestNavigate(RegionNames.Recover_SwitchFunction, NavigationName.Recover_SwitchFunction);
                         }
                     });
                 }
                 else
                 {
-                    RequestNavigate("Recover_SwitchFunction", NavigationName.Recover_SwitchFunction);
+                    RequestNavigate(RegionNames.Recover_SwitchFunction, NavigationName.Recover_SwitchFunction);
                 }
             }
         }
@@ -876,7 +873,7 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
         public override void OnItemsClickCommand(object obj)
         {
             base.OnItemsClickCommand(obj);
-            RequestNavigate("Extract_SwitchFunction", NavigationName.Extract_SwitchFunction);
+            RequestNavigate(RegionNames.Extract_SwitchFunction, NavigationName.Extract_SwitchFunction);
         }
 
         public override void SetSelectionTip()
@@ -891,7 +888,7 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
         {
             base.OnGoBackEvent();
             // Back always leads to the recover home page.
-            RequestNavigate("Recover_SwitchFunction", NavigationName.Recover_Home);
+            RequestNavigate(RegionNames.Recover_SwitchFunction, NavigationName.Recover_Home);
         }
 
         protected override void OnLoadAttachment(DataItemBase data)

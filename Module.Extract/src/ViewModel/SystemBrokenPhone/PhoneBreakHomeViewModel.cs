@@ -85,10 +85,10 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
         {
             // Ignores a second click while the firmware read is still running.
             if (isLoading) return;
-            ExtractModuleParameter tMode = ModuleParameter as ExtractModuleParameter;
+            ExtractModuleParameter extractParameter = ModuleParameter as ExtractModuleParameter;
             // Cleared first so a device from an earlier attempt never carries into this one; only
             // the connected branch sets it again.
-            tMode.adbDevice = null;
+            extractParameter.adbDevice = null;
             #region 引導流程統計
 
             StringBuilder sb = new StringBuilder();
@@ -124,7 +124,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             #endregion
             GuideParameter param = new GuideParameter()
             {
-                PreRegionName = "Extract_SwitchFunction",
+                PreRegionName = RegionNames.ExtractSwitchFunction,
                 PreViewName = NavigationName.Extract_FrontPage,
                 BrandEnum = BrandEnum.Not
             };
@@ -139,8 +139,8 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                 // happens.
                 if (!CheckIsConnectedSignleAdbDevice())
                     return;
-                tMode.adbDevice = AndroidConnect.Instance.GetSamsungDevice;
-                RequestNavigate("Extract_SwitchFunction", NavigationName.ExtractBrokenSelection);
+                extractParameter.adbDevice = AndroidConnect.Instance.GetSamsungDevice;
+                RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.ExtractBrokenSelection);
             }
             else if (AndroidConnect.Instance.IsHasUsbSamsungDevice)
             {
@@ -155,11 +155,11 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                 FunctionInvoke.InvokeByThread(delegate
                     {
 
-                        UsbDevice u = AndroidConnect.Instance.GetSamsungUsbDevice;
+                        UsbDevice usbDevice = AndroidConnect.Instance.GetSamsungUsbDevice;
 
                         // The driver is installed before the firmware read because that read goes
                         // through the USB device.
-                        Core.AndroidConnect.New.DeviceConnection.Instance.InstallSamsungDriver(u.VID, u.PID);
+                        Core.AndroidConnect.New.DeviceConnection.Instance.InstallSamsungDriver(usbDevice.VID, usbDevice.PID);
 
                         GetMTPRomInfo samsungRomService = new GetMTPRomInfo();
                         samRomModel = samsungRomService.GetSamsungRomModel(AndroidConnect.Instance.IsFlashMode());
@@ -183,14 +183,14 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                                 if (samRomModel != null)
                                 {
                                     // 获取ROM成功
-                                    tMode.usbDevice = AndroidConnect.Instance.GetSamsungUsbDevice;
-                                    tMode.phoneParameter.SamRomModel = samRomModel;
-                                    tMode.phoneParameter.CategoryRoot = categoryRoot;
-                                    RequestNavigate("Extract_SwitchFunction", NavigationName.ExtractBrokenSelection);
+                                    extractParameter.usbDevice = AndroidConnect.Instance.GetSamsungUsbDevice;
+                                    extractParameter.phoneParameter.SamRomModel = samRomModel;
+                                    extractParameter.phoneParameter.CategoryRoot = categoryRoot;
+                                    RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.ExtractBrokenSelection);
                                 }
                                 else
                                 {
-                                    RequestNavigate("Extract_SwitchFunction", NavigationName.Extract_InputSamCode);
+                                    RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.Extract_InputSamCode);
                                 }
                             });
 
@@ -206,7 +206,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             else
             {
                 AddNavigateParameter(NavigationParameter.EnterRecoveryModule, param);
-                RequestNavigate("Extract_SwitchFunction", NavigationName.Extract_InputSamCode);
+                RequestNavigate(RegionNames.ExtractSwitchFunction, NavigationName.Extract_InputSamCode);
             }
         }
         #endregion
@@ -248,7 +248,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
 
                 "StyleFontButton",
                     new Thickness(0)
-                    );;
+                    );
 
                          
         }
@@ -301,14 +301,14 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
         /// <summary>
         /// 只有当类目选定时，才能开始repair
         /// </summary>
-        /// <param name="obj"></param>
-        private void CategoryRoot_CheckChangedEvent(Module.Base.Model.SelectionChagedArg obj)
+        /// <param name="arg"></param>
+        private void CategoryRoot_CheckChangedEvent(Module.Base.Model.SelectionChagedArg arg)
         {
             // A null (partly checked) root counts as a selection, and only false turns Next off.
-            IsNextButtonEnabled = (obj.Data.IsChecked != false);
+            IsNextButtonEnabled = (arg.Data.IsChecked != false);
         }
 
-        private void OnCheckedChanged(Module.Base.Model.DataDisplayed.DataItemBase obj)
+        private void OnCheckedChanged(Module.Base.Model.DataDisplayed.DataItemBase item)
         {
             // Next stays on while at least one child is checked, which keeps the comma trimming in
             // OnCommandNext from failing.

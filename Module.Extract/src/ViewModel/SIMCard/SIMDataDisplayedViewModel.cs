@@ -56,7 +56,7 @@ namespace Module.Extract.ViewModel.SIMCard
             _extractParameter.sIMParameter.TransferData.Clear();
             // This lookup result is unused; the data is taken from the first category, which is
             // the SIM-contact category LoadData adds.
-            var buff = CategoryItems.FirstOrDefault(p => p.CategoryType == DataCategory.SIMContact);
+            var simContactCategory = CategoryItems.FirstOrDefault(p => p.CategoryType == DataCategory.SIMContact);
             _extractParameter.sIMParameter.TransferData.Add(DataCategory.SIMContacts, (List<object>)CategoryItems.First().GetSelectedItem());
 
             ModuleParameter.SubmitAction(Core.Tracing.Enum.EventAction.SDCard_Next, TrackingLableType.SDCard_Next_Click, new object[] { "Click" });
@@ -72,7 +72,7 @@ namespace Module.Extract.ViewModel.SIMCard
             base.OnNavigatedFrom(navigationContext);
             // Unsubscribes so a page navigated away from does not react to disconnects; paired
             // with the += below.
-            AndroidConnect.Instance.DeviceDisconnectedEvent -= Instance_DeviceConnectedEvent;
+            AndroidConnect.Instance.DeviceDisconnectedEvent -= Instance_DeviceDisconnectedEvent;
         }
 
         public override void OnNavigatedToNew(Prism.Regions.NavigationContext navigationContext)
@@ -96,13 +96,13 @@ namespace Module.Extract.ViewModel.SIMCard
             }
             // Subscribed on every visit and removed in OnNavigatedFrom, so handlers do not
             // accumulate.
-            AndroidConnect.Instance.DeviceDisconnectedEvent += Instance_DeviceConnectedEvent;
+            AndroidConnect.Instance.DeviceDisconnectedEvent += Instance_DeviceDisconnectedEvent;
         }
 
-        private void Instance_DeviceConnectedEvent(AdbDevice obj)
+        private void Instance_DeviceDisconnectedEvent(AdbDevice device)
         {
-            var device = (ModuleParameter as ExtractModuleParameter).sIMParameter.DeviceNumber;
-            if (obj.SerialNumber.Equals(device,StringComparison.CurrentCultureIgnoreCase))
+            var serialNumber = (ModuleParameter as ExtractModuleParameter).sIMParameter.DeviceNumber;
+            if (device.SerialNumber.Equals(serialNumber,StringComparison.CurrentCultureIgnoreCase))
             {
                 RequestNavigate(global::Module.Extract.Model.RegionNames.ExtractSwitchFunction, NavigationName.DisLaunchDevice_Connect_WithOutData);
             }
